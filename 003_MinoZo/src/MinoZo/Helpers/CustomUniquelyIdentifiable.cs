@@ -1,0 +1,7 @@
+namespace Helpdesk.WebUI.Helpers
+{
+    internal interface ICustomUniquelyIdentifiable
+    {
+        string UniqueId { get; }
+    }
+}

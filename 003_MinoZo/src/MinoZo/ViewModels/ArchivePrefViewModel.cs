@@ -1,0 +1,19 @@
+using Helpdesk.Domain.Entities.Admin;
+using System.Collections.Generic;
+using System.Linq;
+using System.Web;
+using Helpdesk.Domain.Entities;
+
+namespace Helpdesk.WebUI.ViewModels
+{
+    public class ArchivePrefViewModel
+    {
+        public List<ArchivePref> archPref { get; set; }
+
+        public ArchivePrefViewModel()
+        {
+            var rdb = HelpdeskDBContext.Context;
+            archPref = rdb.archivePref.ToList();
+        }
+    }
+}

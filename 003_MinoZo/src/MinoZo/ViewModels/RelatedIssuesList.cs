@@ -1,0 +1,9 @@
+using System.Web;
+
+namespace Helpdesk.WebUI.ViewModels
+{
+    class RelatedIssuesList
+    {
+        public int id { get; set; }
+    }
+}

@@ -1,0 +1,28 @@
+using System;
+using System.Web.Mvc;
+using Helpdesk.Domain.Abstract;
+using Helpdesk.Domain.Entities;
+using Helpdesk.Domain.Servicehandler;
+
+namespace Helpdesk.WebUI.Areas.Errors.Controllers
+{
+    [OutputCache(VaryByParam = "*", Duration = 18640)]
+    public class ErrorController : Controller
+    {
+        public ActionResult Index()
+        {
+            return View("Error");
+        }
+
+        public ActionResult Error404()
+        {
+            return View("Error404");
+        }
+
+        public ActionResult NoLicense()
+        {
+            return View("");
+        }
+
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+using Helpdesk.Domain.Entities.Reports;
+
+namespace Helpdesk.WebUI.Areas.Reports.Models
+{
+  public class ReportsViewModel
+  {
+    public IEnumerable<ReportGroup> groups;
+  }
+
+}
