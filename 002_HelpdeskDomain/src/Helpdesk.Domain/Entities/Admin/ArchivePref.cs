@@ -1,6 +1,7 @@
 using System.Data.Entity;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
 using Helpdesk.Domain.Abstract;
 
 namespace Helpdesk.Domain.Entities.Admin

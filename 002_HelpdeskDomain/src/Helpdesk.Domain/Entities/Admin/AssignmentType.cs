@@ -1,4 +1,5 @@
 using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
 using Helpdesk.Domain.Abstract;
 using System.ComponentModel;
 

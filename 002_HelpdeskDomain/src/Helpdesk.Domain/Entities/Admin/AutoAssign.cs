@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
 using Helpdesk.Domain.Abstract;
 using Helpdesk.Domain.Entities.Issues;
 using System.ComponentModel;

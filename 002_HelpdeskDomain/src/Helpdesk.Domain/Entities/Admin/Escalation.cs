@@ -1,4 +1,5 @@
 using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
 using Helpdesk.Domain.Abstract;
 using Helpdesk.Domain.Entities.Security;
 using System.ComponentModel;
@@ -84,6 +85,7 @@ namespace Helpdesk.Domain.Entities.Admin
         [Column("esc_duration_date")]
         public virtual int escDurationDate { get; set; }
 
+        [NotMapped]
         public virtual EscalationDurationBaseType escDurationDateBase {
             get { return (EscalationDurationBaseType)escDurationDate; }
             set { escDurationDate = (int)value; }
@@ -132,5 +134,14 @@ namespace Helpdesk.Domain.Entities.Admin
         /// Gets the User object to whom the notification needs to be escalated.
         /// </summary>
         public virtual CalvivelUser escalateToUser { get; set; }
+    }
+
+    /// <summary>
+    /// The ticket date that the escalation hours are counted before or after.
+    /// </summary>
+    public enum EscalationDurationBaseType
+    {
+        TargetResolutionDate = 0,
+        IdentifiedDate = 1
     }
 }

@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
 
 namespace Helpdesk.Domain.Entities.Admin
 {
@@ -104,6 +105,7 @@ namespace Helpdesk.Domain.Entities.Admin
 
         [Column("sla_period_type")]
         public virtual int slaPeriodType { get; set; }        
+        [NotMapped]
         public virtual SlaPeriodType periodType
         {
             get { return (SlaPeriodType)this.slaPeriodType; }

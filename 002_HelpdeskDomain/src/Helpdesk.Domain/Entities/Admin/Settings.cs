@@ -2,6 +2,7 @@ namespace Helpdesk.Domain.Entities.Admin
 {
     using System.Collections.Generic;
     using System.ComponentModel.DataAnnotations;
+    using System.ComponentModel.DataAnnotations.Schema;
     using Abstract;
 
     [Table("lt_settings")]

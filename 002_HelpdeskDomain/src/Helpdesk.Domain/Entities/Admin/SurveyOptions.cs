@@ -3,6 +3,7 @@ namespace Helpdesk.Domain.Entities.Admin
     using System.Collections.Generic;
     using System.ComponentModel;
     using System.ComponentModel.DataAnnotations;
+    using System.ComponentModel.DataAnnotations.Schema;
     using Helpdesk.Domain.Abstract;
 
     [Table("lt_survey_options")]

@@ -1,6 +1,7 @@
 namespace Helpdesk.Domain.Entities.Admin
 {
     using System.ComponentModel.DataAnnotations;
+    using System.ComponentModel.DataAnnotations.Schema;
     using Helpdesk.Domain.Abstract;
 
     [Table("lt_survey_question_options")]

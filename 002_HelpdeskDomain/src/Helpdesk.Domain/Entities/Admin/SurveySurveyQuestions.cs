@@ -1,6 +1,7 @@
 namespace Helpdesk.Domain.Entities.Admin
 {
     using System.ComponentModel.DataAnnotations;
+    using System.ComponentModel.DataAnnotations.Schema;
     using Helpdesk.Domain.Abstract;
 
     [Table("lt_survey_surveyQuestions")]
@@ -19,7 +20,6 @@ namespace Helpdesk.Domain.Entities.Admin
         [InverseProperty("surveySurveyQuestions")]
         public virtual Survey survey { get; set; }
 
-        [InverseProperty("survey")]
         public virtual SurveyQuestions surveyQuestion { get; set; }
     }
 }

@@ -4,6 +4,7 @@ namespace Helpdesk.Domain.Entities.Admin
     using System.Collections.Generic;
     using System.ComponentModel;
     using System.ComponentModel.DataAnnotations;
+    using System.ComponentModel.DataAnnotations.Schema;
     using Helpdesk.Domain.Abstract;
     using Helpdesk.Domain.Entities.Issues;
 

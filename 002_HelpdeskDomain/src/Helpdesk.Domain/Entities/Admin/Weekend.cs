@@ -2,6 +2,7 @@ namespace Helpdesk.Domain.Entities.Admin
 {
     using System.ComponentModel;
     using System.ComponentModel.DataAnnotations;
+    using System.ComponentModel.DataAnnotations.Schema;
     using Helpdesk.Domain.Abstract;
 
     [Table("lt_weekend")]

@@ -3,6 +3,7 @@ namespace Helpdesk.Domain.Entities.Admin
     using System;
     using System.ComponentModel;
     using System.ComponentModel.DataAnnotations;
+    using System.ComponentModel.DataAnnotations.Schema;
     using Helpdesk.Domain.Abstract;
 
     [Table("lt_working_hours")]

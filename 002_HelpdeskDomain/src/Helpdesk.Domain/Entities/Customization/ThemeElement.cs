@@ -1,6 +1,7 @@
 namespace Helpdesk.Domain.Entities.Customization
 {
     using System.ComponentModel.DataAnnotations;
+    using System.ComponentModel.DataAnnotations.Schema;
 
     [Table("t_theme_element")]
     public class ThemeElement

@@ -2,6 +2,7 @@ namespace Helpdesk.Domain.Entities.FAQ
 {
     using System.ComponentModel;
     using System.ComponentModel.DataAnnotations;
+    using System.ComponentModel.DataAnnotations.Schema;
     using Helpdesk.Domain.Abstract;
 
     [Table("t_faq_category_question")]

@@ -4,6 +4,7 @@ namespace Helpdesk.Domain.Entities.Forums
     using System.Collections.Generic;
     using System.ComponentModel;
     using System.ComponentModel.DataAnnotations;
+    using System.ComponentModel.DataAnnotations.Schema;
     using Helpdesk.Domain.Abstract;
     using Helpdesk.Domain.Entities.Admin;
     using Helpdesk.Domain.Entities.Security;

@@ -3,6 +3,7 @@ namespace Helpdesk.Domain.Entities.Issues
     using System;
     using System.ComponentModel;
     using System.ComponentModel.DataAnnotations;
+    using System.ComponentModel.DataAnnotations.Schema;
     using Helpdesk.Domain.Abstract;
     using Helpdesk.Domain.Entities.Security;
 
