@@ -1,4 +1,3 @@
-using Helpdesk.Domain.Exceptions;
 using System;
 using System.ComponentModel.DataAnnotations;
 using System.Web.Mvc;

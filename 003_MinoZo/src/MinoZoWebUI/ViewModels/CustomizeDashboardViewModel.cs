@@ -1,6 +1,5 @@
 using Helpdesk.Domain.Entities;
 using Helpdesk.Domain.Entities.Admin;
-using Helpdesk.Domain.Helpers;
 using Helpdesk.WebUI.Areas.Dashboard.Models;
 using System.Collections.Generic;
 namespace Helpdesk.WebUI.ViewModels

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Helpdesk.WebUI.Services;
 using Helpdesk.Domain.Entities;
 using Helpdesk.Domain.Entities.Admin;
 using Helpdesk.WebUI.Areas.Reports.Models;

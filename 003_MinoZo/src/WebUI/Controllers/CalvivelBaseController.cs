@@ -1,6 +1,5 @@
 using System;
 using Helpdesk.WebUI.Helpers;
-using Helpdesk.WebUI.Models.Admin;
 
 namespace Helpdesk.WebUI.Controllers
 {

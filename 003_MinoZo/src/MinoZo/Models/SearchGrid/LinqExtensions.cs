@@ -13,7 +13,7 @@ namespace Helpdesk.WebUI.Models.SearchGrid
         public static IQueryable<T> OrderBy<T>(this IQueryable<T> query, string sortColumn, string direction)
         {
             string methodName = string.Format("OrderBy{0}",
-                direction.ToLower() == "asc" ? "" : "descending");
+                direction.ToLower() == "asc" ? "" : "Descending");
 
             ParameterExpression parameter = Expression.Parameter(query.ElementType, "p");
 
@@ -88,7 +88,7 @@ namespace Helpdesk.WebUI.Models.SearchGrid
                     lambda = Expression.Lambda(myConstraint, parameter);
                     break;
                 case WhereOperation.Contains:
-                    myConstraint = Expression.Call(memberAccess, typeof(string).GetMethod("Contains"), Expression.Constant(value));
+                    myConstraint = Expression.Call(memberAccess, typeof(string).GetMethod("Contains", new[] { typeof(string) }), Expression.Constant(value));
                     lambda = Expression.Lambda(myConstraint, parameter);
 
                     break;
@@ -184,7 +184,7 @@ namespace Helpdesk.WebUI.Models.SearchGrid
                         query = sord == "asc" ? OrderByHelper.OrderBy(query, "assignedToUser.userName") : OrderByHelper.OrderBy(query, "assignedToUser.userName desc");
                         break;
                     case "identifiedByUser":
-                        query = sord == "asc" ? OrderByHelper.OrderBy(query, "identifiedByUser.userName") : OrderByHelper.OrderBy(query, "identifiedByUser.username desc");
+                        query = sord == "asc" ? OrderByHelper.OrderBy(query, "identifiedByUser.userName") : OrderByHelper.OrderBy(query, "identifiedByUser.userName desc");
                         break;
                     case "parentCategory":
                         query = sord == "asc" ? OrderByHelper.OrderBy(query, "parentCategory.codeDesc") : OrderByHelper.OrderBy(query, "parentCategory.codeDesc desc");

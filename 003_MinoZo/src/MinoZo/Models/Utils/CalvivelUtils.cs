@@ -8,8 +8,6 @@ using ZaltaVex.Licensing.v5.Controller;
 using System.DirectoryServices;
 using System.Web.Security;
 using Helpdesk.Domain.Entities.Admin;
-using Helpdesk.WebUI.Headers;
-using Helpdesk.Domain.Entities.JoinTables;
 
 namespace Helpdesk.WebUI.Models.Utils
 {

@@ -4,8 +4,6 @@ using System.Web.Mvc;
 using Helpdesk.Domain.Entities;
 using Helpdesk.WebUI.ViewModels;
 using Helpdesk.Domain.Entities.Admin;
-using Helpdesk.WebUI.Utils;
-using Helpdesk.WebUI.Models.DropdownLists;
 
 namespace Helpdesk.WebUI.Areas.Admin.Controllers
 {

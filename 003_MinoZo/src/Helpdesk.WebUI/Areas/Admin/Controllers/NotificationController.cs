@@ -6,7 +6,6 @@ using Helpdesk.Domain.Entities;
 using Helpdesk.Domain.Entities.Admin;
 using Helpdesk.WebUI.Areas.Admin.Models;
 using Helpdesk.WebUI.Models.SearchGrid;
-using Helpdesk.WebUI.Utils;   
 
 namespace Helpdesk.WebUI.Areas.Admin.Controllers
 {

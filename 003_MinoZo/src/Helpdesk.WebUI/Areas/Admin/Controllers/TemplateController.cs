@@ -5,7 +5,6 @@ using System.Web.Mvc;
 using Helpdesk.WebUI.Models.SearchGrid;
 using Helpdesk.WebUI.Models;
 using Helpdesk.Domain.Entities;
-using Helpdesk.Domain.Entities.Middleware;
 using Helpdesk.Domain.Entities.Admin;
 using Helpdesk.Domain.Entities.Template;
 

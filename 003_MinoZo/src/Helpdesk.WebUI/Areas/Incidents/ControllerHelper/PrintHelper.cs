@@ -9,7 +9,6 @@ using System.Linq;
 using System.Text;
 using System.Web.UI.DataVisualization.Charting;
 using iTextSharp.text.html.simpleparser;
-using Helpdesk.WebUI.Areas.KnowledgeBase.Models;
 using Helpdesk.WebUI.Areas.Reports.Models;
 using Helpdesk.Domain.Entities.Issues;
 using Helpdesk.Domain.Entities.KB;
@@ -66,7 +65,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
             htmlBody = htmlBody.Replace("[TICKETTYPE]", issue.ticketType.codeDesc);
             
             
-                  List<IElement> htmlarraylist = HTMLWorker.ParseToList(new StringReader(htmlBody), null);
+                  List<IElement> htmlarraylist = HtmlWorker.ParseToList(new StringReader(htmlBody), null);
             foreach (IElement table in htmlarraylist)
                 {
                   document.Add(table);
@@ -115,7 +114,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
             }
             htmlBody = htmlBody.Replace("[DETAILS]", kb.details);
 
-            List<IElement> htmlarraylist = HTMLWorker.ParseToList(new StringReader(htmlBody), null);
+            List<IElement> htmlarraylist = HtmlWorker.ParseToList(new StringReader(htmlBody), null);
             foreach (IElement table in htmlarraylist)
             {
                 document.Add(table);
@@ -216,7 +215,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
                                              y_val = q.number_ans
                                          };
                         addChart(chartQuery, row.question_text, document, "Answer", "Number", SeriesChartType.Bar);
-                        document.Add(Chunk.NEXTPAGE);
+                        document.Add(Chunk.Nextpage);
                     }
                     lastQuestion = row.question_text;
                 }
@@ -265,7 +264,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
             document.Add(table);
 
             if (addCharts && data.Count() > 0) {
-                document.Add(Chunk.NEXTPAGE);
+                document.Add(Chunk.Nextpage);
                 addReportCharts(data, reportTitle, document, chartGrouping);
             }
                 
@@ -285,7 +284,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
             foreach (string colName in colNames)
             {
                 PdfPCell cell = new PdfPCell(new Phrase(colName, fontTable));
-                cell.BackgroundColor = iTextSharp.text.BaseColor.GRAY;
+                cell.BackgroundColor = iTextSharp.text.BaseColor.Gray;
                 table.AddCell(cell);
             }
             table.CompleteRow();

@@ -10,7 +10,6 @@ using Helpdesk.WebUI.ViewModels;
 using Helpdesk.WebUI.Helpers;
 using Helpdesk.WebUI.Areas.Incidents.ControllerHelper;
 using Helpdesk.WebUI.Areas.KB.Models;
-using Helpdesk.WebUI.Areas.Admin.Helpers;
 using Helpdesk.Domain.Entities;
 using Helpdesk.Domain.Entities.Security;
 using System.Data.Entity;

@@ -4,11 +4,8 @@ using System.Web.Mvc;
 namespace Helpdesk.WebUI.Areas.Admin.Controllers
 {
     using Domain.Entities;
-    using Domain.Security;
     using Models;
-    using ActionFilter;
     using Helpdesk.Domain.Entities.Customization;
-    using Security;
     using System;
 
     public class CustomizeController : AdminController

@@ -8,9 +8,6 @@ using System.Data.Entity;
 using Helpdesk.WebUI.Models;
 using Helpdesk.Domain.Entities;
 using Helpdesk.WebUI.Areas.Admin.Models;
-using Helpdesk.WebUI.ActionFilter;
-using Helpdesk.Security;
-using Helpdesk.Domain.Security;
 using Helpdesk.Domain.Entities.Customization;
 using System.Text.RegularExpressions;
 

@@ -1,6 +1,5 @@
 using Helpdesk.Domain.Entities;
 using Helpdesk.Domain.Entities.Admin;
-using Helpdesk.Domain.Entities.Inv;
 using Helpdesk.Domain.Entities.Issues;
 using Helpdesk.Domain.Entities.Security;
 using Helpdesk.WebUI.EmailIntegration;

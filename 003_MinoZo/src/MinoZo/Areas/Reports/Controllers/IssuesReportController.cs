@@ -16,7 +16,6 @@ using Helpdesk.WebUI.Areas.Incidents.ControllerHelper;
 using Helpdesk.WebUI.Areas.Reports.Models;
 using Helpdesk.WebUI.ViewModels;
 using Helpdesk.WebUI.Controllers;
-using MvcSiteMapProvider;
 
 
 namespace Helpdesk.WebUI.Areas.Reports.Controllers

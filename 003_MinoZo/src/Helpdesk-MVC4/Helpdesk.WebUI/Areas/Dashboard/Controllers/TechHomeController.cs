@@ -14,7 +14,6 @@ using Helpdesk.Domain.Entities.Admin;
 using Helpdesk.Domain.Entities.Dashboard;
 using Helpdesk.WebUI.Controllers;
 using System.Web.Security;
-using Helpdesk.Domain.Enums;
 
 namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
 {

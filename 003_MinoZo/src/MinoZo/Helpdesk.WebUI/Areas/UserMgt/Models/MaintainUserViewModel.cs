@@ -2,7 +2,6 @@ using System.Web;
 using Helpdesk.Domain.Entities;
 using Helpdesk.Domain.Entities.Admin;
 using System.ComponentModel.DataAnnotations;
-using Helpdesk.Domain.Entities.Ticketing;
 using Helpdesk.Domain.Entities.Security;
 
 namespace Helpdesk.WebUI.Areas.UserMgt.Models

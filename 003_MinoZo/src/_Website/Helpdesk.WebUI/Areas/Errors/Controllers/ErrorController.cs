@@ -2,7 +2,6 @@ using System;
 using System.Web.Mvc;
 using Helpdesk.Domain.Abstract;
 using Helpdesk.Domain.Entities;
-using Helpdesk.Domain.Servicehandler;
 
 namespace Helpdesk.WebUI.Areas.Errors.Controllers
 {

@@ -6,13 +6,7 @@ using System.Web;
 using System.Web.Mvc;
 using Helpdesk.Domain.Entities;
 using Helpdesk.Domain.Entities.Feedback;
-using Helpdesk.Domain.Entities.Location;
-using Helpdesk.Domain.Entities.Organization;
-using Helpdesk.Domain.Entities.User;
-using Helpdesk.Domain.Servicehandler;
 using Helpdesk.WebUI.ViewModels;
-using Helpdesk.WebUI.Sitemap;
-using Helpdesk.Domain.Entities.Ticket;
 
 namespace Helpdesk.WebUI.Areas.Feedback.Controllers
 {

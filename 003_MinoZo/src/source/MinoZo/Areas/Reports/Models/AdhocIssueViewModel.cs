@@ -1,8 +1,5 @@
 using System;
-using Helpdesk.Common.Entities;
 using Helpdesk.Domain.Entities;
-using Helpdesk.Common.Utilities;
-using Helpdesk.Domain.DataAccess.Concrete;
 
 namespace Helpdesk.WebUI.Areas.Reports.Models
 {

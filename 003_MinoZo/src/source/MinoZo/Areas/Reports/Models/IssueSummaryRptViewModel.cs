@@ -1,7 +1,4 @@
-using Helpdesk.Common.Entities;
 using Helpdesk.Domain.Entities;
-using Helpdesk.Common.Utilities;
-using Helpdesk.Domain.DataAccess.Concrete;
 
 namespace Helpdesk.WebUI.Areas.Reports.Models
 {

@@ -1,6 +1,4 @@
 using System;
-using Helpdesk.Common.Utilities;
-using Helpdesk.Domain.DataAccess.Concrete;
 
 namespace Helpdesk.WebUI.Areas.Reports.Models
 {

@@ -1,0 +1,10 @@
+namespace Helpdesk.WebUI
+{
+    /// <summary>
+    /// Role names for [Authorize(Roles = ...)].
+    /// </summary>
+    public static class DefaultRole
+    {
+        public const string Admin = "admin";
+    }
+}
