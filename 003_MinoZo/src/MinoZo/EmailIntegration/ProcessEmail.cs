@@ -34,9 +34,11 @@ namespace Helpdesk.WebUI.EmailIntegration
                 message.IsBodyHtml = true;
                 using (var client = new SmtpClient())
                 {
-                    // Mono's SmtpClient reads the host from the settings but not the delivery method
+                    // Mono's SmtpClient reads the host from the settings but not the delivery method,
+                    // and takes only an absolute pickup directory (a relative one is under the web root)
                     client.DeliveryMethod = smtp.DeliveryMethod;
-                    client.PickupDirectoryLocation = smtp.SpecifiedPickupDirectory.PickupDirectoryLocation;
+                    client.PickupDirectoryLocation = System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory,
+                        smtp.SpecifiedPickupDirectory.PickupDirectoryLocation ?? "");
                     client.Send(message);
                 }
             }

@@ -17,7 +17,7 @@ namespace Helpdesk.WebUI.ViewModels
         public AssigneeViewModel()
         {
             var rdb = HelpdeskDBContext.Context;
-            List<IdNamePair<int, string>> techNames = rdb.Database.SqlQuery<UserViewModel>("GetAllTechnicians").Select(u => new IdNamePair<int, string>(u.userId, u.userName)).ToList();
+            List<IdNamePair<int, string>> techNames = rdb.Database.SqlQuery<UserViewModel>("CALL GetAllTechnicians()").Select(u => new IdNamePair<int, string>(u.userId, u.userName)).ToList();
             assignees = new SelectList(techNames, "userId", "userName");
         }
 

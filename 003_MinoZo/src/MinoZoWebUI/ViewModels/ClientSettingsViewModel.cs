@@ -1,7 +1,7 @@
 using Helpdesk.Domain.Entities;
 using Helpdesk.Domain.Entities.Admin;
 using System.Collections.Generic;
-using System.Data.SqlClient;
+using MySql.Data.MySqlClient;
 using System.Linq;
 using System.Web.Mvc;
 using System.ComponentModel;
@@ -24,9 +24,9 @@ namespace Helpdesk.WebUI.ViewModels
 
             this.clients = new SelectList(db.clients.ToList(), "ID", "clientName", clientId);
             this.clientId = clientId;
-            var cId = new SqlParameter("clientId", clientId);
+            var cId = new MySqlParameter("clientId", clientId);
             //query settings based on selected client
-            this.settings = db.Database.SqlQuery<SettingsModel>("GetClientSettings @clientId", cId).ToList();
+            this.settings = db.Database.SqlQuery<SettingsModel>("CALL GetClientSettings(@clientId)", cId).ToList();
 
             //create select or multiselect list for settings that contain a lookup value
             foreach (var set in this.settings)

@@ -29,7 +29,7 @@ namespace Helpdesk.WebUI.Areas.Forums.Controllers
         public ActionResult LatestForumThreads()
         {
             MinoZoDB DB = HelpdeskDBContext.Context;
-            var top5 = DB.forumThread.OrderBy(f => f.createdDate).Take(5);
+            var top5 = DB.forumThread.OrderByDescending(f => f.createdDate).Take(5);
             return View(top5);
         }
 
@@ -98,6 +98,7 @@ namespace Helpdesk.WebUI.Areas.Forums.Controllers
 
                     DB.forumThread.Add(thread);
                     DB.SaveChanges();
+                    return RedirectToAction("Edit", new { id = thread.ID });
                 }
                 catch
                 {
@@ -105,7 +106,7 @@ namespace Helpdesk.WebUI.Areas.Forums.Controllers
                 }
             }
 
-               return RedirectToAction("Edit", new { id = thread.ID });
+               return View(thread);
         }
 
         public ActionResult Edit(int id, string title)

@@ -6,7 +6,7 @@ using Helpdesk.Domain.Entities.Issues;
 using System.Web.Mvc;
 using Helpdesk.Domain.Entities.Security;
 using Helpdesk.WebUI.Areas.Incidents.Models;
-using System.Data.SqlClient;
+using MySql.Data.MySqlClient;
 
 using Helpdesk.Domain.Entities;
 using Helpdesk.Domain.Entities.Customization;
@@ -112,10 +112,10 @@ namespace Helpdesk.WebUI.ViewModels {
 		}
 
         private void GetCustomFieldData(Issue editIssue, MinoZoDB db, string tktType) {
-            var tableN = new SqlParameter("tableName", tktType);
-            var colId = new SqlParameter("columnId", editIssue.ID);
+            var tableN = new MySqlParameter("tableName", tktType);
+            var colId = new MySqlParameter("columnId", editIssue.ID);
 
-            this.customFieldsAndData = db.Database.SqlQuery<CustomFieldsAndData>("GetCustomFieldsAndData @tableName, @columnId", tableN, colId).ToList();
+            this.customFieldsAndData = db.Database.SqlQuery<CustomFieldsAndData>("CALL GetCustomFieldsAndData(@tableName, @columnId)", tableN, colId).ToList();
             CheckAndCreateListItems(this.customFieldsAndData);
         }
 

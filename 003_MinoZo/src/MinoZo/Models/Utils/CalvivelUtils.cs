@@ -18,7 +18,7 @@ namespace Helpdesk.WebUI.Models.Utils
         {
             var context = HelpdeskDBContext.Context;
 
-            var count = context.Database.SqlQuery<int>("GetTechnicianCount").First();
+            var count = context.Database.SqlQuery<int>("CALL GetTechnicianCount()").First();
 
             return count;
         }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.Data;
-using System.Data.SqlClient;
+using MySql.Data.MySqlClient;
 using System.IO;
 using System.Linq;
 using System.Web;
@@ -252,7 +252,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
                 
                 IssueService iservice = new IssueService();
                 iservice.CloseIssue(issueIds, actualResDate, resSummary, addToKB, resolutionCode, url, userId, User.Identity.Name);
-                return RedirectToAction("Index", controllerName, new { areaName = areaName });
+                return RedirectToAction("Index", controllerName, new { area = areaName });
             }
             catch { throw; }
         }
@@ -355,7 +355,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
 
                 IssueService iservice = new IssueService();
                 iservice.AssignIssues(issueIds, assignTo, url, userId);
-                return RedirectToAction("Index", controllerName, new { areaName = areaName });
+                return RedirectToAction("Index", controllerName, new { area = areaName });
             }
             catch { throw; }
         }
@@ -368,9 +368,9 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
                 MinoZoDB rhwrdContext;
                 rhwrdContext = HelpdeskDBContext.Context;
 
-                rhwrdContext.Database.ExecuteSqlCommand("dbo.ConvertIncidentToSR @issueId, @username",
-                    new SqlParameter("issueId", id),
-                    new SqlParameter("username", User.Identity.Name));
+                rhwrdContext.Database.ExecuteSqlCommand("CALL ConvertIncidentToSR(@issueId, @username)",
+                    new MySqlParameter("issueId", id),
+                    new MySqlParameter("username", User.Identity.Name));
                 return Json(new {result = true});
             }
             catch { throw; }
@@ -383,9 +383,9 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
                 MinoZoDB rhwrdContext;
                 rhwrdContext = HelpdeskDBContext.Context;
 
-                SqlParameter issueId = new SqlParameter("issueId", id);
-                SqlParameter currUser = new SqlParameter("currUser", User.Identity.Name);
-                rhwrdContext.Database.ExecuteSqlCommand("dbo.EscalateIssueById @issueId, @currUser", issueId, currUser);
+                MySqlParameter issueId = new MySqlParameter("issueId", id);
+                MySqlParameter currUser = new MySqlParameter("currUser", User.Identity.Name);
+                rhwrdContext.Database.ExecuteSqlCommand("CALL EscalateIssueById(@issueId, @currUser)", issueId, currUser);
                 return RedirectToAction("Index");
             }
             catch { throw; }

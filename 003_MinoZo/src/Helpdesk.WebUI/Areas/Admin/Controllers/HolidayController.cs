@@ -50,7 +50,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
                         id = p.ID,
                         cell = new string[] { 
                             p.ID.ToString(),
-                            p.date.ToString("yy-MM-dd")
+                            p.date.ToString("dd/MM/yyyy")
                         }
                     })
                     .ToArray()
@@ -78,7 +78,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
             {
                 Holiday newHoliday = new Holiday
                 {
-                    date = DateTime.Parse(collection["date"]),
+                    date = date.Value,
                     ID = 0
                 };
                 db.holiday.Add(newHoliday);
@@ -86,7 +86,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
             else if (oper == "edit")
             {
                 var holidayToUpdate = db.holiday.Find(id);
-                holidayToUpdate.date = DateTime.Parse( collection["date"]);
+                holidayToUpdate.date = date.Value;
             }
             db.SaveChanges();
 

@@ -118,7 +118,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
                }
            }
            NotificationViewModel model = new NotificationViewModel(notif, "Edit");            
-           return View("Create", model);
+           return PartialView("Create", model);
        }
    }
 }

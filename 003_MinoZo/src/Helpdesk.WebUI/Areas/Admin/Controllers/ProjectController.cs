@@ -45,8 +45,8 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
                             p.projectDesc,
                             p.clientID.ToString(),
                             p.client.clientName,
-                            p.startDate == null? null : p.startDate.Value.ToString("yy-MM-dd"),
-                            p.endDate == null? null : p.endDate.Value.ToString("yy-MM-dd")
+                            p.startDate == null? null : p.startDate.Value.ToString("dd/MM/yyyy"),
+                            p.endDate == null? null : p.endDate.Value.ToString("dd/MM/yyyy")
                         }
                     }).ToArray()
             };

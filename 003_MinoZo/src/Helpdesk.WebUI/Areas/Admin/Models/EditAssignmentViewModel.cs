@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using System.Web.Mvc;
-using System.Data.SqlClient;
+using MySql.Data.MySqlClient;
 using Helpdesk.Domain.Entities;
 
 namespace Helpdesk.WebUI.Areas.Admin.Models
@@ -42,8 +42,8 @@ namespace Helpdesk.WebUI.Areas.Admin.Models
             assignmentType = new SelectList(db.assignmentType, "ID", "codeDesc", autoAssign.assignmentTypeId);
 
             //Get Assigned Technicians / Managers            
-            SqlParameter assignId = new SqlParameter("assign_id", (int)autoAssign.ID);
-            assignTech = db.Database.SqlQuery<AssignedTech>("GetTechniciansManagersAndRoles @assign_id", assignId)
+            MySqlParameter assignId = new MySqlParameter("assign_id", (int)autoAssign.ID);
+            assignTech = db.Database.SqlQuery<AssignedTech>("CALL GetTechniciansManagersAndRoles(@assign_id)", assignId)
                     .ToList();
 
             //Add the "All" entries

@@ -44,7 +44,7 @@ namespace Helpdesk.WebUI.Areas.KB.Controllers
             ViewBag.pageTitle = model.pageTitle;
             if (model.pageTitle.ToSeoUrl() != (title ?? "").ToLower())
             {
-                return RedirectToActionPermanent("List", "KnowledgeBase", new { categories = categories, subCategories = subCategories, title = model.pageTitle.ToSeoUrl(), category = "KB" });
+                return RedirectToActionPermanent("List", "KnowledgeBase", new { categories = categories, subCategories = subCategories, title = model.pageTitle.ToSeoUrl(), area = "KB" });
             }
             return View(model);
         }
@@ -74,7 +74,7 @@ namespace Helpdesk.WebUI.Areas.KB.Controllers
             var titleCheck = (title ?? "").ToLower();
             if (titleString != titleCheck)
             {
-                return RedirectToActionPermanent("Details", "KnowledgeBase", new { id = id, title = titleString, category = "KB", returnUrl = returnUrl, searchText = searchText, categories = categories, subCategories = subCategories });
+                return RedirectToActionPermanent("Details", "KnowledgeBase", new { id = id, title = titleString, area = "KB", returnUrl = returnUrl, searchText = searchText, categories = categories, subCategories = subCategories });
             }
 
             return View(new EditKnowledgeBaseViewModel(kb, db));
@@ -134,7 +134,7 @@ namespace Helpdesk.WebUI.Areas.KB.Controllers
             }
             else
             {
-                return View();
+                return View("Create", new EditKnowledgeBaseViewModel(updatedKB, db));
             }
         }
 
@@ -197,7 +197,7 @@ namespace Helpdesk.WebUI.Areas.KB.Controllers
             }
             else
             {
-                return PartialView("Create",new EditKnowledgeBaseViewModel(kb, db));
+                return View("Create",new EditKnowledgeBaseViewModel(kb, db));
             }
             
         }

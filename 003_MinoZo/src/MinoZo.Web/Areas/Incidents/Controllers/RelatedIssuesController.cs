@@ -5,7 +5,7 @@ using Helpdesk.WebUI.ViewModels;
 using System;
 using System.Web;
 using System.Web.Mvc;
-using System.Data.SqlClient;
+using MySql.Data.MySqlClient;
 
 namespace Helpdesk.WebUI.Areas.Incidents.Controllers
 {
@@ -88,7 +88,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
             {
                 throw;
             }
-            return RedirectToAction("Index", controllerName, new {id = areaName });
+            return RedirectToAction("Index", controllerName, new {area = areaName });
         }
 
         [HttpPost]
@@ -97,7 +97,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
             try
             {
                 var context = HelpdeskDBContext.Context;
-                context.Database.ExecuteSqlCommand("dbo.Delete_Related_issues @parent_id, @relList, @delimiter", new SqlParameter("parent_id", parentId), new SqlParameter("relList", issueIds), new SqlParameter("delimiter", ','));
+                context.Database.ExecuteSqlCommand("CALL Delete_Related_issues(@parent_id, @relList, @delimiter)", new MySqlParameter("parent_id", parentId), new MySqlParameter("relList", issueIds), new MySqlParameter("delimiter", ","));
 
                 context.SaveChanges();
             }

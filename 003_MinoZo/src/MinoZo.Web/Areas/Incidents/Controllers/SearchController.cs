@@ -43,7 +43,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
             if (maxResults <= 0) maxResults = 10;
 
             object[] objArr = {str, tktType};
-            String query = "SELECT tkt.ID, issue_summary as issueSummary FROM t_issues tkt, lt_ticket_type tt WHERE FREETEXT((issue_summary, issue_desc), {0}) AND tkt.ticket_type = tt.ID AND tt.code_desc = {1}";
+            String query = "SELECT tkt.ID, issue_summary as issueSummary FROM t_issues tkt, lt_ticket_type tt WHERE MATCH (issue_summary, issue_desc) AGAINST ({0}) AND tkt.ticket_type = tt.ID AND tt.code_desc = {1}";
             var issues = context.Database.SqlQuery<IssueResults>(query, objArr).Take(maxResults);
 
             return Json(issues);

@@ -10,7 +10,7 @@ using Helpdesk.Domain.Entities;
 using Helpdesk.Domain.Entities.Admin;
 using Helpdesk.WebUI.Models.SearchGrid;
 using Helpdesk.WebUI.Areas.Admin.Models;
-using System.Data.SqlClient;
+using MySql.Data.MySqlClient;
 using Helpdesk.WebUI.Controllers;
 
 namespace Helpdesk.WebUI.Areas.Admin.Controllers
@@ -77,13 +77,13 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
         public ActionResult Create(AutoAssign autoAssign, List<AssignedTech> assignTech)
         {
             MinoZoDB context = HelpdeskDBContext.Context;
-            context.Database.ExecuteSqlCommand("dbo.CreateUpdateAssignment @id, @categoryId, @assignmentTypeId, @maxTickets, @enabled, @techIdList",
-                new SqlParameter("id", autoAssign.ID),
-                new SqlParameter("categoryId", autoAssign.categoryId),
-                new SqlParameter("assignmentTypeId", autoAssign.assignmentTypeId),
-                new SqlParameter("maxTickets", autoAssign.maxTickets),
-                new SqlParameter("enabled", autoAssign.isEnabled),
-                new SqlParameter("techIdList", String.Join(", ", assignTech.Where(at => at.isAllManager == false && at.isAllTech == false && at.selected == true).Select(at => at.userid)))
+            context.Database.ExecuteSqlCommand("CALL CreateUpdateAssignment(@id, @categoryId, @assignmentTypeId, @maxTickets, @enabled, @techIdList)",
+                new MySqlParameter("id", autoAssign.ID),
+                new MySqlParameter("categoryId", autoAssign.categoryId),
+                new MySqlParameter("assignmentTypeId", autoAssign.assignmentTypeId),
+                new MySqlParameter("maxTickets", autoAssign.maxTickets),
+                new MySqlParameter("enabled", autoAssign.isEnabled),
+                new MySqlParameter("techIdList", String.Join(", ", assignTech.Where(at => at.isAllManager == false && at.isAllTech == false && at.selected == true).Select(at => at.userid)))
                 );
             return RedirectToAction("Index");
         }
@@ -110,13 +110,13 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
 
             if (ModelState.IsValid)
             {
-                context.Database.ExecuteSqlCommand("dbo.CreateUpdateAssignment @id, @categoryId, @assignmentTypeId, @maxTickets, @enabled, @techIdList",
-                new SqlParameter("id", autoAssign.ID),
-                new SqlParameter("categoryId", autoAssign.categoryId),
-                new SqlParameter("assignmentTypeId", autoAssign.assignmentTypeId),
-                new SqlParameter("maxTickets", autoAssign.maxTickets),
-                new SqlParameter("enabled", autoAssign.isEnabled),
-                new SqlParameter("techIdList", techIds));
+                context.Database.ExecuteSqlCommand("CALL CreateUpdateAssignment(@id, @categoryId, @assignmentTypeId, @maxTickets, @enabled, @techIdList)",
+                new MySqlParameter("id", autoAssign.ID),
+                new MySqlParameter("categoryId", autoAssign.categoryId),
+                new MySqlParameter("assignmentTypeId", autoAssign.assignmentTypeId),
+                new MySqlParameter("maxTickets", autoAssign.maxTickets),
+                new MySqlParameter("enabled", autoAssign.isEnabled),
+                new MySqlParameter("techIdList", techIds));
                 return RedirectToAction("Index");
             }
             else

@@ -8,7 +8,7 @@ using Helpdesk.Domain.Entities;
 using Helpdesk.Domain.Entities.Admin;
 using Helpdesk.WebUI.Models.SearchGrid;
 using Helpdesk.WebUI.Controllers;
-using System.Data.SqlClient;
+using MySql.Data.MySqlClient;
 
 namespace Helpdesk.WebUI.Areas.Admin.Controllers
 {
@@ -198,15 +198,15 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
         {
             MinoZoDB context = HelpdeskDBContext.Context;
             
-            SqlParameter paramClientId = new SqlParameter ("clientId", clientId);
-            SqlParameter paramProjectId = new SqlParameter ("projectId", projectId.HasValue ? projectId : 0);
-            SqlParameter paramSubCatgeoryId = new SqlParameter ("subCategoryId", subCategoryId.HasValue ? subCategoryId : 0);
-            SqlParameter paramPriorityId = new SqlParameter ("priorityId", priorityId);
-            SqlParameter paramUrgencyId = new SqlParameter ("urgencyId", urgencyId.HasValue ? urgencyId : 0);
-            SqlParameter paramCategoryId = new SqlParameter ("categoryId", categoryId.HasValue ? categoryId : 0);
-            SqlParameter paramIdentifiedDate = new SqlParameter ("identifiedDate", DateTime.Now);
+            MySqlParameter paramClientId = new MySqlParameter ("clientId", clientId);
+            MySqlParameter paramProjectId = new MySqlParameter ("projectId", projectId.HasValue ? projectId : 0);
+            MySqlParameter paramSubCatgeoryId = new MySqlParameter ("subCategoryId", subCategoryId.HasValue ? subCategoryId : 0);
+            MySqlParameter paramPriorityId = new MySqlParameter ("priorityId", priorityId);
+            MySqlParameter paramUrgencyId = new MySqlParameter ("urgencyId", urgencyId.HasValue ? urgencyId : 0);
+            MySqlParameter paramCategoryId = new MySqlParameter ("categoryId", categoryId.HasValue ? categoryId : 0);
+            MySqlParameter paramIdentifiedDate = new MySqlParameter ("identifiedDate", DateTime.Now);
             
-            DateTime targetDate = context.Database.SqlQuery<DateTime> ("GetSLATargetDate @clientId, @priorityId, @projectId, @urgencyId, @categoryId, @subCategoryId, @identifiedDate",
+            DateTime targetDate = context.Database.SqlQuery<DateTime> ("CALL GetSLATargetDate(@clientId, @priorityId, @projectId, @urgencyId, @categoryId, @subCategoryId, @identifiedDate)",
                 paramClientId, 
                 paramPriorityId, 
                 paramProjectId, 

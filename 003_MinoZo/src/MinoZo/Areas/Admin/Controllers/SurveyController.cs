@@ -69,7 +69,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
         }
         
         [HttpPost]
-        public ActionResult Create (string surveyName, string surveyText, string selectedQuestions, string enabled)
+        public ActionResult Create (string surveyName, string surveyText, string selectedQuestions, bool enabled)
         {
             {
                 MinoZoDB context = HelpdeskDBContext.Context;
@@ -79,7 +79,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
                 survey.surveyName = surveyName;
                 survey.surveyText = surveyText;
                 survey.ID = 0;
-                survey.enabled = bool.Parse(enabled);
+                survey.enabled = enabled;
                 
                 string[] selectedQIds = selectedQuestions.Trim ().Split (new char[]{ ',' });
                 foreach (string _selectedId in selectedQIds) {
@@ -115,7 +115,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
         }
         
         [HttpPost]
-        public ActionResult Edit (int id, string surveyName, string surveyText, string selectedQuestions, string enabled)
+        public ActionResult Edit (int id, string surveyName, string surveyText, string selectedQuestions, bool enabled)
         {             
             MinoZoDB context = HelpdeskDBContext.Context;
             
@@ -123,7 +123,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
             
             survey.surveyName = surveyName;
             survey.surveyText = surveyText;
-            survey.enabled = bool.Parse(enabled);
+            survey.enabled = enabled;
                 
             string[] selectedQIds = selectedQuestions.Trim ().Split (new char[]{ ',' });
             

@@ -5,7 +5,7 @@ using Helpdesk.Domain.Entities.Security;
 using Helpdesk.WebUI.EmailIntegration;
 using System;
 using System.Collections.Generic;
-using System.Data.SqlClient;
+using MySql.Data.MySqlClient;
 using System.Linq;
 using System.Text;
 using System.Web;
@@ -246,7 +246,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
             {
                 var techList = currClientSettings.FirstOrDefault(cs => cs.setting.codeName == techListStr).settingValue;
                 
-                techEmails = db.Database.SqlQuery<string>("GetNotifyEmailIds @techList", new SqlParameter("techList", techList)).FirstOrDefault();
+                techEmails = db.Database.SqlQuery<string>("CALL GetNotifyEmailIds(@techList)", new MySqlParameter("techList", techList)).FirstOrDefault();
             }
 
             if (techSetting != null)
@@ -286,7 +286,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
                 // notification vs survey logic
                 if (actionType == "notification")
                 {
-                    link = hostname + "Incidents/Ticket/Edit/" + issue.ID;
+                    link = hostname + (issue.ticketType.codeDesc == "Incident" ? "Incidents/Ticket/Edit/" : "ServiceRequests/Request/Edit/") + issue.ID;
                 }
                 else
                 {

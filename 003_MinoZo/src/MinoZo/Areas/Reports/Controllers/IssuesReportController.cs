@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
 using System.Data.Entity;
-using System.Data.SqlClient;
+using MySql.Data.MySqlClient;
 using System.Linq;
 using System.Web;
 using System.Web.Mvc;
@@ -83,9 +83,9 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
             MinoZoDB _db = Helpdesk.Domain.Entities.HelpdeskDBContext.Context;
 
             List<IssueReportViewModel> rptModel = _db.Database.SqlQuery<IssueReportViewModel>(
-                "GetOpenIssuesByPriority @ticketType, @priorityId",
-                 new SqlParameter("ticketType", ticketType),
-                 new SqlParameter("priorityId", priorityId)
+                "CALL GetOpenIssuesByPriority(@ticketType, @priorityId)",
+                 new MySqlParameter("ticketType", ticketType),
+                 new MySqlParameter("priorityId", priorityId)
                 ).ToList();
 
             string[] rptHeaders = { "ID", "Summary", "Client", "Assigned To", "Assigned Date", "Target Resolution Date", "Status", "Priority" };
@@ -104,9 +104,9 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
             MinoZoDB _db = Helpdesk.Domain.Entities.HelpdeskDBContext.Context;
 
             List<IssueReportViewModel> rptModel = _db.Database.SqlQuery<IssueReportViewModel>(
-                "GetOpenIssuesByProject @ticketType, @projectId",
-                new SqlParameter("ticketType", ticketType),
-                new SqlParameter("projectId", projectId)
+                "CALL GetOpenIssuesByProject(@ticketType, @projectId)",
+                new MySqlParameter("ticketType", ticketType),
+                new MySqlParameter("projectId", projectId)
             ).ToList();
 
             string[] rptHeaders = { "ID", "Summary", "Client", "Assigned To", "Assigned Date", "Target Resolution Date", "Status", "Priority", "Project" };
@@ -125,9 +125,9 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
             MinoZoDB _db = Helpdesk.Domain.Entities.HelpdeskDBContext.Context;
 
             List<IssueReportViewModel> rptModel = _db.Database.SqlQuery<IssueReportViewModel>(
-                    "GetOpenIssuesByClient @ticketType, @clientId",
-                 new SqlParameter("ticketType", ticketType), 
-                 new SqlParameter("clientId", clientId)
+                    "CALL GetOpenIssuesByClient(@ticketType, @clientId)",
+                 new MySqlParameter("ticketType", ticketType), 
+                 new MySqlParameter("clientId", clientId)
                 ).ToList();
 
             string[] rptHeaders = { "ID", "Summary", "Client", "Assigned To", "Assigned Date", "Target Resolution Date", "Status", "Priority" };
@@ -146,9 +146,9 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
             MinoZoDB _db = Helpdesk.Domain.Entities.HelpdeskDBContext.Context;
 
             List<IssueReportViewModel> rptModel = _db.Database.SqlQuery<IssueReportViewModel>(
-                    "GetOpenIssuesByAssignee @ticketType, @assignedTo",
-                 new SqlParameter("ticketType", ticketType),
-                 new SqlParameter("assignedTo", assignedTo)
+                    "CALL GetOpenIssuesByAssignee(@ticketType, @assignedTo)",
+                 new MySqlParameter("ticketType", ticketType),
+                 new MySqlParameter("assignedTo", assignedTo)
                 ).ToList();
 
             string[] rptHeaders = { "ID", "Summary", "Client", "Assigned To", "Assigned Date", "Target Resolution Date", "Status", "Priority" };
@@ -167,9 +167,9 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
             MinoZoDB _db = Helpdesk.Domain.Entities.HelpdeskDBContext.Context;
 
             List<IssueReportViewModel> rptModel = _db.Database.SqlQuery<IssueReportViewModel>(
-                    "GetOverdueIssuesByPriority @ticketType, @priorityId",
-                             new SqlParameter("ticketType", ticketType),
-                 new SqlParameter("priorityId", priorityId)
+                    "CALL GetOverdueIssuesByPriority(@ticketType, @priorityId)",
+                             new MySqlParameter("ticketType", ticketType),
+                 new MySqlParameter("priorityId", priorityId)
                 ).ToList();
 
             string[] rptHeaders = { "ID", "Summary", "Client", "Assigned To", "Assigned Date", "Target Resolution Date", "Status", "Priority" };
@@ -188,9 +188,9 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
             MinoZoDB _db = Helpdesk.Domain.Entities.HelpdeskDBContext.Context;
 
             List<IssueReportViewModel> rptModel = _db.Database.SqlQuery<IssueReportViewModel>(
-                    "GetOverdueIssuesByProject @ticketType, @projectId",
-                             new SqlParameter("ticketType", ticketType),
-                 new SqlParameter("projectId", projectId)
+                    "CALL GetOverdueIssuesByProject(@ticketType, @projectId)",
+                             new MySqlParameter("ticketType", ticketType),
+                 new MySqlParameter("projectId", projectId)
                 ).ToList();
 
             string[] rptHeaders = { "ID", "Summary", "Client", "Assigned To", "Assigned Date", "Target Resolution Date", "Status", "Priority", "Project" };
@@ -209,9 +209,9 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
             MinoZoDB _db = Helpdesk.Domain.Entities.HelpdeskDBContext.Context;
 
             List<IssueReportViewModel> rptModel = _db.Database.SqlQuery<IssueReportViewModel>(
-                    "GetOverdueIssuesByClient @ticketType, @clientId",
-                             new SqlParameter("ticketType", ticketType),
-                 new SqlParameter("clientId", clientId)
+                    "CALL GetOverdueIssuesByClient(@ticketType, @clientId)",
+                             new MySqlParameter("ticketType", ticketType),
+                 new MySqlParameter("clientId", clientId)
                 ).ToList();
 
             string[] rptHeaders = { "ID", "Summary", "Client", "Assigned To", "Assigned Date", "Target Resolution Date", "Status", "Priority" };
@@ -230,9 +230,9 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
             MinoZoDB _db = Helpdesk.Domain.Entities.HelpdeskDBContext.Context;
 
             List<IssueReportViewModel> rptModel = _db.Database.SqlQuery<IssueReportViewModel>(
-                    "GetOverdueIssuesByAssignee @ticketType, @assignedTo",
-                             new SqlParameter("ticketType", ticketType),
-                 new SqlParameter("assignedTo", assignedTo)
+                    "CALL GetOverdueIssuesByAssignee(@ticketType, @assignedTo)",
+                             new MySqlParameter("ticketType", ticketType),
+                 new MySqlParameter("assignedTo", assignedTo)
                 ).ToList();
 
             string[] rptHeaders = { "ID", "Summary", "Client", "Assigned To", "Assigned Date", "Target Resolution Date", "Status", "Priority" };
@@ -251,9 +251,9 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
             MinoZoDB _db = Helpdesk.Domain.Entities.HelpdeskDBContext.Context;
 
             List<IssueSummaryRptViewModel> rptModel = _db.Database.SqlQuery<IssueSummaryRptViewModel>(
-                    "GetIssueSummaryByProject @ticketType, @projectId",
-                             new SqlParameter("ticketType", ticketType),
-                 new SqlParameter("projectId", projectId)
+                    "CALL GetIssueSummaryByProject(@ticketType, @projectId)",
+                             new MySqlParameter("ticketType", ticketType),
+                 new MySqlParameter("projectId", projectId)
                 ).ToList();
 
             string[] rptHeaders = { "Project", "Total Issues", "Total Open", "Total Closed", "Total Overdue", "Total Held", "Total Unassigned" };
@@ -272,9 +272,9 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
             MinoZoDB _db = Helpdesk.Domain.Entities.HelpdeskDBContext.Context;
 
             List<IssueSummaryRptViewModel> rptModel = _db.Database.SqlQuery<IssueSummaryRptViewModel>(
-                    "GetIssueSummaryByClient @ticketType, @clientId",
-                             new SqlParameter("ticketType", ticketType),
-                 new SqlParameter("clientId", clientId)
+                    "CALL GetIssueSummaryByClient(@ticketType, @clientId)",
+                             new MySqlParameter("ticketType", ticketType),
+                 new MySqlParameter("clientId", clientId)
                 ).ToList();
 
             string[] rptHeaders = { "Client", "Total Issues", "Total Open", "Total Closed", "Total Overdue", "Total Held", "Total Unassigned" };
@@ -293,8 +293,8 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
             MinoZoDB _db = Helpdesk.Domain.Entities.HelpdeskDBContext.Context;
 
             List<AverageDaysReportViewModel> rptModel = _db.Database.SqlQuery<AverageDaysReportViewModel>(
-                    "GetAverageDaysToResolveByPriority @ticketType",
-                             new SqlParameter("ticketType", ticketType)
+                    "CALL GetAverageDaysToResolveByPriority(@ticketType)",
+                             new MySqlParameter("ticketType", ticketType)
                 ).ToList();
 
             string[] rptHeaders = { "Project Group", "Priority", "Average Days" };
@@ -312,8 +312,8 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
             MinoZoDB _db = Helpdesk.Domain.Entities.HelpdeskDBContext.Context;
 
             List<AverageDaysReportViewModel> rptModel = _db.Database.SqlQuery<AverageDaysReportViewModel>(
-                    "GetAverageDaysToResolveByProject @ticketType",
-                             new SqlParameter("ticketType", ticketType)
+                    "CALL GetAverageDaysToResolveByProject(@ticketType)",
+                             new MySqlParameter("ticketType", ticketType)
                 ).ToList();
 
             string[] rptHeaders = { "Priority Group", "Project", "Average Days"};
@@ -331,8 +331,8 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
             MinoZoDB _db = Helpdesk.Domain.Entities.HelpdeskDBContext.Context;
 
             List<AverageDaysReportViewModel> rptModel = _db.Database.SqlQuery<AverageDaysReportViewModel>(
-                    "GetAverageDaysToResolveByClient @ticketType",
-                             new SqlParameter("ticketType", ticketType)
+                    "CALL GetAverageDaysToResolveByClient(@ticketType)",
+                             new MySqlParameter("ticketType", ticketType)
                 ).ToList();
 
             string[] rptHeaders = { "Priority Group", "Client", "Average Days" };
@@ -350,8 +350,8 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
             MinoZoDB _db = Helpdesk.Domain.Entities.HelpdeskDBContext.Context;
 
             List<AverageDaysReportViewModel> rptModel = _db.Database.SqlQuery<AverageDaysReportViewModel>(
-                    "GetAverageDaysToResolveByAssignee @ticketType",
-                             new SqlParameter("ticketType", ticketType)
+                    "CALL GetAverageDaysToResolveByAssignee(@ticketType)",
+                             new MySqlParameter("ticketType", ticketType)
                 ).ToList();
 
             string[] rptHeaders = { "Priority Group", "Assignee", "Average Days" };
@@ -369,8 +369,8 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
             MinoZoDB _db = Helpdesk.Domain.Entities.HelpdeskDBContext.Context;
 
             List<GenericReportViewModel> rptModel = _db.Database.SqlQuery<GenericReportViewModel>(
-                    "GetTicketsCreatedThisWeek @ticketType",
-                             new SqlParameter("ticketType", ticketType)
+                    "CALL GetTicketsCreatedThisWeek(@ticketType)",
+                             new MySqlParameter("ticketType", ticketType)
                 ).ToList();
 
             string[] rptHeaders = { "ID", "Summary", "Identified By", "Identified On", "Client", "Status", "Priority" };
@@ -389,8 +389,8 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
             MinoZoDB _db = Helpdesk.Domain.Entities.HelpdeskDBContext.Context;
 
             List<GenericReportViewModel> rptModel = _db.Database.SqlQuery<GenericReportViewModel>(
-                    "GetTicketsResolvedThisWeek @ticketType",
-                             new SqlParameter("ticketType", ticketType)
+                    "CALL GetTicketsResolvedThisWeek(@ticketType)",
+                             new MySqlParameter("ticketType", ticketType)
                 ).ToList();
 
             string[] rptHeaders = { "ID", "Summary", "Identified By", "Actual Resolution Date", "Client", "Status", "Priority" };
@@ -409,9 +409,9 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
             MinoZoDB _db = Helpdesk.Domain.Entities.HelpdeskDBContext.Context;
 
             List<SLAComplianceReportViewModel> rptModel = _db.Database.SqlQuery<SLAComplianceReportViewModel>(
-                    "GetSLAComplianceByCategory @d1, @d2",
-                             new SqlParameter("d1", start_date),
-                 new SqlParameter("d2", end_date)
+                    "CALL GetSLAComplianceByCategory(@d1, @d2)",
+                             new MySqlParameter("d1", start_date),
+                 new MySqlParameter("d2", end_date)
                 ).ToList();
 
             string[] rptHeaders = { "ID", "Summary", "Category", "Target Resolution Date", "Actual Resolution Date", "Status", "Priority", "Ticket Type" };
@@ -430,9 +430,9 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
             MinoZoDB _db = Helpdesk.Domain.Entities.HelpdeskDBContext.Context;
 
             List<SLAComplianceReportViewModel> rptModel = _db.Database.SqlQuery<SLAComplianceReportViewModel>(
-                    "GetSLAComplianceByAssignee @d1, @d2",
-                             new SqlParameter("d1", start_date),
-                 new SqlParameter("d2", end_date)
+                    "CALL GetSLAComplianceByAssignee(@d1, @d2)",
+                             new MySqlParameter("d1", start_date),
+                 new MySqlParameter("d2", end_date)
                 ).ToList();
 
             string[] rptHeaders = { "ID", "Summary", "Category", "Target Resolution Date", "Actual Resolution Date", "Status", "Priority", "Ticket Type" };
@@ -451,9 +451,9 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
             MinoZoDB _db = Helpdesk.Domain.Entities.HelpdeskDBContext.Context;
 
             List<SLAComplianceReportViewModel> rptModel = _db.Database.SqlQuery<SLAComplianceReportViewModel>(
-                    "GetSLAComplianceByPriority @d1, @d2",
-                             new SqlParameter("d1", start_date),
-                 new SqlParameter("d2", end_date)
+                    "CALL GetSLAComplianceByPriority(@d1, @d2)",
+                             new MySqlParameter("d1", start_date),
+                 new MySqlParameter("d2", end_date)
                 ).ToList();
 
             string[] rptHeaders = { "ID", "Summary", "Category", "Target Resolution Date", "Actual Resolution Date", "Status", "Priority", "Ticket Type" };
@@ -472,9 +472,9 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
             MinoZoDB _db = Helpdesk.Domain.Entities.HelpdeskDBContext.Context;
 
             List<SurveyReportViewModel> rptModel = _db.Database.SqlQuery<SurveyReportViewModel>(
-                    "GetSurveyReport @start_date, @end_date",
-                new SqlParameter("start_date", start_date),
-                new SqlParameter("end_date", end_date)
+                    "CALL GetSurveyReport(@start_date, @end_date)",
+                new MySqlParameter("start_date", start_date),
+                new MySqlParameter("end_date", end_date)
                 ).ToList();
 
             string imgPath = getLogoFile();
@@ -489,8 +489,8 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
 			MinoZoDB _db = Helpdesk.Domain.Entities.HelpdeskDBContext.Context;
 
 			List<AverageRatingsViewModel> rptModel = _db.Database.SqlQuery<AverageRatingsViewModel>(
-					"GetAverageRatingsByAssignee @ticketType",
-					new SqlParameter("ticketType", ticketType)
+					"CALL GetAverageRatingsByAssignee(@ticketType)",
+					new MySqlParameter("ticketType", ticketType)
 				).ToList();
 
 			string imgPath = getLogoFile();
@@ -507,8 +507,8 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
 			MinoZoDB _db = Helpdesk.Domain.Entities.HelpdeskDBContext.Context;
 
 			List<AverageRatingsViewModel> rptModel = _db.Database.SqlQuery<AverageRatingsViewModel>(
-					"GetAverageRatingsByRequestor @ticketType",
-					new SqlParameter("ticketType", ticketType)
+					"CALL GetAverageRatingsByRequestor(@ticketType)",
+					new MySqlParameter("ticketType", ticketType)
 				).ToList();
 
 			string imgPath = getLogoFile();
@@ -525,7 +525,7 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
 			MinoZoDB _db = Helpdesk.Domain.Entities.HelpdeskDBContext.Context;
 
 			List<AverageRatingsViewModel> rptModel = _db.Database.SqlQuery<AverageRatingsViewModel>(
-					"GetAverageKBRatingsByCategory"
+					"CALL GetAverageKBRatingsByCategory()"
 				).ToList();
 
 			string imgPath = getLogoFile();
@@ -542,8 +542,8 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
 			MinoZoDB _db = Helpdesk.Domain.Entities.HelpdeskDBContext.Context;
 
 			List<GenericReportViewModel> rptModel = _db.Database.SqlQuery<GenericReportViewModel>(
-					"GetLowerTicketRatings @ticketType",
-					new SqlParameter("ticketType", ticketType)
+					"CALL GetLowerTicketRatings(@ticketType)",
+					new MySqlParameter("ticketType", ticketType)
 				).ToList();
 
 			string imgPath = getLogoFile();
@@ -560,8 +560,8 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
 			MinoZoDB _db = Helpdesk.Domain.Entities.HelpdeskDBContext.Context;
 
 			List<AverageResponseTimeViewModel> rptModel = _db.Database.SqlQuery<AverageResponseTimeViewModel>(
-					"GetAverageResponseTimeByAssignee @ticketType",
-					new SqlParameter("ticketType", ticketType)
+					"CALL GetAverageResponseTimeByAssignee(@ticketType)",
+					new MySqlParameter("ticketType", ticketType)
 				).ToList();
 
 			string imgPath = getLogoFile();
@@ -578,8 +578,8 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
 			MinoZoDB _db = Helpdesk.Domain.Entities.HelpdeskDBContext.Context;
 
 			List<AverageResponseTimeViewModel> rptModel = _db.Database.SqlQuery<AverageResponseTimeViewModel>(
-					"GetAverageResponseTimeByRequestor @ticketType",
-					new SqlParameter("ticketType", ticketType)
+					"CALL GetAverageResponseTimeByRequestor(@ticketType)",
+					new MySqlParameter("ticketType", ticketType)
 				).ToList();
 
 			string imgPath = getLogoFile();
@@ -596,8 +596,8 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
 			MinoZoDB _db = Helpdesk.Domain.Entities.HelpdeskDBContext.Context;
 
 			List<GenericReportViewModel> rptModel = _db.Database.SqlQuery<GenericReportViewModel>(
-					"GetTicketsEscalatedByCategory @ticketType",
-					new SqlParameter("ticketType", ticketType)
+					"CALL GetTicketsEscalatedByCategory(@ticketType)",
+					new MySqlParameter("ticketType", ticketType)
 				).ToList();
 
 			string[] rptHeaders = { "ID", "Summary", "Priority", "Status", "Identified On", "Target Resolution Date", "Assigned To", "Escalation Date", "Escalated To" };
@@ -616,8 +616,8 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
 			MinoZoDB _db = Helpdesk.Domain.Entities.HelpdeskDBContext.Context;
 
 			List<GenericReportViewModel> rptModel = _db.Database.SqlQuery<GenericReportViewModel>(
-					"GetTicketsEscalatedByPriority @ticketType",
-					new SqlParameter("ticketType", ticketType)
+					"CALL GetTicketsEscalatedByPriority(@ticketType)",
+					new MySqlParameter("ticketType", ticketType)
 				).ToList();
 
 			string[] rptHeaders = { "ID", "Summary", "Priority", "Status", "Identified On", "Target Resolution Date", "Assigned To", "Escalation Date", "Escalated To" };
@@ -636,8 +636,8 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
 			MinoZoDB _db = Helpdesk.Domain.Entities.HelpdeskDBContext.Context;
 
 			List<GenericReportViewModel> rptModel = _db.Database.SqlQuery<GenericReportViewModel>(
-					"GetTicketsDueToday @ticketType",
-					new SqlParameter("ticketType", ticketType)
+					"CALL GetTicketsDueToday(@ticketType)",
+					new MySqlParameter("ticketType", ticketType)
 				).ToList();
 
 			string[] rptHeaders = { "ID", "Summary", "Identified By", "Identified On", "Status", "Priority", "Assigned To" };
@@ -656,8 +656,8 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
 			MinoZoDB _db = Helpdesk.Domain.Entities.HelpdeskDBContext.Context;
 
 			List<GenericReportViewModel> rptModel = _db.Database.SqlQuery<GenericReportViewModel>(
-					"GetTicketsResolvedWithinSLA @ticketType",
-					new SqlParameter("ticketType", ticketType)
+					"CALL GetTicketsResolvedWithinSLA(@ticketType)",
+					new MySqlParameter("ticketType", ticketType)
 				).ToList();
 
 			string[] rptHeaders = { "ID", "Summary", "Identified By", "Identified On", "Status", "Priority", "Assigned To", "Target Resolution Date", "Actual Resolution Date" };

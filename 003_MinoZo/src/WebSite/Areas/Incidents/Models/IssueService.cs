@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text;
 using Helpdesk.Domain.Entities;
 using Helpdesk.Domain.Entities.Issues;
-using System.Data.SqlClient;
+using MySql.Data.MySqlClient;
 using Helpdesk.Domain.Abstract;
 using System.Globalization;
 using System.Web.Mvc;
@@ -39,7 +39,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
             MinoZoDB db = HelpdeskDBContext.Context;
 
             var q = db.issues.Where(i => i.ticketType.codeDesc.Contains(tktType)).AsQueryable();
-            q = q.SetWhereAndOrder(filters, _search, sidx, sord);
+            q = q.SetWhereAndOrder(filters, _search, string.IsNullOrEmpty(sidx) ? "ID" : sidx, sord);
 
             if (!_search)
             {
@@ -74,16 +74,16 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
                         id = i.ID,
                         cell = new string[] {  i.ID.ToString(), 
                                                 i.issueSummary,
-                                               (i.issueDesc != null && i.issueDesc.Length > 200) ? i.issueDesc.Substring(0,200).Replace(Environment.NewLine,"") : i.issueDesc.Replace(Environment.NewLine, ""), 
+                                               (i.issueDesc != null && i.issueDesc.Length > 200) ? i.issueDesc.Substring(0,200).Replace(Environment.NewLine,"") : i.issueDesc?.Replace(Environment.NewLine, ""), 
                                                 i.identifiedByUser.userName, 
                                               (!i.identifiedDate.HasValue?null: i.identifiedDate.Value.ToString("yy-MM-dd")) ,
                                                  (!i.targetResolutionDate.HasValue? null:i.targetResolutionDate.Value.ToString("yy-MM-dd")), 
                                                 (i.assignedToUser==null ?null: i.assignedToUser.userName), 
                                                (!i.assignedDate.HasValue? null:i.assignedDate.Value.ToString("yy-MM-dd")),
                                                 i.category.codeDesc, 
-                                                i.subCategory.codeDesc, 
+                                                i.subCategory?.codeDesc, 
                                                 i.client.clientName, 
-                                                i.project.projectName,
+                                                i.project?.projectName,
                                                 i.status.codeDesc, 
                                                 i.priority.codeDesc, 
                                                 i.urgency.codeDesc, 
@@ -330,7 +330,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
                 updateHistory.Append(" \n Resolution Summary has been updated for the ticket").Append(delimiter);
                 changesMade = true;
             }
-            if (issue.status.codeDesc.Contains("closed"))
+            if (issue.status.codeDesc.ToLower().Contains("closed"))
             {
                 string statusDesc = " \n Ticket has been closed ";
                 updateHistory.Append(statusDesc).Append(delimiter);
@@ -373,7 +373,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
             }
             if (oldIssue.subCategoryId != issue.subCategoryId)
             {
-                updateHistory.Append(" \n Ticket Sub-category has been changed from ").Append(oldIssue.subCategory.codeDesc).Append(" to ").Append(issue.subCategory.codeDesc).Append(delimiter);
+                updateHistory.Append(" \n Ticket Sub-category has been changed from ").Append(oldIssue.subCategory?.codeDesc).Append(" to ").Append(issue.subCategory?.codeDesc).Append(delimiter);
                 changesMade = true;
             }
             if (oldIssue.targetResolutionDate != issue.targetResolutionDate)
@@ -479,7 +479,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
 
         private void SetAutoAssignment(Issue issue, MinoZoDB db, IssueNotifications issueNotif, string hostname)
         {
-            var assignment = db.Database.SqlQuery<AutoAssignmentNotification>("AutoAssignTicket @ticketID, @categoryID", new SqlParameter("ticketID", issue.ID), new SqlParameter("categoryID", issue.categoryId)).FirstOrDefault();
+            var assignment = db.Database.SqlQuery<AutoAssignmentNotification>("CALL AutoAssignTicket(@ticketID, @categoryID)", new MySqlParameter("ticketID", issue.ID), new MySqlParameter("categoryID", issue.categoryId)).FirstOrDefault();
             if (assignment.techEmail != null)
             {
                 log.Debug("In IssueService.SetAutoAssignment. TechEmail is " + assignment.techEmail);
@@ -567,8 +567,8 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
                     log.Debug("In IssueService.UpdateIssue. Ticket has been asssigned or re-assigned. Going to call UpdateTicketsAssigned with currentTechId " 
                         + issue.assignedTo + " and oldTechId " + oldIssue.assignedTo);
                     //update count of issues assigned to
-                    db.Database.ExecuteSqlCommand("UpdateTicketsAssigned @currTechID, @numberToAdd, @oldTechId", new SqlParameter("currTechID", issue.assignedTo.Value),
-                                                        new SqlParameter("numberToAdd", 1), new SqlParameter("oldTechId", oldIssue.assignedTo.GetValueOrDefault()));
+                    db.Database.ExecuteSqlCommand("CALL UpdateTicketsAssigned(@currTechID, @numberToAdd, @oldTechId)", new MySqlParameter("currTechID", issue.assignedTo.Value),
+                                                        new MySqlParameter("numberToAdd", 1), new MySqlParameter("oldTechId", oldIssue.assignedTo.GetValueOrDefault()));
                     log.Debug("In IssueService.UpdateIssue. Updated the number of tickets assigned to tech with id " + issue.assignedTo.Value);
                     var user = db.user.FirstOrDefault(u => u.userId == issue.assignedTo);
                     log.Debug("In IssueService.UpdateIssue. Checking and sending Assignment notification to tech at " + user.email);
@@ -579,8 +579,8 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
                 //check if to update number of assigned_to issues for old tech in case of ticket closure
                 if (futureActual && issue.assignedTo.HasValue)
                 {
-                    db.Database.ExecuteSqlCommand("UpdateTicketsAssigned @currTechID, @numberToAdd, @oldTechId", new SqlParameter("currTechID", issue.assignedTo.Value),
-                                                        new SqlParameter("numberToAdd", -1), new SqlParameter("oldTechId", -1));
+                    db.Database.ExecuteSqlCommand("CALL UpdateTicketsAssigned(@currTechID, @numberToAdd, @oldTechId)", new MySqlParameter("currTechID", issue.assignedTo.Value),
+                                                        new MySqlParameter("numberToAdd", -1), new MySqlParameter("oldTechId", -1));
                 }
                
                 db.SaveChanges();
@@ -661,7 +661,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
                     issue.modifiedOn = DateTime.Now;
                     string assnInfo = new StringBuilder("\n Comment added by System on : ")
                                         .Append(DateTime.Now.ToString("g", DateTimeFormatInfo.CurrentInfo))
-                                        .Append(" \n Request has been assigned to ").Append(assignTo).Append(" by ").Append(tech.userName).ToString();
+                                        .Append(" \n Request has been assigned to ").Append(assignTo).Append(" by ").Append(db.user.Find(currentUserId).userName).ToString();
                     issue.historyInfo = issue.historyInfo + assnInfo;
                     //raise notification
                     new IssueNotifications().SendAssignmentEmail(issue, db, tech.email, hostname);

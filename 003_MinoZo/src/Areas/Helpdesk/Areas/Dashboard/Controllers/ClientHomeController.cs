@@ -9,7 +9,7 @@ using Helpdesk.Domain;
 using Helpdesk.Domain.Entities.Security;
 using System.Data.Entity;
 using Helpdesk.WebUI.Areas.Reports.Models;
-using System.Data.SqlClient;
+using MySql.Data.MySqlClient;
 using Helpdesk.Domain.Entities.Admin;
 
 namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
@@ -29,11 +29,11 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
 
             var db = Domain.Entities.HelpdeskDBContext.Context;           
             int userid = db.user.FirstOrDefault(u => u.userName == User.Identity.Name).userId;            
-            SqlParameter userparam = new SqlParameter("userId", (int)userid);
-            SqlParameter tickettypeparam = new SqlParameter("ticketType", ticketType);
+            MySqlParameter userparam = new MySqlParameter("userId", (int)userid);
+            MySqlParameter tickettypeparam = new MySqlParameter("ticketType", ticketType);
                         
             ViewBag.ticketType = ticketType;
-            var model = db.Database.SqlQuery<IssueSummaryRptViewModel>("GetIssueSummaryForUser @userId, @ticketType", userparam, tickettypeparam)
+            var model = db.Database.SqlQuery<IssueSummaryRptViewModel>("CALL GetIssueSummaryForUser(@userId, @ticketType)", userparam, tickettypeparam)
                 .FirstOrDefault();
                         
             return PartialView("SummaryReport", model);

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Web;
 using System.Web.Mvc;
 using Helpdesk.Domain.Entities;
-using System.Data.SqlClient;
+using MySql.Data.MySqlClient;
 using Helpdesk.WebUI.Areas.Dashboard.Models;
 using Helpdesk.WebUI.ViewModels;
 using System.Data.Entity;
@@ -24,8 +24,8 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
         public ActionResult Index()
         {
             MinoZoDB db = HelpdeskDBContext.Context;
-            var username = new SqlParameter("username", User.Identity.Name);
-            List<CustomizeDashboard> dashboard = db.Database.SqlQuery<CustomizeDashboard>("GetDashboardReportDetails @username", username).ToList();
+            var username = new MySqlParameter("username", User.Identity.Name);
+            List<CustomizeDashboard> dashboard = db.Database.SqlQuery<CustomizeDashboard>("CALL GetDashboardReportDetails(@username)", username).ToList();
             return View(dashboard);
         }
 
@@ -34,10 +34,10 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
         public JsonResult OverdueIssues(string ticketType="Incident")
         {
             MinoZoDB db = new MinoZoDB();
-            var username = User.IsInRole("manager") ? new SqlParameter("username", DBNull.Value) : new SqlParameter("username", User.Identity.Name);
-            var incidentType=new SqlParameter("ticketType", ticketType);
+            var username = User.IsInRole("manager") ? new MySqlParameter("username", DBNull.Value) : new MySqlParameter("username", User.Identity.Name);
+            var incidentType=new MySqlParameter("ticketType", ticketType);
             
-            var Issues = db.Database.SqlQuery<DashboardGridViewModel>("GetOverdueIssues @ticketType, @username", incidentType, username).ToList();
+            var Issues = db.Database.SqlQuery<DashboardGridViewModel>("CALL GetOverdueIssues(@ticketType, @username)", incidentType, username).ToList();
 
             //Setting Data As Json Format
             var jsonData = new List<object>();
@@ -59,11 +59,11 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
         public JsonResult OpenIssues(string ticketType="Incident")
         {
             MinoZoDB db = new MinoZoDB();
-            var username = User.IsInRole("manager") ? new SqlParameter("username", DBNull.Value) : new SqlParameter("username", User.Identity.Name);
+            var username = User.IsInRole("manager") ? new MySqlParameter("username", DBNull.Value) : new MySqlParameter("username", User.Identity.Name);
             
-            var incidentType = new SqlParameter("ticketType", ticketType);
+            var incidentType = new MySqlParameter("ticketType", ticketType);
 
-            var Issues = db.Database.SqlQuery<DashboardGridViewModel>("GetOpenIssues @ticketType, @username", incidentType, username).ToList();
+            var Issues = db.Database.SqlQuery<DashboardGridViewModel>("CALL GetOpenIssues(@ticketType, @username)", incidentType, username).ToList();
             //Setting Data As Json Format
             var jsonData = new List<object>();
             string[] headers = new string[] { "ID", "Summary", "Assigned To", "Identified Date" };
@@ -84,8 +84,8 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
         public JsonResult UnassignedIssues(string ticketType="Incident")
         {
             MinoZoDB db = new MinoZoDB();
-            var incidentType = new SqlParameter("ticketType", ticketType);
-            var Issues = db.Database.SqlQuery<DashboardGridViewModel>("GetUnassignedIssues @ticketType",incidentType).ToList();
+            var incidentType = new MySqlParameter("ticketType", ticketType);
+            var Issues = db.Database.SqlQuery<DashboardGridViewModel>("CALL GetUnassignedIssues(@ticketType)",incidentType).ToList();
             //Setting Data As Json Format
             var jsonData = new List<object>();
             string[] headers = new string[] { "ID", "Summary", "Identified Date", "Status" };
@@ -107,11 +107,11 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
         {
             MinoZoDB db = new MinoZoDB();
 
-            var incidentType = new SqlParameter("ticketType", ticketType);
+            var incidentType = new MySqlParameter("ticketType", ticketType);
             
 	        ChartViewModel chartvm = new ChartViewModel
 	        {
-                data = db.Database.SqlQuery<ChartData>("GetStatuswiseCount @ticketType", incidentType).ToList(), 
+                data = db.Database.SqlQuery<ChartData>("CALL GetStatuswiseCount(@ticketType)", incidentType).ToList(), 
 		        legendName = "Status Chart"
 	        };
 	        var jsonData = new List<object>();
@@ -131,11 +131,11 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
         {
             MinoZoDB db = new MinoZoDB();
 
-            var incidentType = new SqlParameter("ticketType", ticketType);
+            var incidentType = new MySqlParameter("ticketType", ticketType);
             
 	        ChartViewModel chartvm = new ChartViewModel
 	        {
-                data = db.Database.SqlQuery<ChartData>("GetPrioritywiseCount @ticketType", incidentType).ToList(), 
+                data = db.Database.SqlQuery<ChartData>("CALL GetPrioritywiseCount(@ticketType)", incidentType).ToList(), 
 		        legendName = "Priority Chart"
 	        };
 	        var jsonData = new List<object>();
@@ -155,11 +155,11 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
         {
             MinoZoDB db = new MinoZoDB();
 
-            var incidentType = new SqlParameter("ticketType", ticketType);
+            var incidentType = new MySqlParameter("ticketType", ticketType);
             
 	        ChartViewModel chartvm = new ChartViewModel
 	        {
-                data = db.Database.SqlQuery<ChartData>("GetOpenIssueCountsByCategory @ticketType",incidentType).ToList(), 
+                data = db.Database.SqlQuery<ChartData>("CALL GetOpenIssueCountsByCategory(@ticketType)",incidentType).ToList(), 
 		        legendName = "Open "+ticketType+"s By Category"
 	        };
 	        var jsonData = new List<object>();
@@ -179,11 +179,11 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
         {
             MinoZoDB db = new MinoZoDB();
 
-            var incidentType = new SqlParameter("ticketType", ticketType);
+            var incidentType = new MySqlParameter("ticketType", ticketType);
             
 	        ChartViewModel chartvm = new ChartViewModel
 	        {
-                data = db.Database.SqlQuery<ChartData>("GetOpenIssueCountsByUrgency @ticketType",incidentType).ToList(), 
+                data = db.Database.SqlQuery<ChartData>("CALL GetOpenIssueCountsByUrgency(@ticketType)",incidentType).ToList(), 
 		        legendName = "Open "+ticketType+"s By Urgency"
 	        };
 	        var jsonData = new List<object>();
@@ -203,8 +203,8 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
         {
 
             MinoZoDB db = HelpdeskDBContext.Context;
-            var incidentType = new SqlParameter("ticketType", ticketType);
-            IssueSummaryRptViewModel rpt = db.Database.SqlQuery<IssueSummaryRptViewModel>("GetIssueSummary @ticketType", incidentType).FirstOrDefault();
+            var incidentType = new MySqlParameter("ticketType", ticketType);
+            IssueSummaryRptViewModel rpt = db.Database.SqlQuery<IssueSummaryRptViewModel>("CALL GetIssueSummary(@ticketType)", incidentType).FirstOrDefault();
 
             var jsonData = new List<object>();
             string[] headers = new string[] { ticketType+" Overview", "Count" };
@@ -226,8 +226,8 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
         {
             MinoZoDB db = HelpdeskDBContext.Context;
             CustomizeDashboardViewModel cdvm = new CustomizeDashboardViewModel();
-            var username = new SqlParameter("username", User.Identity.Name);
-            cdvm.dashboard = db.Database.SqlQuery<CustomizeDashboard>("GetUserDashboardOptions @username",username).ToList();
+            var username = new MySqlParameter("username", User.Identity.Name);
+            cdvm.dashboard = db.Database.SqlQuery<CustomizeDashboard>("CALL GetUserDashboardOptions(@username)",username).ToList();
             return View(cdvm);
         }
 
@@ -235,10 +235,10 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
         public JsonResult AssignedTasks(string ticketType="Incident")
         {
             MinoZoDB db = new MinoZoDB();
-            var username = new SqlParameter("username", User.Identity.Name);
-            var incidentType = new SqlParameter("ticketType", ticketType);
+            var username = new MySqlParameter("username", User.Identity.Name);
+            var incidentType = new MySqlParameter("ticketType", ticketType);
 
-            var tasks = db.Database.SqlQuery<DashboardGridViewModel>("GetListOfAssignedTasks @username, @ticketType", username, incidentType).ToList();
+            var tasks = db.Database.SqlQuery<DashboardGridViewModel>("CALL GetListOfAssignedTasks(@username, @ticketType)", username, incidentType).ToList();
 
             //Setting Data As Json Format
             var jsonData = new List<object>();
@@ -262,10 +262,10 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
         public JsonResult AssignedTasksDueToday(string ticketType = "Incident")
         {
             MinoZoDB db = new MinoZoDB();
-            var username = new SqlParameter("username", User.Identity.Name);
-            var incidentType = new SqlParameter("ticketType", ticketType);
+            var username = new MySqlParameter("username", User.Identity.Name);
+            var incidentType = new MySqlParameter("ticketType", ticketType);
 
-            var tasks = db.Database.SqlQuery<DashboardGridViewModel>("GetListOfAssignedTasksDueToday @username, @ticketType", username, incidentType).ToList();
+            var tasks = db.Database.SqlQuery<DashboardGridViewModel>("CALL GetListOfAssignedTasksDueToday(@username, @ticketType)", username, incidentType).ToList();
 
             //Setting Data As Json Format
             var jsonData = new List<object>();
@@ -287,10 +287,10 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
         public JsonResult AssignedTasksOverdue(string ticketType = "Incident")
         {
             MinoZoDB db = new MinoZoDB();
-            var username = new SqlParameter("username", User.Identity.Name);
-            var incidentType = new SqlParameter("ticketType", ticketType);
+            var username = new MySqlParameter("username", User.Identity.Name);
+            var incidentType = new MySqlParameter("ticketType", ticketType);
 
-            var tasks = db.Database.SqlQuery<DashboardGridViewModel>("GetListOfAssignedTasksOverdue @username, @ticketType", username, incidentType).ToList();
+            var tasks = db.Database.SqlQuery<DashboardGridViewModel>("CALL GetListOfAssignedTasksOverdue(@username, @ticketType)", username, incidentType).ToList();
 
             //Setting Data As Json Format
             var jsonData = new List<object>();
@@ -313,8 +313,8 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
         public JsonResult UnassignedDueToday(string ticketType = "Incident")
         {
             MinoZoDB db = new MinoZoDB();
-            var incidentType = new SqlParameter("ticketType", ticketType);
-            var tasks = db.Database.SqlQuery<DashboardGridViewModel>("GetUnAssignedTasksDueToday @ticketType", incidentType).ToList();
+            var incidentType = new MySqlParameter("ticketType", ticketType);
+            var tasks = db.Database.SqlQuery<DashboardGridViewModel>("CALL GetUnAssignedTasksDueToday(@ticketType)", incidentType).ToList();
             //Setting Data As Json Format
             var jsonData = new List<object>();
             string[] headers = new string[] { "ID", "Summary", "Assigned To", "Identified Date" };
@@ -335,8 +335,8 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
         public JsonResult UnassignedDueOverdue(string ticketType = "Incident")
         {
             MinoZoDB db = new MinoZoDB();
-            var incidentType = new SqlParameter("ticketType", ticketType);
-            var tasks = db.Database.SqlQuery<DashboardGridViewModel>("GetUnAssignedTasksOverdue @ticketType", incidentType).ToList();
+            var incidentType = new MySqlParameter("ticketType", ticketType);
+            var tasks = db.Database.SqlQuery<DashboardGridViewModel>("CALL GetUnAssignedTasksOverdue(@ticketType)", incidentType).ToList();
             //Setting Data As Json Format
             var jsonData = new List<object>();
             string[] headers = new string[] { "ID", "Summary", "Target Date", "Assigned To", "Identified Date" };
@@ -406,10 +406,10 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
         public ActionResult RemoveReport(string reportName)
         {
             MinoZoDB db = HelpdeskDBContext.Context;
-            var username = new SqlParameter("username", User.Identity.Name);
+            var username = new MySqlParameter("username", User.Identity.Name);
 
-            db.Database.ExecuteSqlCommand("SetUserDashboardReportDisplay @username, @reportName",
-                                    username, new SqlParameter("reportName", reportName));
+            db.Database.ExecuteSqlCommand("CALL SetUserDashboardReportDisplay(@username, @reportName)",
+                                    username, new MySqlParameter("reportName", reportName));
 
             return View();
         }

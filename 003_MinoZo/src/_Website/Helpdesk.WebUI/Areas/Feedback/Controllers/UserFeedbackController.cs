@@ -73,8 +73,8 @@ namespace Helpdesk.WebUI.Areas.Feedback.Controllers
                     uf.feedbackAnswers.Add(fa);
                     db.userFeedbackAnswers.Add(fa);
                 }
-                db.userFeedback.Add(uf);
             }
+            db.userFeedback.Add(uf);
             db.SaveChanges();
             return RedirectToAction("FeedbackComplete");
         }

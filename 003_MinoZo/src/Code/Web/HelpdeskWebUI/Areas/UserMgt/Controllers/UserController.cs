@@ -59,9 +59,9 @@ namespace Helpdesk.WebUI.Areas.UserMgt.Controllers
                 rows = users.ToList().Select(
                     u => new
                     {
-                        i = u.userId,
+                        id = u.userId,
                         cell = new string[]{u.userId.ToString(), u.userName, u.firstName, u.lastName,
-                            u.email, u.emailSMSGateway, u.phoneNumber, u.client.clientName, u.project.projectName, u.activeUser.ToString() }
+                            u.email, u.emailSMSGateway, u.phoneNumber, u.client.clientName, u.project?.projectName, u.activeUser.ToString() }
                     }
                 ).ToArray()
             };
@@ -205,7 +205,7 @@ namespace Helpdesk.WebUI.Areas.UserMgt.Controllers
                 // of the CalvivelUser object
                 if (ModelState.IsValid)
                 {
-                    List<string> nextRoles = Request.Form["roles"].Split(',').ToList();
+                    List<string> nextRoles = (Request.Form["roles"] ?? "client").Split(',').ToList();
 
                     if (!(user.IsInRole("technician") || user.IsInRole("manager")))
                     {
@@ -217,7 +217,7 @@ namespace Helpdesk.WebUI.Areas.UserMgt.Controllers
                         {
                             log.Debug("In UserController.Edit.  License error");
                             ViewResult licenseErrorView = View("LicenseError",
-                                                             new HandleErrorInfo(e, "User", "Create"));
+                                                             new HandleErrorInfo(e, "User", "Edit"));
                             return licenseErrorView;
                         }
                     }
@@ -304,7 +304,7 @@ namespace Helpdesk.WebUI.Areas.UserMgt.Controllers
                 unique = result
             };
 
-            return Json(nameCheck);
+            return Json(nameCheck, JsonRequestBehavior.AllowGet);
         }
 
         [Authorize(Roles = "manager, admin")]

@@ -1,0 +1,32 @@
+using System.Data.Entity;
+using System.Web.Mvc;
+using System.Web.Routing;
+using Helpdesk.Domain.Entities;
+using Helpdesk.WebUI.Helpers;
+using WebMatrix.WebData;
+
+namespace Helpdesk.WebUI
+{
+    /// <summary>
+    /// The web application: sets up logging, areas, routes, filters, membership and the site's customizations.
+    /// </summary>
+    public class MvcApplication : System.Web.HttpApplication
+    {
+        protected void Application_Start()
+        {
+            log4net.Config.XmlConfigurator.Configure();
+            Database.SetInitializer<MinoZoDB>(null);
+
+            AreaRegistration.RegisterAllAreas();
+            GlobalFilters.Filters.Add(new HandleErrorAttribute());
+            RouteTable.Routes.IgnoreRoute("{resource}.axd/{*pathInfo}");
+            RouteTable.Routes.MapRoute("Default", "{controller}/{action}/{id}",
+                new { controller = "Home", action = "Index", id = UrlParameter.Optional },
+                new[] { "Helpdesk.WebUI.Controllers" });
+
+            WebSecurity.InitializeDatabaseConnection("MinoZoDB", "t_user", "userId", "userName", autoCreateTables: false);
+            AuthConfig.RegisterAuth();
+            CustomizationLoader.LoadCustomizationsFromDB();
+        }
+    }
+}
