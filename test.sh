@@ -1,7 +1,8 @@
 #!/bin/bash
 # Builds everything in MinoZo.sln and runs the tests, installing and starting what they need:
 # Mono and MariaDB from Debian, the database `minozo` (user minozo/minozo) loaded anew from
-# 003_MinoZo/src/App_Data (tools/db.sh); the web tests start the app with start.sh when it is not running.
+# 003_MinoZo/src/App_Data (tools/db.sh); then starts the web app (start.sh)
+# for the web tests, which drive it over HTTP.
 set -e
 cd "$(dirname "$0")"
 
@@ -16,4 +17,5 @@ fi
 bash tools/db.sh --reload
 
 dotnet build MinoZo.sln
-dotnet test MinoZo.sln --no-build
+bash start.sh
+dotnet test MinoZo.sln --no-build -m:1
