@@ -1,21 +1,13 @@
 -- MinoZo stored procedures for MariaDB, loaded after MinoZo.sql.
 -- The web app calls them through Database.SqlQuery<T> / ExecuteSqlCommand as "CALL Name(@a, @b)".
 -- Parameters are bound by position, in the order the callers pass them.
--- Result columns carry the names of the result class's properties. MySql.Data hands an INT column
--- to an int property, a TINYINT(1) column to a bool one, and BIGINT (COUNT, CAST AS SIGNED) only to
--- a long one, so counts go through to_int() and flags through to_bool().
+-- Result columns carry the names of the result class's properties; no NULL goes to a property that
+-- cannot hold one. EF reads each column with the property's typed getter (GetInt32, GetBoolean, ...),
+-- which MySql.Data converts, so a COUNT (BIGINT) fills an int and a comparison (INT) a bool.
 -- A ticket is closed when its status reads "closed", held when it reads "hold"; every other ticket
 -- is open. An id parameter of 0 means "all".
 
 DELIMITER //
-
-DROP FUNCTION IF EXISTS to_int //
-CREATE FUNCTION to_int(p_value DECIMAL(20,0)) RETURNS INT DETERMINISTIC
-RETURN p_value //
-
-DROP FUNCTION IF EXISTS to_bool //
-CREATE FUNCTION to_bool(p_value INT) RETURNS BOOLEAN DETERMINISTIC
-RETURN p_value <> 0 //
 
 -- 1 when the date is neither a weekend day (lt_weekend: 1 = Monday .. 7 = Sunday) nor a holiday
 DROP FUNCTION IF EXISTS is_work_day //
@@ -182,7 +174,7 @@ CREATE PROCEDURE GetCustomFieldsAndData(p_tableName VARCHAR(100), p_columnId INT
 BEGIN
   SELECT d.data_value AS data, f.column_name AS field, f.column_display_name AS displayName,
          f.data_type AS dataType, f.scale_length AS scaleLength, COALESCE(f.`precision`, 0) AS `precision`,
-         COALESCE(f.column_editor_type, '') AS editor, to_bool(COALESCE(f.required, 0)) AS required,
+         COALESCE(f.column_editor_type, '') AS editor, COALESCE(f.required, 0) AS required,
          f.default_value AS defaultValue, f.list_values AS lists
     FROM t_custom_fields f
     LEFT JOIN t_custom_field_data d ON d.column_id = f.ID AND d.ref_table_id = p_columnId
@@ -294,11 +286,11 @@ DROP PROCEDURE IF EXISTS GetTechniciansManagersAndRoles //
 CREATE PROCEDURE GetTechniciansManagersAndRoles(p_assign_id INT)
 BEGIN
   SELECT u.userId AS userid, u.userName AS username,
-         to_bool(MAX(r.rolename = 'technician')) AS isTech,
-         to_bool(MAX(r.rolename = 'manager')) AS isManager,
-         to_bool(EXISTS (SELECT 1 FROM t_assign_details d
-                          WHERE d.parent_assign_id = p_assign_id AND d.technician_id = u.userId)) AS selected,
-         to_bool(0) AS isAllManager, to_bool(0) AS isAllTech
+         MAX(r.rolename = 'technician') AS isTech,
+         MAX(r.rolename = 'manager') AS isManager,
+         EXISTS (SELECT 1 FROM t_assign_details d
+                  WHERE d.parent_assign_id = p_assign_id AND d.technician_id = u.userId) AS selected,
+         0 AS isAllManager, 0 AS isAllTech
     FROM t_user u
     JOIN webpages_UsersInRoles ur ON ur.userId = u.userId
     JOIN webpages_roles r ON r.roleid = ur.roleId AND r.rolename IN ('technician', 'manager')
@@ -320,7 +312,7 @@ BEGIN
          s.code_desc AS codeDesc, s.setting_type AS settingType,
          COALESCE(cs.setting_value, s.default_value, IF(s.setting_type = 'bool', 'false', NULL)) AS settingValue,
          s.lookup_table_name AS lookupName,
-         to_bool(COALESCE(cs.setting_value, s.default_value, '') = 'true') AS boolValue
+         COALESCE(cs.setting_value, s.default_value, '') = 'true' AS boolValue
     FROM lt_settings s
     LEFT JOIN lt_client_settings cs ON cs.setting_id = s.ID AND cs.client_id = p_clientId
    GROUP BY s.ID
@@ -331,7 +323,7 @@ END //
 DROP PROCEDURE IF EXISTS GetTechnicianCount //
 CREATE PROCEDURE GetTechnicianCount()
 BEGIN
-  SELECT to_int(COUNT(DISTINCT ur.userId)) AS technicianCount
+  SELECT COUNT(DISTINCT ur.userId) AS technicianCount
     FROM webpages_UsersInRoles ur
     JOIN webpages_roles r ON r.roleid = ur.roleId AND r.rolename IN ('technician', 'manager');
 END //
@@ -357,8 +349,8 @@ CREATE PROCEDURE DashboardReports(p_username VARCHAR(100), p_displayed BOOLEAN)
 BEGIN
   SELECT COALESCE(ud.ID, 0) AS ID, u.userId, r.ID AS reportId,
          COALESCE(ud.report_type_id, r.report_type_id) AS reportTypeId, rt.code_desc AS reportTypeName,
-         to_bool(r.tabular_report) AS tabularReport, r.report_name AS reportName, r.report_desc AS reportDesc,
-         to_bool(COALESCE(ud.displayed, r.default_report)) AS displayed,
+         r.tabular_report AS tabularReport, r.report_name AS reportName, r.report_desc AS reportDesc,
+         COALESCE(ud.displayed, r.default_report) AS displayed,
          r.ticket_type AS ticketType, r.method_name AS methodName
     FROM t_user u
     JOIN lt_dashbrd_rpts r
@@ -475,7 +467,7 @@ CREATE PROCEDURE ChartCount(p_ticketType VARCHAR(50), p_by VARCHAR(10))
 BEGIN
   SELECT CASE p_by WHEN 'status' THEN t.status WHEN 'priority' THEN t.priority
                    WHEN 'category' THEN COALESCE(t.category, 'None') ELSE COALESCE(t.urgency, 'None') END AS x_axis,
-         to_int(COUNT(*)) AS y_axis
+         COUNT(*) AS y_axis
     FROM v_ticket t
    WHERE t.ticket_type = p_ticketType AND (p_by IN ('status', 'priority') OR NOT t.is_closed)
    GROUP BY x_axis
@@ -514,12 +506,12 @@ CREATE PROCEDURE IssueSummary(p_ticketType VARCHAR(50), p_by VARCHAR(10), p_id I
 BEGIN
   SELECT CASE p_by WHEN 'project' THEN MIN(t.project_name) WHEN 'client' THEN MIN(t.client_name)
                    WHEN 'user' THEN (SELECT userName FROM t_user WHERE userId = p_id) ELSE p_ticketType END AS grp_name,
-         to_int(COUNT(t.ID)) AS total_issues,
-         to_int(COALESCE(SUM(NOT t.is_closed), 0)) AS total_open,
-         to_int(COALESCE(SUM(NOT t.is_closed AND t.target_date < NOW()), 0)) AS total_overdue,
-         to_int(COALESCE(SUM(NOT t.is_closed AND t.assigned_to IS NULL), 0)) AS total_unassigned,
-         to_int(COALESCE(SUM(t.is_held), 0)) AS total_held,
-         to_int(COALESCE(SUM(t.is_closed), 0)) AS total_closed
+         COUNT(t.ID) AS total_issues,
+         COALESCE(SUM(NOT t.is_closed), 0) AS total_open,
+         COALESCE(SUM(NOT t.is_closed AND t.target_date < NOW()), 0) AS total_overdue,
+         COALESCE(SUM(NOT t.is_closed AND t.assigned_to IS NULL), 0) AS total_unassigned,
+         COALESCE(SUM(t.is_held), 0) AS total_held,
+         COALESCE(SUM(t.is_closed), 0) AS total_closed
     FROM (SELECT 1 AS one) x
     LEFT JOIN v_ticket t
       ON t.ticket_type = p_ticketType
@@ -627,7 +619,7 @@ END //
 DROP PROCEDURE IF EXISTS AverageDaysToResolve //
 CREATE PROCEDURE AverageDaysToResolve(p_ticketType VARCHAR(50), p_by VARCHAR(10))
 BEGIN
-  SELECT to_int(ROUND(AVG(DATEDIFF(t.actual_resolution_date, t.identified_on)))) AS average_days,
+  SELECT ROUND(AVG(DATEDIFF(t.actual_resolution_date, t.identified_on))) AS average_days,
          CASE p_by WHEN 'priority' THEN t.priority WHEN 'project' THEN COALESCE(t.project_name, 'None')
                    WHEN 'client' THEN t.client_name ELSE COALESCE(t.assigned_name, 'None') END AS average_type,
          CASE p_by WHEN 'priority' THEN COALESCE(t.project_name, 'None') ELSE t.priority END AS breakdown_type
@@ -771,8 +763,8 @@ BEGIN
             JOIN lt_survey_option_types ot ON ot.ID = o.option_type_id
            WHERE qo.surveyQuestionId = a.question_id ORDER BY qo.ID LIMIT 1) AS option_type,
          q.question_text, COALESCE(a.answer, '') AS answer,
-         to_int(COUNT(*)) AS number_ans, to_int(tot.total) AS total_count,
-         CAST(100 * COUNT(*) / tot.total AS DOUBLE) AS percentage
+         COUNT(*) AS number_ans, tot.total AS total_count,
+         100 * COUNT(*) / tot.total AS percentage
     FROM t_user_feedback f
     JOIN t_user_feedback_answers a ON a.feedback_id = f.ID
     JOIN lt_survey s ON s.ID = f.survey_id
