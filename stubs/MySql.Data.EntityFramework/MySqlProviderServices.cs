@@ -1,10 +1,8 @@
 // Stand-in for MySQL's EF6 provider (not served): the DbProviderServices that Entity Framework finds under the
 // invariant name MySql.Data.MySqlClient. It builds MySqlCommands from EF's command trees and hands them to MySql.Data.
-using System;
 using System.Data.Common;
 using System.Data.Entity.Core.Common;
 using System.Data.Entity.Core.Common.CommandTrees;
-using System.Data.Entity.Core.Metadata.Edm;
 using MySql.Data.MySqlClient;
 
 namespace MySql.Data.EntityFramework
@@ -28,22 +26,6 @@ namespace MySql.Data.EntityFramework
         protected override DbProviderManifest GetDbProviderManifest(string manifestToken)
         {
             return new MySqlProviderManifest();
-        }
-
-        protected override bool DbDatabaseExists(DbConnection connection, int? commandTimeout, StoreItemCollection storeItemCollection)
-        {
-            using (MySqlConnection probe = new MySqlConnection(connection.ConnectionString))
-            {
-                try
-                {
-                    probe.Open();
-                    return true;
-                }
-                catch (MySqlException)
-                {
-                    return false;
-                }
-            }
         }
     }
 }

@@ -53,43 +53,48 @@ namespace MySql.Data.EntityFramework
             DbQueryCommandTree query = tree as DbQueryCommandTree;
             if (query != null)
                 return g.Sql(g.Rel(query.Query));
-            g.constantsAsParameters = true;
-            DbModificationCommandTree dml = (DbModificationCommandTree)tree;
-            EntitySetBase set = ((DbScanExpression)dml.Target.Expression).Target;
+            DbModificationCommandTree dml = tree as DbModificationCommandTree;
+            if (dml == null)
+                throw new NotSupportedException("The MySql provider cannot translate a " + tree.CommandTreeKind + " command tree.");
+            return g.Modification(dml);
+        }
+
+        // Insert, update and delete: values become parameters; a returning clause reads the row back by its key.
+        private string Modification(DbModificationCommandTree tree)
+        {
+            constantsAsParameters = true;
+            EntitySetBase set = ((DbScanExpression)tree.Target.Expression).Target;
             string table = Quote(Table(set));
             Row target = new Row();
             foreach (EdmProperty p in set.ElementType.Members.OfType<EdmProperty>())
                 target.Add(p.Name, Quote(p.Name));
-            g.vars[dml.Target.VariableName] = target;
+            vars[tree.Target.VariableName] = target;
             if (tree is DbDeleteCommandTree)
-                return "DELETE FROM " + table + " WHERE " + g.Val(((DbDeleteCommandTree)tree).Predicate);
+                return "DELETE FROM " + table + " WHERE " + Val(((DbDeleteCommandTree)tree).Predicate);
+
             DbInsertCommandTree insert = tree as DbInsertCommandTree;
+            DbUpdateCommandTree update = tree as DbUpdateCommandTree;
+            var sets = (insert != null ? insert.SetClauses : update.SetClauses).Cast<DbSetClause>()
+                .Select(c => new KeyValuePair<string, string>(((DbPropertyExpression)c.Property).Property.Name, (string)Val(c.Value))).ToList();
             string sql, where;
             if (insert != null)
             {
-                var sets = insert.SetClauses.Cast<DbSetClause>().ToList();
-                sql = "INSERT INTO " + table + " (" + string.Join(", ", sets.Select(c => Quote(((DbPropertyExpression)c.Property).Property.Name)))
-                    + ") VALUES (" + string.Join(", ", sets.Select(c => (string)g.Val(c.Value))) + ")";
-                // The returned row is the one just inserted: its identity is LAST_INSERT_ID(), other key parts as set.
+                sql = "INSERT INTO " + table + " (" + string.Join(", ", sets.Select(c => Quote(c.Key))) + ") VALUES (" + string.Join(", ", sets.Select(c => c.Value)) + ")";
+                // The inserted row: its identity is LAST_INSERT_ID(), the other key columns as set.
                 where = string.Join(" AND ", set.ElementType.KeyMembers.Select(k => Quote(k.Name) + " = " +
-                    (sets.Where(c => ((DbPropertyExpression)c.Property).Property.Name == k.Name).Select(c => (string)g.Val(c.Value)).FirstOrDefault() ?? "LAST_INSERT_ID()")));
-                if (insert.Returning == null)
-                    return sql;
+                    (sets.Where(c => c.Key == k.Name).Select(c => c.Value).FirstOrDefault() ?? "LAST_INSERT_ID()")));
             }
             else
             {
-                DbUpdateCommandTree update = (DbUpdateCommandTree)tree;
-                var sets = update.SetClauses.Cast<DbSetClause>().Select(c => Quote(((DbPropertyExpression)c.Property).Property.Name) + " = " + g.Val(c.Value)).ToList();
-                where = (string)g.Val(update.Predicate);
+                where = (string)Val(update.Predicate);
                 if (sets.Count == 0)
-                    sets.Add(Quote(set.ElementType.KeyMembers[0].Name) + " = " + Quote(set.ElementType.KeyMembers[0].Name));
-                sql = "UPDATE " + table + " SET " + string.Join(", ", sets) + " WHERE " + where;
-                if (update.Returning == null)
-                    return sql;
+                    sets.Add(new KeyValuePair<string, string>(set.ElementType.KeyMembers[0].Name, Quote(set.ElementType.KeyMembers[0].Name)));
+                sql = "UPDATE " + table + " SET " + string.Join(", ", sets.Select(c => Quote(c.Key) + " = " + c.Value)) + " WHERE " + where;
             }
-            DbExpression returning = insert != null ? insert.Returning : ((DbUpdateCommandTree)tree).Returning;
-            return sql + ";\nSELECT " + string.Join(", ", Flatten(g.Val(returning)).Select(c => c.Value + " AS " + Quote(c.Key)))
-                + " FROM " + table + " WHERE " + where;
+            DbExpression returning = insert != null ? insert.Returning : update.Returning;
+            if (returning == null)
+                return sql;
+            return sql + ";\nSELECT " + Columns(Val(returning), null) + " FROM " + table + " WHERE " + where;
         }
 
         // ---- relational expressions ----
@@ -463,11 +468,6 @@ namespace MySql.Data.EntityFramework
                     DbLikeExpression l = (DbLikeExpression)e;
                     string escape = l.Escape.ExpressionKind == DbExpressionKind.Null ? "" : " ESCAPE " + Val(l.Escape);
                     return "(" + Val(l.Argument) + " LIKE " + Val(l.Pattern) + escape + ")";
-                }
-                case DbExpressionKind.In:
-                {
-                    DbInExpression i = (DbInExpression)e;
-                    return "(" + Val(i.Item) + " IN (" + string.Join(", ", i.List.Select(x => (string)Val(x))) + "))";
                 }
                 case DbExpressionKind.Case:
                 {

@@ -1,6 +1,6 @@
 -- MinoZo helpdesk schema for MariaDB 10.11: a table for every entity as MinoZoDB (002_HelpdeskDomain) maps it,
--- the SimpleMembership tables, the FULLTEXT index of the ticket search, and the rows the tests rely on.
--- Safe to load again: tables are created when missing and seed rows are inserted when missing.
+-- the SimpleMembership tables and the FULLTEXT index of the ticket search. Procedures.sql and Seed.sql follow.
+-- Safe to load again: tables are created when missing.
 SET NAMES utf8mb4;
 SET FOREIGN_KEY_CHECKS = 0;
 
@@ -725,16 +725,3 @@ CREATE TABLE IF NOT EXISTS `webpages_OAuthMembership` (
 
 SET FOREIGN_KEY_CHECKS = 1;
 
--- Seed: the roles and ticket types the code names, and one row in each lookup a ticket needs.
-INSERT IGNORE INTO `webpages_roles` (`roleid`, `rolename`) VALUES (1, 'admin'), (2, 'manager'), (3, 'technician'), (4, 'client');
-INSERT IGNORE INTO `lt_ticket_type` (`ID`, `code_desc`) VALUES (1, 'Incident'), (2, 'Service Request');
-INSERT IGNORE INTO `lt_status` (`ID`, `code_desc`) VALUES (1, 'Open'), (2, 'Closed');
-INSERT IGNORE INTO `lt_priority` (`ID`, `code_desc`) VALUES (1, 'High'), (2, 'Low');
-INSERT IGNORE INTO `lt_urgency` (`ID`, `code_desc`) VALUES (1, 'High'), (2, 'Low');
-INSERT IGNORE INTO `lt_impact` (`ID`, `code_desc`) VALUES (1, 'High'), (2, 'Low');
-INSERT IGNORE INTO `lt_service_type` (`ID`, `code_desc`) VALUES (1, 'Hardware'), (2, 'Software');
-INSERT IGNORE INTO `lt_category` (`ID`, `code_desc`, `parent_id`) VALUES (1, 'Hardware', NULL), (2, 'Printers', 1), (3, 'Software', NULL);
-INSERT IGNORE INTO `lt_client` (`ID`, `client_name`, `client_location`, `client_contact_pers`, `email`, `phone_num`) VALUES (1, 'MinoZo', 'Head office', 'Admin', 'admin@minozo.local', '000');
-INSERT IGNORE INTO `t_user` (`userId`, `userName`, `email`, `firstName`, `lastName`, `activeUser`, `available`, `clientId`)
-  VALUES (1, 'admin', 'admin@minozo.local', 'Admin', 'MinoZo', 1, 1, 1), (2, 'tech', 'tech@minozo.local', 'Tech', 'MinoZo', 1, 1, 1);
-INSERT IGNORE INTO `webpages_UsersInRoles` (`userId`, `roleId`) VALUES (1, 1), (2, 3);
