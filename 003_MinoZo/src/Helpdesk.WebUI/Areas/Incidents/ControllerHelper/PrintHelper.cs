@@ -42,7 +42,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
             htmlBody = htmlBody.Replace("[IMAGESRC]", logo);
             htmlBody = htmlBody.Replace("[ISSUEID]", issue.ID.ToString());
             htmlBody = htmlBody.Replace("[REQUESTOR]", issue.identifiedByUser.userName);
-            htmlBody = htmlBody.Replace("[REQUESTEDDATE]", issue.identifiedDate.Value.ToString());
+            htmlBody = htmlBody.Replace("[REQUESTEDDATE]", issue.identifiedDate.ToString());
             htmlBody = htmlBody.Replace("[CLIENTDESC]", issue.client.clientName);
             htmlBody = htmlBody.Replace("[PROJECTDESC]", issue.project?.projectName);
             htmlBody = htmlBody.Replace("[STATUSDESC]", issue.status.codeDesc);
@@ -54,7 +54,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
             htmlBody = htmlBody.Replace("[SUBCATEGORYDESC]", issue.subCategory?.codeDesc);
             htmlBody = htmlBody.Replace("[SUMMARY]", issue.issueSummary);
             htmlBody = htmlBody.Replace("[DESCRIPTION]", issue.issueDesc);
-            htmlBody = htmlBody.Replace("[TARGETRESOLUTIONDATE]", issue.targetResolutionDate.Value.ToString());
+            htmlBody = htmlBody.Replace("[TARGETRESOLUTIONDATE]", issue.targetResolutionDate.ToString());
             htmlBody = htmlBody.Replace("[FIRSTRESPONSETIME]", issue.firstResponseDate == null ? null : issue.firstResponseDate.Value.ToString());
             htmlBody = htmlBody.Replace("[ASSIGNEDTO]", issue.assignedTo == null ? null : issue.assignedToUser.userName);
             htmlBody = htmlBody.Replace("[ASSIGNEDDATE]", issue.assignedDate == null ? null : issue.assignedDate.Value.ToString());
@@ -201,7 +201,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
                     table.HorizontalAlignment = Element.ALIGN_CENTER;
                     table.TotalWidth = document.PageSize.Width;
                     table.WidthPercentage = 85f;
-                    table.HeaderRows = 2;
+                    table.HeaderRows = 1;
                     addTableHeaders(table, colNames);
                     addSurveyRows(table, query, colNames);
 
@@ -434,8 +434,8 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
                         case "Summary": table.AddCell(issue.issueSummary); break;
                         case "Description": table.AddCell(issue.issueDesc); break;
                         case "Identified By": table.AddCell(issue.identifiedByUser.userName); break;
-                        case "Identified Date": table.AddCell(issue.identifiedDate.Value.ToString()); break;
-                        case "Target Resolution Date": table.AddCell(issue.targetResolutionDate.Value.ToString()); break;
+                        case "Identified Date": table.AddCell(issue.identifiedDate.ToString()); break;
+                        case "Target Resolution Date": table.AddCell(issue.targetResolutionDate.ToString()); break;
                         case "Assigned To": table.AddCell(issue.assignedToUser == null ? string.Empty : issue.assignedToUser.userName); break;
                         case "Assigned Date": table.AddCell(issue.assignedDate == null ? null : issue.assignedDate.Value.ToString()); break;
                         case "Category": table.AddCell(issue.category.codeDesc); break;
@@ -716,8 +716,8 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
                         case "Summary": result.Append(quote).Append(issue.issueSummary).Append(quote).Append(comma); break;
                         case "Description": result.Append(quote).Append(issue.issueDesc).Append(quote).Append(comma); break;
                         case "Identified By": result.Append(quote).Append(issue.identifiedByUser.userName).Append(quote).Append(comma); break;
-                        case "Identified Date": result.Append(quote).Append(issue.identifiedDate.Value.ToString()).Append(quote).Append(comma); break;
-                        case "Target Resolution Date": result.Append(quote).Append(issue.targetResolutionDate.Value.ToString()).Append(quote).Append(comma); break;
+                        case "Identified Date": result.Append(quote).Append(issue.identifiedDate.ToString()).Append(quote).Append(comma); break;
+                        case "Target Resolution Date": result.Append(quote).Append(issue.targetResolutionDate.ToString()).Append(quote).Append(comma); break;
                         case "Assigned To": result.Append(quote).Append(issue.assignedToUser == null ? string.Empty : issue.assignedToUser.userName).Append(quote).Append(comma); break;
                         case "Assigned Date": result.Append(quote).Append(issue.assignedDate == null ? null : issue.assignedDate.Value.ToString()).Append(quote).Append(comma); break;
                         case "Category": result.Append(quote).Append(issue.category.codeDesc).Append(quote).Append(comma); break;
@@ -768,7 +768,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
                 {
                     switch (colName)
                     {
-                        case "Group": result.Append(quote).Append(issue.grp_name).Append(quote).Append(comma); break;
+                        case "Group": case "Project": case "Client": result.Append(quote).Append(issue.grp_name).Append(quote).Append(comma); break;
                         case "Total Issues": result.Append(quote).Append(issue.total_issues.ToString()).Append(quote).Append(comma); break;
                         case "Total Open": result.Append(quote).Append(issue.total_open.ToString()).Append(quote).Append(comma); break;
                         case "Total Overdue": result.Append(quote).Append(issue.total_overdue.ToString()).Append(quote).Append(comma); break;
@@ -790,9 +790,9 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
                 {
                     switch (colName)
                     {
-                        case "Breakdown": result.Append(quote).Append(issue.breakdown_type).Append(quote).Append(comma); break;
-                        case "Average Type": result.Append(quote).Append(issue.average_type).Append(quote).Append(comma); break;
-                        case "Days": result.Append(quote).Append(issue.average_days).Append(quote).Append(comma); break;
+                        case "Breakdown": case "Priority Group": case "Project Group": result.Append(quote).Append(issue.breakdown_type).Append(quote).Append(comma); break;
+                        case "Average Type": case "Priority": case "Project": case "Client": case "Assignee": result.Append(quote).Append(issue.average_type).Append(quote).Append(comma); break;
+                        case "Days": case "Average Days": result.Append(quote).Append(issue.average_days).Append(quote).Append(comma); break;
                     }
                 }
                 result.Append(Environment.NewLine);
@@ -818,12 +818,12 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
                         case "Status": result.Append(quote).Append(issue.status).Append(quote).Append(comma); break;
                         case "Priority": result.Append(quote).Append(issue.priority).Append(quote).Append(comma); break;
                         case "Category": result.Append(quote).Append(issue.category).Append(quote).Append(comma); break;
-                        case "Identified By": result.Append("," + issue.identified_by + quote).Append(comma); break;
-                        case "Identified On": result.Append("," + issue.identified_on+ quote).Append(comma); break;
-                        case "Escalation Date": result.Append(","+(issue.escalation_date==null ? string.Empty : issue.escalation_date.Value.ToString())).Append(comma); break;
-                        case "Escalated To": result.Append("," + (issue.escalation_level == null ? string.Empty : issue.escalation_level.ToString())).Append(comma); break;
+                        case "Identified By": result.Append(quote + issue.identified_by + quote).Append(comma); break;
+                        case "Identified On": result.Append(quote + issue.identified_on+ quote).Append(comma); break;
+                        case "Escalation Date": result.Append((issue.escalation_date==null ? string.Empty : issue.escalation_date.Value.ToString())).Append(comma); break;
+                        case "Escalated To": result.Append((issue.escalation_level == null ? string.Empty : issue.escalation_level.ToString())).Append(comma); break;
                         case "Rating":
-                        case "Average Rating": result.Append("," + issue.average_rating.ToString() + ","); break;
+                        case "Average Rating": result.Append(issue.average_rating.ToString() + ","); break;
 
                     }
                 }
@@ -845,9 +845,10 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
                         case "Target Resolution Date": result.Append(quote).Append(issue.target_resolution_date.Value.ToString()).Append(quote).Append(comma); break;
                         case "Actual Resolution Date": result.Append(quote).Append(issue.actual_resolution_date == null ? string.Empty : issue.actual_resolution_date.Value.ToString()).Append(quote).Append(comma); break;
                         case "Category": result.Append(quote).Append(issue.category).Append(quote).Append(comma); break;
-                        case "Username": result.Append(quote).Append(issue.user_name).Append(quote).Append(comma); break;
+                        case "Username": case "Assigned To": result.Append(quote).Append(issue.user_name).Append(quote).Append(comma); break;
                         case "Status": result.Append(quote).Append(issue.status).Append(quote).Append(comma); break;
                         case "Priority": result.Append(quote).Append(issue.priority).Append(quote).Append(comma); break;
+                        case "Ticket Type": result.Append(quote).Append(issue.ticket_type).Append(quote).Append(comma); break;
                     }
                 }
                 result.Append(Environment.NewLine);

@@ -435,7 +435,7 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
                  new MySqlParameter("d2", end_date)
                 ).ToList();
 
-            string[] rptHeaders = { "ID", "Summary", "Category", "Target Resolution Date", "Actual Resolution Date", "Status", "Priority", "Ticket Type" };
+            string[] rptHeaders = { "ID", "Summary", "Assigned To", "Category", "Target Resolution Date", "Actual Resolution Date", "Status", "Priority", "Ticket Type" };
             string imgPath = getLogoFile();
             string filename = "Get SLA Compliance by Assignee";
             MemoryStream output = new PrintHelper().printReports<SLAComplianceReportViewModel>(

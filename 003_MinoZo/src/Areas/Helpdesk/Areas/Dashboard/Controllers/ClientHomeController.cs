@@ -14,7 +14,7 @@ using Helpdesk.Domain.Entities.Admin;
 
 namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
 {
-    [OutputCache(Duration = 10, VaryByParam = "*")]    
+    [OutputCache(Duration = 10, VaryByParam = "*", VaryByHeader = "Cookie")]    
     public class ClientHomeController : Helpdesk.WebUI.Controllers.CalvivelBaseController
     {
          [Authorize(Roles = "client")]

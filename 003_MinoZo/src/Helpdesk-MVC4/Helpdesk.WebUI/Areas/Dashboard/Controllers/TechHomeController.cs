@@ -17,7 +17,7 @@ using System.Web.Security;
 
 namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
 {
-    [OutputCache(Duration = 10, VaryByParam = "*")]
+    [OutputCache(Duration = 10, VaryByParam = "*", VaryByHeader = "Cookie")]
     [Authorize(Roles = "technician, manager, admin")]
     public class TechHomeController : CalvivelBaseController
     {
@@ -46,7 +46,7 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
             foreach (var inc in Issues)
             {
                 jsonData.Add(new object[] { inc.ID, 
-												(inc.issueSummary.Length>50 ? inc.issueSummary.Substring(0,50):inc.issueSummary)+"...", 
+												(inc.issueSummary.Length>50 ? inc.issueSummary.Substring(0,50)+"...":inc.issueSummary), 
                                                 inc.assignedTo, 
                                                 inc.identifiedDate.ToShortDateString()
                                            });
@@ -71,7 +71,7 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
             foreach (var inc in Issues)
             {
                 jsonData.Add(new object[] { inc.ID, 
-												(inc.issueSummary.Length>50 ? inc.issueSummary.Substring(0,50):inc.issueSummary)+"...", 
+												(inc.issueSummary.Length>50 ? inc.issueSummary.Substring(0,50)+"...":inc.issueSummary), 
                                                 inc.assignedTo, 
                                                 inc.identifiedDate.ToShortDateString()
                                            });
@@ -93,7 +93,7 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
             foreach (var inc in Issues)
             {
                 jsonData.Add(new object[] { inc.ID, 
-												(inc.issueSummary.Length>50 ? inc.issueSummary.Substring(0,50):inc.issueSummary)+"...", 
+												(inc.issueSummary.Length>50 ? inc.issueSummary.Substring(0,50)+"...":inc.issueSummary), 
                                                 inc.identifiedDate.ToShortDateString(),
                                                 inc.status
                                            });
@@ -247,7 +247,7 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
             foreach (var inc in tasks)
             {
                 jsonData.Add(new object[] { inc.ID, 
-												(inc.issueSummary.Length>50 ? inc.issueSummary.Substring(0,50):inc.issueSummary)+"...", 
+												(inc.issueSummary.Length>50 ? inc.issueSummary.Substring(0,50)+"...":inc.issueSummary), 
                                                 inc.targetResolutionDate.ToShortDateString(), 
                                                 inc.identifiedDate.ToShortDateString(), 
                                                 inc.assignedTo
@@ -274,7 +274,7 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
             foreach (var inc in tasks)
             {
                 jsonData.Add(new object[] { inc.ID, 
-												(inc.issueSummary.Length>50 ? inc.issueSummary.Substring(0,50):inc.issueSummary)+"...", 
+												(inc.issueSummary.Length>50 ? inc.issueSummary.Substring(0,50)+"...":inc.issueSummary), 
                                                 inc.assignedTo, 
                                                 inc.identifiedDate.ToShortDateString()
                                            });
@@ -299,7 +299,7 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
             foreach (var inc in tasks)
             {
                 jsonData.Add(new object[] { inc.ID, 
-												(inc.issueSummary.Length>50 ? inc.issueSummary.Substring(0,50):inc.issueSummary)+"...", 
+												(inc.issueSummary.Length>50 ? inc.issueSummary.Substring(0,50)+"...":inc.issueSummary), 
                                                 inc.targetResolutionDate.ToShortDateString(), 
                                                 inc.assignedTo,
                                                 inc.identifiedDate.ToShortDateString()
@@ -322,7 +322,7 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
             foreach (var inc in tasks)
             {
                 jsonData.Add(new object[] { inc.ID, 
-												(inc.issueSummary.Length>50 ? inc.issueSummary.Substring(0,50):inc.issueSummary)+"...", 
+												(inc.issueSummary.Length>50 ? inc.issueSummary.Substring(0,50)+"...":inc.issueSummary), 
                                                 inc.assignedTo, 
                                                 inc.identifiedDate.ToShortDateString()
                                            });
@@ -344,7 +344,7 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
             foreach (var inc in tasks)
             {
                 jsonData.Add(new object[] { inc.ID, 
-												(inc.issueSummary.Length>50 ? inc.issueSummary.Substring(0,50):inc.issueSummary)+"...", 
+												(inc.issueSummary.Length>50 ? inc.issueSummary.Substring(0,50)+"...":inc.issueSummary), 
                                                 inc.targetResolutionDate.ToShortDateString(), 
                                                 inc.assignedTo,
                                                 inc.identifiedDate.ToShortDateString()
@@ -411,7 +411,7 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
             db.Database.ExecuteSqlCommand("CALL SetUserDashboardReportDisplay(@username, @reportName)",
                                     username, new MySqlParameter("reportName", reportName));
 
-            return View();
+            return new EmptyResult();
         }
 
         private ActionResult NewDashboardReport()
