@@ -18,6 +18,7 @@ if [ -n "$missing" ]; then
 fi
 
 bash tools/db.sh
+bash tools/mailbox.sh
 dotnet build 003_MinoZo/src/Helpdesk.WebUI.csproj
 (cd "$web" && npm install --no-audit --no-fund)
 

@@ -12,6 +12,8 @@ namespace Helpdesk.WebUI
     /// </summary>
     public class MvcApplication : System.Web.HttpApplication
     {
+        private static System.Threading.Timer mailReader;
+
         protected void Application_Start()
         {
             log4net.Config.XmlConfigurator.Configure();
@@ -27,6 +29,8 @@ namespace Helpdesk.WebUI
             WebSecurity.InitializeDatabaseConnection("MinoZoDB", "t_user", "userId", "userName", autoCreateTables: false);
             AuthConfig.RegisterAuth();
             CustomizationLoader.LoadCustomizationsFromDB();
+            int interval = int.Parse(System.Configuration.ConfigurationManager.AppSettings["imapInterval"]) * 1000;
+            mailReader = new System.Threading.Timer(state => new EmailIntegration.ProcessEmail().ReadEmail(), null, interval, interval);
         }
     }
 }

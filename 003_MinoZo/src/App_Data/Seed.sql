@@ -98,7 +98,7 @@ INSERT INTO t_customizations (ID, theme, analytics_code, support_url, password_e
                               support_team_name, forum_name, copyright_info, add_register_link, default_client_id, email_admin_on_error,
                               display_custom_fields_to_client, default_ticket_rating_field, display_all_tickets_to_tech) VALUES
   (1, 'body{background-color:#ffffff;}body{color:#222222;}.site-header{background-color:#e8eef5;}a{color:#1a5fa8;}', NULL,
-   'http://127.0.0.1:8080/', 30, 50, 'support@minozo.local', 'MinoZo Support', 'MinoZo Forums', 'MinoZo helpdesk', 0, 1, 0, 1,
+   'http://127.0.0.1:8080/', 30, 50, 'support@minozo.test', 'MinoZo Support', 'MinoZo Forums', 'MinoZo helpdesk', 0, 1, 0, 1,
    'How would you rate the handling of this ticket?', 1);
 INSERT INTO lt_logo (ID, logo_file, file_desc, file_name, mimetype) VALUES
   (1, X'89504E470D0A1A0A0000000D49484452000000A0000000280802000000F64E66CF0000006A4944415478DAEDDB310D00201004C1D78139ECBD342A3A7A1C503E814CB20A6EEA8B31973E2E4C0058800558805502DC7AEAD10003060C58800558800558800103062CC0022CC0022CC0800103166001166001166001060C18B0000BB06E02CBBB50800558800558C7363FC4E597AD88072D0000000049454E44AE426082',
@@ -251,3 +251,7 @@ INSERT INTO t_templates (template_name, template_summary, template_desc, status_
                          sub_category_id, service_type_id, assigned_to, ticket_type) VALUES
   ('Printer jam', 'Printer jammed', 'The printer reports a paper jam.', 1, 3, 3, 3, 1, 2, 1, NULL, 1),
   ('New laptop', 'New laptop request', 'Please provide a laptop.', 1, 2, 2, 2, 1, 4, 4, NULL, 2);
+
+-- A forum and a FAQ category, so the Forums and FAQ pages have somewhere to ask and answer on a fresh start
+INSERT IGNORE INTO lt_forum_category (ID, forum_name, forum_desc) VALUES (1, 'General', 'Questions about anything else');
+INSERT IGNORE INTO t_faq_category (ID, category_desc) VALUES (1, 'General questions');

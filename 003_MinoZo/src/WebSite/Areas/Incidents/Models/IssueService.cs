@@ -131,7 +131,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
                 else
                 {
                     log.Debug("In IssueService.CreateIssues. User not found and not using AD. So creating user in the local database");
-                    WebSecurity.CreateUserAndAccount(email, "password", new { userName = email, clientId = 1, userType = 1, activeUser = true }, false);
+                    WebSecurity.CreateUserAndAccount(email, "password", new { userName = email, email, clientId = 1, userType = 1, activeUser = true }, false);
                     Roles.AddUserToRole(email, "client");
                     log.Debug("In IssueService.CreateIssues. User created and assigned role 'client'");
                 }
@@ -153,7 +153,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
             //identify if issue number is in subject line signifying existing ticket
             if (subject.IndexOf("[Ticket",StringComparison.OrdinalIgnoreCase) >= 0)
             {
-                int pos = subject.IndexOf("[Ticket") + 8;
+                int pos = subject.IndexOf("[Ticket", StringComparison.OrdinalIgnoreCase) + 8;
                 int len = subject.IndexOf("]") - pos;
                 int ticketNo = int.Parse(subject.Substring(pos, len));
                 log.Debug("In IssueService.CreateIssues. Existing ticket, so adding as a progress information. Ticket ID = " + ticketNo);
@@ -163,7 +163,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
                 var theComment = new IssueProgress
                 {
                     issueId = issueTicket.ID,
-                    commentBy = issueTicket.modifiedBy.Value,
+                    commentBy = user.userId,
                     commentByUsername = user.userName,
                     commentedOn = DateTime.Now,
                     progressComments = newComment
@@ -199,25 +199,25 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
                     urgencyId = int.Parse(cSettings.FirstOrDefault(cs => cs.setting.codeName == "DEFAULT_URGENCY").settingValue),
                     priorityId = int.Parse(cSettings.FirstOrDefault(cs => cs.setting.codeName == "DEFAULT_PRIORITY").settingValue),
                     relatedProject = 1, //default
-                    clientId = 1,
+                    clientId = user.clientId,
                     serviceTypeId = 1,
                     categoryId = 1,
                     subCategoryId = 2,
                     ticketTypeId = db.ticketTypes.FirstOrDefault(tt => tt.codeDesc == "Incident").ID, //default ticket type, 
                     rating = 0,
                     totalRaters = 0,
-                    averageRating = (decimal)0.0
-                    
+                    averageRating = (decimal)0.0,
+                    attachments = new List<Domain.Entities.Issues.Attachment>()
                 };
                 //use 'admin' as default for created
                 var adminUser = db.user.FirstOrDefault(u => u.userName == "admin");
                 issueTicket.createdBy = adminUser.userId;
 
                 //calculate target resolution date based on SLA
-                var sla = db.sla.FirstOrDefault(s => s.clientId == user.clientId && s.priorityId == 1);
+                var sla = db.sla.FirstOrDefault(s => s.clientId == user.clientId && s.priorityId == issueTicket.priorityId);
                 if (sla == null)
                 {
-                    sla = db.sla.FirstOrDefault(s => s.clientId == 1 && s.priorityId == 1);
+                    sla = db.sla.FirstOrDefault(s => s.clientId == 1 && s.priorityId == issueTicket.priorityId);
                 }
                 issueTicket.targetResolutionDate = (sla.slaPeriodType == 1) ? date.AddHours(sla.period) : date.AddDays(sla.period);
                 db.issues.Add(issueTicket);
