@@ -15,6 +15,7 @@ if [ -n "$missing" ]; then
 fi
 
 bash tools/db.sh --reload
+bash tools/ldap.sh
 
 dotnet build MinoZo.sln
 bash start.sh

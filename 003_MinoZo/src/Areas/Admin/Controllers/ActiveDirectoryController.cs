@@ -53,7 +53,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
                             {
                                 // create the container ( OU or DC=... ) for performing the search
                                 const string filter = "(&(objectClass=user)(objectCategory=person))";
-                                using (var searcher = new DirectorySearcher(containerEntry, filter, new[] { "samAccountMame", "mail", "givenName", "sn", "displayName", "userPrincipalName", "memberOf" }))
+                                using (var searcher = new DirectorySearcher(containerEntry, filter, new[] { "samAccountName", "mail", "givenName", "sn", "displayName", "userPrincipalName", "memberOf" }))
                                 {
                                     // include referrals
                                     searcher.ReferralChasing = ReferralChasingOption.All;
@@ -179,7 +179,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
                 {
                     CalvivelBaseController.log.Error("Error encountered when uploading Active Directory Users ", ex);
 
-                    return View("UploadActiveDirectoryError", ex.Message);
+                    return View("UploadActiveDirectoryError", (object)ex.Message);
                 }
             }
             else
