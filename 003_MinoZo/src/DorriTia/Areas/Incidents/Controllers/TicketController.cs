@@ -22,7 +22,7 @@ using Helpdesk.WebUI.Areas.Incidents.Models;
 namespace Helpdesk.WebUI.Areas.Incidents.Controllers
 {
     [Authorize(Roles="manager, client, technician")]
-    [OutputCache(Duration = 5, VaryByParam = "*")]
+    [OutputCache(Duration = 5, VaryByParam = "*", VaryByHeader = "Cookie")]
     public class TicketController : CalvivelBaseController
     {
         public ActionResult Index()

@@ -24,7 +24,7 @@ using System.Configuration;
 namespace Helpdesk.WebUI.Areas.ServiceRequests.Controllers
 {
     [Authorize(Roles="manager, client, technician")]
-    [OutputCache(Duration=5, VaryByParam="*")]
+    [OutputCache(Duration=5, VaryByParam="*", VaryByHeader="Cookie")]
     public class RequestController : CalvivelBaseController
     {
         public ActionResult Index()

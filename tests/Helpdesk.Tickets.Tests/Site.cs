@@ -1,0 +1,167 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text.RegularExpressions;
+using System.Web.Script.Serialization;
+using Helpdesk.WebUI.Http.Tests;
+using MySql.Data.MySqlClient;
+using Xunit;
+
+namespace Helpdesk.Tickets.Tests
+{
+    /// <summary>
+    /// A signed-in user of the app started as start.sh starts it (WebApp): posts the forms as the pages render them,
+    /// with the cookies of one browser and no automatic redirects.
+    /// </summary>
+    public sealed class Session : IDisposable
+    {
+        private readonly HttpClient client;
+
+        public Session(string user)
+        {
+            WebApp.EnsureStarted();
+            client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, CookieContainer = new CookieContainer() })
+            { BaseAddress = WebApp.Root, Timeout = TimeSpan.FromMinutes(3) };
+            Post("Account/Login", "userName", user, "password", user + "123");
+        }
+
+        public HttpResponseMessage Get(string path)
+        {
+            // a fresh query string, as jqGrid's nd and jQuery's cache buster do, so no page another user fetched is served
+            return client.GetAsync(path + (path.Contains("?") ? "&" : "?") + "nd=" + DateTime.Now.Ticks).Result;
+        }
+
+        public HttpResponseMessage Post(string path, params string[] nameValues)
+        {
+            var form = new List<KeyValuePair<string, string>>();
+            for (int i = 0; i + 1 < nameValues.Length; i += 2)
+                form.Add(new KeyValuePair<string, string>(nameValues[i], nameValues[i + 1]));
+            return client.PostAsync(path, new FormUrlEncodedContent(form)).Result;
+        }
+
+        public HttpResponseMessage PostMultipart(string path, IEnumerable<KeyValuePair<string, string>> form, string fileName = null, byte[] file = null)
+        {
+            var content = new MultipartFormDataContent();
+            foreach (var f in form) content.Add(new StringContent(f.Value), f.Key);
+            if (fileName != null)
+            {
+                var part = new ByteArrayContent(file);
+                part.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("text/plain");
+                content.Add(part, "file1", fileName);
+            }
+            return client.PostAsync(path, content).Result;
+        }
+
+        public string Text(string path) { return Site.Text(Get(path)); }
+
+        public Dictionary<string, object> Json(string path, params string[] nameValues)
+        {
+            return new JavaScriptSerializer().Deserialize<Dictionary<string, object>>(Site.Text(Post(path, nameValues)));
+        }
+
+        public void Dispose() { client.Dispose(); }
+    }
+
+    public static class Site
+    {
+        public static readonly string Web = Environment.GetEnvironmentVariable("MINOZO_WEB") ?? FindWebRoot();
+        public const string ConnectionString = "server=127.0.0.1;port=3306;database=minozo;uid=minozo;pwd=minozo;SslMode=None";
+
+        private static string FindWebRoot()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (dir != null && !File.Exists(Path.Combine(dir, "start.sh"))) dir = Path.GetDirectoryName(dir.TrimEnd('/'));
+            return Path.Combine(dir ?? ".", "003_MinoZo", "src");
+        }
+
+        public static string Unique(string word) { return word + Guid.NewGuid().ToString("N").Substring(0, 10); }
+
+        public static string Text(HttpResponseMessage r) { return r.Content.ReadAsStringAsync().Result; }
+
+        public static string Location(HttpResponseMessage r)
+        {
+            Assert.True((int)r.StatusCode >= 300 && (int)r.StatusCode < 400, "expected a redirect, got " + r.StatusCode + ": " + Text(r));
+            return new Uri(WebApp.Root, r.Headers.Location).AbsolutePath;
+        }
+
+        /// <summary>What the browser posts for the form with this action: inputs, checked boxes, textareas, selected options.</summary>
+        public static List<KeyValuePair<string, string>> Form(string html, string action)
+        {
+            Match form = Regex.Match(html, "<form action=\"" + Regex.Escape(action) + "\"[^>]*>(.*?)</form>", RegexOptions.Singleline);
+            Assert.True(form.Success, "no form posting to " + action);
+            string body = form.Groups[1].Value;
+            var fields = new List<KeyValuePair<string, string>>();
+            string pattern = "<(input)\\b([^>]*)>()|<(textarea|select)\\b([^>]*)>(.*?)</\\4>";
+            foreach (Match m in Regex.Matches(body, pattern, RegexOptions.Singleline))
+            {
+                string tag = m.Groups[1].Value + m.Groups[4].Value, attrs = m.Groups[2].Value + m.Groups[5].Value, inner = m.Groups[6].Value;
+                var a = Regex.Matches(attrs, "([\\w.-]+)=\"([^\"]*)\"").Cast<Match>().ToDictionary(x => x.Groups[1].Value, x => WebUtility.HtmlDecode(x.Groups[2].Value));
+                string name, type, value;
+                if (!a.TryGetValue("name", out name)) continue;
+                a.TryGetValue("type", out type);
+                if (type == "file" || (type == "checkbox" && !attrs.Contains("checked"))) continue;
+                if (tag == "textarea") value = WebUtility.HtmlDecode(inner).TrimStart('\r', '\n');
+                else if (tag == "select")
+                {
+                    var options = Regex.Matches(inner, "<option( selected=\"selected\")? value=\"([^\"]*)\"").Cast<Match>().ToList();
+                    var chosen = options.FirstOrDefault(o => o.Groups[1].Success) ?? options.FirstOrDefault();
+                    value = chosen == null ? "" : WebUtility.HtmlDecode(chosen.Groups[2].Value);
+                }
+                else a.TryGetValue("value", out value);
+                fields.Add(new KeyValuePair<string, string>(name, value ?? ""));
+            }
+            return fields;
+        }
+
+        public static void Set(List<KeyValuePair<string, string>> form, string name, string value)
+        {
+            form.RemoveAll(f => f.Key == name);
+            form.Add(new KeyValuePair<string, string>(name, value));
+        }
+
+        /// <summary>Fills the Create form of the area as rendered and posts it; returns the new ticket's id.</summary>
+        public static int Create(Session s, string area, string ctl, string summary, Action<List<KeyValuePair<string, string>>> fill = null, string fileName = null, byte[] file = null)
+        {
+            var form = Form(s.Text(area + "/" + ctl + "/Create"), "/" + area + "/" + ctl + "/Create");
+            Set(form, "issue.issueSummary", summary);
+            if (fill != null) fill(form);
+            Assert.Equal("/" + area + "/" + ctl, Location(s.PostMultipart(area + "/" + ctl + "/Create", form, fileName, file)));
+            return Convert.ToInt32(Scalar("SELECT ID FROM t_issues WHERE issue_summary = @p0", summary));
+        }
+
+        /// <summary>The grid's rows as jqGrid asks for them, searching issueSummary for the text.</summary>
+        public static Dictionary<string, object> Grid(Session s, string area, string ctl, string contains, string sidx = "ID", string sord = "desc", int page = 1, int rows = 10)
+        {
+            string filters = "{\"groupOp\":\"AND\",\"rules\":[{\"field\":\"issueSummary\",\"op\":\"cn\",\"data\":\"" + contains + "\"}]}";
+            return s.Json(area + "/" + ctl + "/IssueGrid", "_search", "true", "rows", rows.ToString(),
+                "page", page.ToString(), "sidx", sidx, "sord", sord, "filters", filters);
+        }
+
+        public static List<string> Cells(Dictionary<string, object> grid, int cell)
+        {
+            return ((System.Collections.ArrayList)grid["rows"]).Cast<Dictionary<string, object>>().Select(r => (string)((System.Collections.ArrayList)r["cell"])[cell]).ToList();
+        }
+
+        public static object Scalar(string sql, params object[] args)
+        {
+            using (var c = new MySqlConnection(ConnectionString))
+            using (var cmd = new MySqlCommand(sql, c))
+            {
+                for (int i = 0; i < args.Length; i++) cmd.Parameters.AddWithValue("p" + i, args[i]);
+                c.Open();
+                return cmd.ExecuteScalar();
+            }
+        }
+
+        /// <summary>The mails in the pickup directory that mention the text: "To: ...\nSubject: ..." each.</summary>
+        public static List<string> Mails(string text)
+        {
+            string dir = Path.Combine(Web, "App_Data", "Mail");
+            return Directory.GetFiles(dir, "*.eml").Select(File.ReadAllText).Where(m => m.Contains(text))
+                .Select(m => string.Join("\n", m.Split('\n').Where(l => l.StartsWith("To:") || l.StartsWith("Subject:")).Select(l => l.Trim()))).ToList();
+        }
+    }
+}
