@@ -39,7 +39,7 @@ INSERT IGNORE INTO lt_ticket_type (ID, code_desc) VALUES (1, 'Incident'), (2, 'S
 INSERT INTO lt_resolution_code (ID, code_desc) VALUES
   (1, 'Fixed'), (2, 'Workaround provided'), (3, 'Duplicate'), (4, 'Cannot reproduce'), (5, 'User training');
 INSERT INTO lt_assignment_type (ID, code_desc) VALUES (1, 'Round Robin'), (2, 'Load Balanced');
-INSERT INTO lt_survey_option_types (ID, code_desc) VALUES (1, 'Radio'), (2, 'Checkbox'), (3, 'Text');
+INSERT INTO lt_survey_option_types (ID, code_desc) VALUES (1, 'RadioButton'), (2, 'Checkbox'), (3, 'Text');
 
 -- SLAs of client 1 per priority (sla_period_type: 0 minute, 1 hour, 2 day, 3 month), working time, archiving
 INSERT INTO t_sla (ID, sla_name, Subcategory_id, category_id, urgency_id, priority_id, client_id, project_id, sla_period_type, sla_period) VALUES

@@ -19,7 +19,7 @@ using Helpdesk.WebUI.Areas.Admin.Models;
 
 namespace Helpdesk.WebUI.Areas.KB.Controllers
 {
-    [OutputCache(Duration=10, VaryByParam="*")]
+    [OutputCache(Duration=10, VaryByParam="*", VaryByHeader="Cookie")]
     public class KnowledgeBaseController : CalvivelBaseController
     {
         /// <summary>

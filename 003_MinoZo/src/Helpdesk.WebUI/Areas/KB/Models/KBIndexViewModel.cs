@@ -60,7 +60,7 @@ namespace Helpdesk.WebUI.Areas.KB.Models
                         id = c.ID,
                         parentId = c.parentID,
                         categoryName = c.codeDesc,
-                        count = c.kbArticles.Where(kb => kb.endUserKB == true && isClient || !isClient).Count()
+                        count = context.knowledgeBase.Where(kb => kb.categoryId == c.ID || kb.subCategoryId == c.ID).Where(kb => kb.endUserKB == true && isClient || !isClient).Count()
                     }
                 )
                 .OrderBy(c => c.parentId.HasValue ? c.parentId : c.id)

@@ -48,7 +48,7 @@ namespace Helpdesk.WebUI.Areas.KB.Models
                                 id = c.ID,
                                 parentId = c.parentID,
                                 categoryName = c.codeDesc,
-                                count = c.kbArticles.Where(k => (k.endUserKB == true && isClient) || (!isClient)).Count()
+                                count = zu.knowledgeBase.Where(k => k.categoryId == c.ID || k.subCategoryId == c.ID).Where(k => (k.endUserKB == true && isClient) || (!isClient)).Count()
                             })
                             .OrderBy(c => c.parentId.HasValue ? c.parentId : c.id)
                             .ThenBy(c => c.id)
