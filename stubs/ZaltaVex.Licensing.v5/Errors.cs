@@ -10,8 +10,6 @@ using System.Security.Permissions;
 namespace ZaltaVex.Licensing.v5 {
 	public enum ErrorSeverity {
 		Debug,
-		Information,
-		Warning,
 		Error,
 		Fatal
 	}

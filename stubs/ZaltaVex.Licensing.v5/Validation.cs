@@ -18,7 +18,6 @@ namespace ZaltaVex.Licensing.v5 {
 	}
 
 	public enum FormResult {
-		None,
 		OK,
 		Cancel,
 		Failure,
@@ -214,7 +213,6 @@ namespace ZaltaVex.Licensing.v5 {
 	public class AsyncValidationRequest {
 		private readonly ManualResetEvent _done = new ManualResetEvent(false);
 		private ValidationResult _result = ValidationResult.Invalid;
-		private Exception _error;
 
 		public AsyncValidationRequest(AsyncValidationHandler handler, SecureLicenseContext context, bool reportError, object[] args, EventHandler completedHandler) {
 			if (handler == null) {
@@ -225,7 +223,6 @@ namespace ZaltaVex.Licensing.v5 {
 					this._result = handler(context, reportError, args);
 				}
 				catch (Exception e) {
-					this._error = e;
 					if (reportError && context != null) {
 						context.ReportError("E_ValidationFailed", this, e, ErrorSeverity.Error);
 					}
@@ -235,14 +232,6 @@ namespace ZaltaVex.Licensing.v5 {
 					completedHandler(this, EventArgs.Empty);
 				}
 			});
-		}
-
-		public bool IsCompleted {
-			get { return this._done.WaitOne(0); }
-		}
-
-		public Exception Error {
-			get { return this._error; }
 		}
 
 		/// <summary>

@@ -135,7 +135,7 @@ namespace ZaltaVex.Licensing.Nlm.v5
             if (Thread.CurrentThread.GetApartmentState() != ApartmentState.STA)
             {
                 // Force that the event handlers are ran in a STA thread
-                Thread t = new Thread(() => this.OnLostConnection(e)) { Name = "NetworkLicenseClient.OnLostConnection", IsBackground = true };
+                Thread t = new Thread(() => { if (this.LostConnection != null) { this.LostConnection(this, e); } }) { Name = "NetworkLicenseClient.OnLostConnection", IsBackground = true };
                 t.SetApartmentState(ApartmentState.STA);
                 t.Start();
                 t.Join();

@@ -16,7 +16,7 @@ namespace ZaltaVex.Licensing.Nlm.v5 {
 		private Thread _responseMonitorThread;
 		private int _pendingDiscoveries;
 		private readonly ManualResetEvent _stop = new ManualResetEvent(false);
-		private readonly ManualResetEvent _stopped = new ManualResetEvent(false);
+		private readonly ManualResetEvent _stopped = new ManualResetEvent(true);
 
 		/// <summary>
 		/// Initializes a new instance of the <see cref="NetworkLicenseDiscoverer"/> class to search for network license endpoints.
@@ -227,7 +227,15 @@ namespace ZaltaVex.Licensing.Nlm.v5 {
 					this.QueueHostNameForDiscovery("localhost");
 
 					try {
-						int returnCode = NetServerEnum(null, 101, ref buffer, -1, out entriesRead, out totalEntries, -1, null, IntPtr.Zero);
+						int returnCode;
+						try {
+							returnCode = NetServerEnum(null, 101, ref buffer, -1, out entriesRead, out totalEntries, -1, null, IntPtr.Zero);
+						}
+						catch (DllNotFoundException) {
+							// netapi32 is Windows only (not under Mono on Linux): only localhost is queried.
+							returnCode = -1;
+							entriesRead = 0;
+						}
 
 						// Just ignore the results this iteration if for some reason it's an error.
 						if (returnCode != 0 || buffer == IntPtr.Zero) {

@@ -60,7 +60,7 @@ namespace ZaltaVex.Licensing.Nlm.v5 {
 					return;
 				}
 
-				if (this._defaultPort < 1 || this._defaultPort > 65535) {
+				if (value < 1 || value > 65535) {
 					throw new NetworkLicenseException("E_InvalidPort");
 				}
 

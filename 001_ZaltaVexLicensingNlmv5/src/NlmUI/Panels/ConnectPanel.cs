@@ -126,7 +126,7 @@ namespace ZaltaVex.Licensing.Nlm.v5
 
                 if (!Int32.TryParse(port, out portNumber))
                 {
-                    this.ShowMessageBox(SR.GetString("UI_FieldRequiredNotice", SR.GetString("UI_Name")), null, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    this.ShowMessageBox(SR.GetString("UI_FieldRequiredNotice", SR.GetString("UI_Port")), null, MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;
                 }
             }
@@ -267,7 +267,7 @@ namespace ZaltaVex.Licensing.Nlm.v5
                 if (this.IsHandleCreated)
                     this.Invoke(new MethodInvoker(delegate { _connect.Enabled = true; }));
                 else
-                    _connect.Enabled = false;
+                    _connect.Enabled = true;
             }
             
         }

@@ -57,7 +57,7 @@ namespace ZaltaVex.Licensing.Nlm.v5
         {
             get
             {
-                if (this.Limit != null && this.Limit.CheckedOutUntil > DateTime.Now)
+                if (this.Limit != null && this.Limit.CheckedOutUntil > DateTime.UtcNow)
                     return true;
                 return _client != null && _client.HasLicense;
             }

@@ -15,7 +15,7 @@ namespace ZaltaVex.Licensing.Nlm.v5 {
 				this.AssertNotReadOnly();
 				if (this._defaultPort == value) { return; }
 
-				if (this._defaultPort < 1 || this._defaultPort > 65535) { throw new NetworkLicenseException("E_InvalidPort"); }
+				if (value < 1 || value > 65535) { throw new NetworkLicenseException("E_InvalidPort"); }
 
 				this._defaultPort = value;
 				this.OnChanged("DefaultPort");
