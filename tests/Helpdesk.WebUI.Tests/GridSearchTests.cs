@@ -54,6 +54,21 @@ namespace Helpdesk.WebUI.Tests
         }
 
         [Fact]
+        public void ComparisonOnANullableNumberColumn()
+        {
+            var groups = new List<PersonnelGroup>
+            {
+                new PersonnelGroup { ID = 1, costPerDay = 100m },
+                new PersonnelGroup { ID = 2, costPerDay = 250m },
+                new PersonnelGroup { ID = 3 }
+            }.AsQueryable();
+
+            var result = groups.SetWhereAndOrder(Filter("AND", Rule("costPerDay", "ge", "200")), true, "ID", "asc");
+
+            Assert.Equal(new[] { 2 }, result.Select(g => g.ID).ToArray());
+        }
+
+        [Fact]
         public void ContainsMatchesPartOfTheText()
         {
             var result = Projects().SetWhereAndOrder(Filter("AND", Rule("projectName", "cn", "Pay")), true, "ID", "asc");

@@ -72,7 +72,7 @@ namespace Helpdesk.WebUI.Models.SearchGrid
             }
             else
             {
-                constant = Expression.Constant(Convert.ChangeType(value, memberAccess.Type));
+                constant = Expression.Constant(Convert.ChangeType(value, Nullable.GetUnderlyingType(memberAccess.Type) ?? memberAccess.Type), memberAccess.Type);
             }
 
             Expression myConstraint = null;
