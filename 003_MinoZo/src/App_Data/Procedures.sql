@@ -15,6 +15,13 @@ CREATE FUNCTION is_work_day(p_day DATE) RETURNS BOOLEAN READS SQL DATA
 RETURN NOT EXISTS (SELECT 1 FROM lt_weekend WHERE weekendDay = WEEKDAY(p_day) + 1)
    AND NOT EXISTS (SELECT 1 FROM lt_holiday WHERE DATE(`date`) = p_day) //
 
+-- Whether a dashboard report whose role_name lists roles (empty: everyone) is for the user
+DROP FUNCTION IF EXISTS report_for_user //
+CREATE FUNCTION report_for_user(p_userId INT, p_roles VARCHAR(100)) RETURNS BOOLEAN READS SQL DATA
+RETURN COALESCE(p_roles, '') = ''
+    OR EXISTS (SELECT 1 FROM webpages_UsersInRoles ur JOIN webpages_roles ro ON ro.roleid = ur.roleId
+                WHERE ur.userId = p_userId AND FIND_IN_SET(ro.rolename, REPLACE(p_roles, ' ', ''))) //
+
 -- Tickets with the names the reports print
 CREATE OR REPLACE VIEW v_ticket AS
 SELECT i.ID, i.issue_summary, tt.code_desc AS ticket_type,
@@ -69,8 +76,8 @@ BEGIN
   DECLARE v_cycle, v_served VARCHAR(36);
   DECLARE v_email, v_subject, v_body LONGTEXT;
 
-  SELECT a.ID, a.current_cycle_id, d.ID, d.technician_id, d.curr_cycle_id
-    INTO v_assign, v_cycle, v_detail, v_tech, v_served
+  SELECT a.ID, a.current_cycle_id, d.ID, d.technician_id, d.curr_cycle_id, u.email, i.client_id
+    INTO v_assign, v_cycle, v_detail, v_tech, v_served, v_email, v_client
     FROM t_issues i
     JOIN t_auto_assign a ON a.category_id = i.category_id AND a.is_enabled
     JOIN t_assign_details d ON d.parent_assign_id = a.ID AND d.available
@@ -86,11 +93,9 @@ BEGIN
       UPDATE t_auto_assign SET current_cycle_id = v_cycle WHERE ID = v_assign;
     END IF;
     UPDATE t_assign_details SET curr_cycle_id = v_cycle WHERE ID = v_detail;
-    UPDATE t_assign_details SET no_of_tickets = no_of_tickets + 1 WHERE technician_id = v_tech;
+    CALL UpdateTicketsAssigned(v_tech, 1, 0);
     UPDATE t_issues SET assigned_to = v_tech, assigned_date = NOW() WHERE ID = p_ticketID;
 
-    SELECT u.email, i.client_id INTO v_email, v_client
-      FROM t_issues i JOIN t_user u ON u.userId = v_tech WHERE i.ID = p_ticketID;
     SELECT n.summary, n.detail INTO v_subject, v_body
       FROM lt_client_settings cs
       JOIN lt_settings s ON s.ID = cs.setting_id AND s.code_name = 'NOTIF_ASSIGN_TECH'
@@ -127,6 +132,7 @@ CREATE PROCEDURE EscalateIssueById(p_issueId INT, p_currUser VARCHAR(100))
 BEGIN
   DECLARE v_level, v_to, v_old, v_user INT;
   DECLARE v_to_name VARCHAR(100);
+  DECLARE v_note TEXT;
 
   SELECT e.esc_level, e.escalate_to_ID, i.assigned_to INTO v_level, v_to, v_old
     FROM t_issues i
@@ -141,17 +147,16 @@ BEGIN
   IF v_level IS NOT NULL THEN
     SELECT userName INTO v_to_name FROM t_user WHERE userId = v_to;
     SELECT userId INTO v_user FROM t_user WHERE userName = p_currUser LIMIT 1;
+    SET v_note = CONCAT('Ticket escalated to level ', v_level, ' and assigned to ', COALESCE(v_to_name, ''));
     UPDATE t_issues
        SET escalation_level = v_level, assigned_to = v_to, assigned_date = NOW(),
            modified_on = NOW(), modified_by = COALESCE(v_user, modified_by),
            history_info = CONCAT(COALESCE(history_info, ''), '\n Comment added by System on : ',
                                  DATE_FORMAT(NOW(), '%c/%e/%Y %l:%i %p'),
-                                 ' \n Ticket escalated to level ', v_level, ' and assigned to ', COALESCE(v_to_name, ''),
-                                 ' by ', p_currUser)
+                                 ' \n ', v_note, ' by ', p_currUser)
      WHERE ID = p_issueId;
     INSERT INTO t_issue_progress (comments, issue_id, comment_by_userid, comment_by_username, commented_on)
-    VALUES (CONCAT('Ticket escalated to level ', v_level, ' and assigned to ', COALESCE(v_to_name, '')),
-            p_issueId, v_user, p_currUser, NOW());
+    VALUES (v_note, p_issueId, v_user, p_currUser, NOW());
     IF v_old IS NULL OR v_old <> v_to THEN
       CALL UpdateTicketsAssigned(v_to, 1, COALESCE(v_old, 0));
     END IF;
@@ -353,10 +358,7 @@ BEGIN
          COALESCE(ud.displayed, r.default_report) AS displayed,
          r.ticket_type AS ticketType, r.method_name AS methodName
     FROM t_user u
-    JOIN lt_dashbrd_rpts r
-      ON COALESCE(r.role_name, '') = ''
-      OR EXISTS (SELECT 1 FROM webpages_UsersInRoles ur JOIN webpages_roles ro ON ro.roleid = ur.roleId
-                  WHERE ur.userId = u.userId AND FIND_IN_SET(ro.rolename, REPLACE(r.role_name, ' ', '')))
+    JOIN lt_dashbrd_rpts r ON report_for_user(u.userId, r.role_name)
     LEFT JOIN t_user_dashboard_reports ud
       ON ud.ID = (SELECT MAX(x.ID) FROM t_user_dashboard_reports x WHERE x.userid = u.userId AND x.report_id = r.ID)
     LEFT JOIN lt_report_type rt ON rt.ID = COALESCE(ud.report_type_id, r.report_type_id)
@@ -390,9 +392,7 @@ BEGIN
   SELECT u.userId, r.ID, r.report_type_id, 0
     FROM t_user u JOIN lt_dashbrd_rpts r ON r.report_name = p_reportName OR r.method_name = p_reportName
    WHERE u.userName = p_username
-     AND (COALESCE(r.role_name, '') = ''
-      OR EXISTS (SELECT 1 FROM webpages_UsersInRoles ur JOIN webpages_roles ro ON ro.roleid = ur.roleId
-                  WHERE ur.userId = u.userId AND FIND_IN_SET(ro.rolename, REPLACE(r.role_name, ' ', ''))))
+     AND report_for_user(u.userId, r.role_name)
      AND NOT EXISTS (SELECT 1 FROM t_user_dashboard_reports x WHERE x.userid = u.userId AND x.report_id = r.ID);
 END //
 

@@ -1,41 +1,40 @@
 -- Seed rows the MinoZo code assumes, loaded after MinoZo.sql (tables) and Procedures.sql.
 -- Users (password = user name + "123", hashed as System.Web.Helpers.Crypto.HashPassword does):
 -- admin (admin), tech (technician), manager (manager), client (client).
--- INSERT IGNORE: rows MinoZo.sql already holds under the same ids (with the same meaning) are kept.
 
 -- Roles and the client, project, department and group the users belong to
-INSERT IGNORE INTO webpages_roles (roleid, rolename) VALUES (1, 'admin'), (2, 'manager'), (3, 'technician'), (4, 'client');
-INSERT IGNORE INTO lt_client (ID, client_name, client_location, client_contact_pers, email, phone_num) VALUES
+INSERT INTO webpages_roles (roleid, rolename) VALUES (1, 'admin'), (2, 'manager'), (3, 'technician'), (4, 'client');
+INSERT INTO lt_client (ID, client_name, client_location, client_contact_pers, email, phone_num) VALUES
   (1, 'MinoZo', 'Head office', 'Carl Client', 'client@minozo.local', '555-0100');
-INSERT IGNORE INTO lt_project (ID, project_name, project_code, project_desc, client_id, start_date, end_date) VALUES
+INSERT INTO lt_project (ID, project_name, project_code, project_desc, client_id, start_date, end_date) VALUES
   (1, 'Helpdesk rollout', 'HD', 'Default project of client 1', 1, '2026-01-01', NULL);
-INSERT IGNORE INTO lt_dept (ID, dept_name, location) VALUES (1, 'IT Support', 'Head office');
-INSERT IGNORE INTO lt_personnel_grp (ID, group_name, group_email, cost_per_day) VALUES (1, 'Service desk', 'servicedesk@minozo.local', 250.00);
+INSERT INTO lt_dept (ID, dept_name, location) VALUES (1, 'IT Support', 'Head office');
+INSERT INTO lt_personnel_grp (ID, group_name, group_email, cost_per_day) VALUES (1, 'Service desk', 'servicedesk@minozo.local', 250.00);
 
-INSERT IGNORE INTO t_user (userId, userName, email, firstName, lastName, phone, personnelNumber, emailSMSGateway, jobTitle,
+INSERT INTO t_user (userId, userName, email, firstName, lastName, phone, personnelNumber, emailSMSGateway, jobTitle,
                            activeUser, available, isRequestApprover, clientId, projectId, deptno, personnelGroup) VALUES
   (1, 'admin', 'admin@minozo.local', 'Ada', 'Admin', '555-0101', 'E001', NULL, 'Administrator', 1, 1, 1, 1, 1, 1, 1),
   (2, 'tech', 'tech@minozo.local', 'Tess', 'Technician', '555-0102', 'E002', NULL, 'Technician', 1, 1, 0, 1, 1, 1, 1),
   (3, 'manager', 'manager@minozo.local', 'Max', 'Manager', '555-0103', 'E003', NULL, 'Service desk manager', 1, 1, 1, 1, 1, 1, 1),
   (4, 'client', 'client@minozo.local', 'Carl', 'Client', '555-0104', 'C001', NULL, 'Employee', 1, 1, 0, 1, 1, NULL, NULL);
-INSERT IGNORE INTO webpages_Membership (UserId, CreateDate, ConfirmationToken, IsConfirmed, LastPasswordFailureDate,
+INSERT INTO webpages_Membership (UserId, CreateDate, ConfirmationToken, IsConfirmed, LastPasswordFailureDate,
                                         PasswordFailuresSinceLastSuccess, Password, PasswordChangedDate, PasswordSalt) VALUES
   (1, NOW(), NULL, 1, NULL, 0, 'AAR706c7sQMx9xOpUaIsD04OHEQ0ZvHs68s+rbVguA4gExqELL857A1ZnWMc3Qv11Q==', NOW(), ''),
   (2, NOW(), NULL, 1, NULL, 0, 'AB4buXF3kTk2kCH/nYPYRI2pYwdCAB0NsbQOU8WGqANMSWIzr7hyYxNnL2NKgCxPEQ==', NOW(), ''),
   (3, NOW(), NULL, 1, NULL, 0, 'AHRj+mM2ElxPbshHksH7u7BMoTfYggwMHWTEguS0C1cUDcS/GgAFVGDUk0IiOL9KGw==', NOW(), ''),
   (4, NOW(), NULL, 1, NULL, 0, 'AGjKXNonezH5UGa40vNzhHrifWt4s93TzLB+khMCymbyxjKT4v/O9k5smjXdl+Pl0g==', NOW(), '');
-INSERT IGNORE INTO webpages_UsersInRoles (userId, roleId) VALUES (1, 1), (2, 3), (3, 2), (4, 4);
+INSERT INTO webpages_UsersInRoles (userId, roleId) VALUES (1, 1), (2, 3), (3, 2), (4, 4);
 
 -- Ticket lookups (status 1 = New; ids 1 for service type and category, 2 a sub-category of 1)
-INSERT IGNORE INTO lt_status (ID, code_desc) VALUES (1, 'New'), (2, 'Closed'), (3, 'In Progress'), (4, 'On Hold');
-INSERT IGNORE INTO lt_priority (ID, code_desc) VALUES (1, 'High'), (2, 'Low'), (3, 'Medium');
-INSERT IGNORE INTO lt_impact (ID, code_desc) VALUES (1, 'High'), (2, 'Low'), (3, 'Medium');
-INSERT IGNORE INTO lt_urgency (ID, code_desc) VALUES (1, 'High'), (2, 'Low'), (3, 'Medium');
-INSERT IGNORE INTO lt_service_type (ID, code_desc) VALUES (1, 'Hardware'), (2, 'Software'), (3, 'Network'), (4, 'Access request');
-INSERT IGNORE INTO lt_category (ID, code_desc, parent_id) VALUES
+INSERT INTO lt_status (ID, code_desc) VALUES (1, 'New'), (2, 'Closed'), (3, 'In Progress'), (4, 'On Hold');
+INSERT INTO lt_priority (ID, code_desc) VALUES (1, 'High'), (2, 'Low'), (3, 'Medium');
+INSERT INTO lt_impact (ID, code_desc) VALUES (1, 'High'), (2, 'Low'), (3, 'Medium');
+INSERT INTO lt_urgency (ID, code_desc) VALUES (1, 'High'), (2, 'Low'), (3, 'Medium');
+INSERT INTO lt_service_type (ID, code_desc) VALUES (1, 'Hardware'), (2, 'Software'), (3, 'Network'), (4, 'Access request');
+INSERT INTO lt_category (ID, code_desc, parent_id) VALUES
   (1, 'Hardware', NULL), (2, 'Printers', 1), (3, 'Software', NULL), (4, 'Laptops', 1),
   (5, 'Email', 3), (6, 'Network', NULL), (7, 'VPN', 6);
-INSERT IGNORE INTO lt_ticket_type (ID, code_desc) VALUES (1, 'Incident'), (2, 'Service Request');
+INSERT INTO lt_ticket_type (ID, code_desc) VALUES (1, 'Incident'), (2, 'Service Request');
 INSERT INTO lt_resolution_code (ID, code_desc) VALUES
   (1, 'Fixed'), (2, 'Workaround provided'), (3, 'Duplicate'), (4, 'Cannot reproduce'), (5, 'User training');
 INSERT INTO lt_assignment_type (ID, code_desc) VALUES (1, 'Round Robin'), (2, 'Load Balanced');
@@ -253,5 +252,5 @@ INSERT INTO t_templates (template_name, template_summary, template_desc, status_
   ('New laptop', 'New laptop request', 'Please provide a laptop.', 1, 2, 2, 2, 1, 4, 4, NULL, 2);
 
 -- A forum and a FAQ category, so the Forums and FAQ pages have somewhere to ask and answer on a fresh start
-INSERT IGNORE INTO lt_forum_category (ID, forum_name, forum_desc) VALUES (1, 'General', 'Questions about anything else');
-INSERT IGNORE INTO t_faq_category (ID, category_desc) VALUES (1, 'General questions');
+INSERT INTO lt_forum_category (ID, forum_name, forum_desc) VALUES (1, 'General', 'Questions about anything else');
+INSERT INTO t_faq_category (ID, category_desc) VALUES (1, 'General questions');
