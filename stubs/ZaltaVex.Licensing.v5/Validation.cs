@@ -120,18 +120,12 @@ namespace ZaltaVex.Licensing.v5 {
 	/// </summary>
 	public class SecureLicenseContext : IDisposable {
 		private readonly List<ValidationRecord> _records = new List<ValidationRecord>();
-		private readonly Limit _surrogateFor;
 
-		public SecureLicenseContext(Type licensedType, LicenseValidationRequestInfo requestInfo)
-			: this(licensedType, requestInfo, null) {
-		}
-
-		private SecureLicenseContext(Type licensedType, LicenseValidationRequestInfo requestInfo, Limit surrogateFor) {
+		public SecureLicenseContext(Type licensedType, LicenseValidationRequestInfo requestInfo) {
 			this.LicensedType = licensedType;
 			this.RequestInfo = requestInfo ?? new LicenseValidationRequestInfo();
 			this.Items = new Hashtable();
 			this.SupportInfo = new SupportInfo(licensedType);
-			this._surrogateFor = surrogateFor;
 		}
 
 		/// <summary>
@@ -141,7 +135,7 @@ namespace ZaltaVex.Licensing.v5 {
 			if (limit == null) {
 				throw new ArgumentNullException("limit");
 			}
-			return new SecureLicenseContext(limit.GetType(), null, limit);
+			return new SecureLicenseContext(limit.GetType(), null);
 		}
 
 		public Type LicensedType { get; private set; }
@@ -184,10 +178,7 @@ namespace ZaltaVex.Licensing.v5 {
 		/// Verifies a signature made with the vendor's private key over the given data. This stand-in holds none of the vendor's public keys, so no signature verifies.
 		/// </summary>
 		public void VerifySalt(string data, byte[] signature) {
-			if (data == null || signature == null || signature.Length == 0) {
-				throw new SecureLicenseException("E_InvalidSignature", null, ErrorSeverity.Fatal);
-			}
-			throw new SecureLicenseException("E_InvalidSignature", null, ErrorSeverity.Fatal, this._surrogateFor != null ? this._surrogateFor.Name : null);
+			throw new SecureLicenseException("E_InvalidSignature", null, ErrorSeverity.Fatal);
 		}
 
 		/// <summary>
