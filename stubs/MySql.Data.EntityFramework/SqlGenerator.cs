@@ -31,7 +31,11 @@ namespace MySql.Data.EntityFramework
             public List<string> GroupBy, OrderBy;
             public string Limit, Offset;
             public bool Distinct;
-            public bool Bare { get { return Where.Count == 0 && GroupBy == null && OrderBy == null && Limit == null && Offset == null && !Distinct; } }
+            /// <summary>Nothing but a FROM and a WHERE: another clause can be added without a subquery.</summary>
+            public bool OnlyFiltered { get { return GroupBy == null && OrderBy == null && Limit == null && Offset == null && !Distinct; } }
+            public bool Bare { get { return Where.Count == 0 && OnlyFiltered; } }
+            /// <summary>The FROM as one join operand.</summary>
+            public string Nested { get { return IsJoin ? "(" + From + ")" : From; } }
         }
 
         private static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
@@ -65,10 +69,7 @@ namespace MySql.Data.EntityFramework
             constantsAsParameters = true;
             EntitySetBase set = ((DbScanExpression)tree.Target.Expression).Target;
             string table = Quote(Table(set));
-            Row target = new Row();
-            foreach (EdmProperty p in set.ElementType.Members.OfType<EdmProperty>())
-                target.Add(p.Name, Quote(p.Name));
-            vars[tree.Target.VariableName] = target;
+            vars[tree.Target.VariableName] = EntityRow(set, null);
             if (tree is DbDeleteCommandTree)
                 return "DELETE FROM " + table + " WHERE " + Val(((DbDeleteCommandTree)tree).Predicate);
 
@@ -107,10 +108,7 @@ namespace MySql.Data.EntityFramework
                 {
                     EntitySetBase set = ((DbScanExpression)e).Target;
                     string alias = NewAlias();
-                    Row row = new Row();
-                    foreach (EdmProperty p in set.ElementType.Members.OfType<EdmProperty>())
-                        row.Add(p.Name, alias + "." + Quote(p.Name));
-                    return new Select { From = Quote(Table(set)) + " AS " + alias, Row = row };
+                    return new Select { From = Quote(Table(set)) + " AS " + alias, Row = EntityRow(set, alias) };
                 }
                 case DbExpressionKind.Filter:
                 {
@@ -129,15 +127,12 @@ namespace MySql.Data.EntityFramework
                 case DbExpressionKind.Sort:
                 {
                     DbSortExpression o = (DbSortExpression)e;
-                    Select s = Input(o.Input, x => !x.Distinct && x.Limit == null && x.Offset == null);
-                    s.OrderBy = o.SortOrder.Select(Order).ToList();
-                    return s;
+                    return Sorted(o.Input, o.SortOrder);
                 }
                 case DbExpressionKind.Skip:
                 {
                     DbSkipExpression k = (DbSkipExpression)e;
-                    Select s = Input(k.Input, x => !x.Distinct && x.Limit == null && x.Offset == null);
-                    s.OrderBy = k.SortOrder.Select(Order).ToList();
+                    Select s = Sorted(k.Input, k.SortOrder);
                     s.Offset = (string)Val(k.Count);
                     return s;
                 }
@@ -206,6 +201,14 @@ namespace MySql.Data.EntityFramework
             }
         }
 
+        /// <summary>The input ordered by the sort clauses (of a Sort, or of a Skip before its offset).</summary>
+        private Select Sorted(DbExpressionBinding input, IList<DbSortClause> order)
+        {
+            Select s = Input(input, x => !x.Distinct && x.Limit == null && x.Offset == null);
+            s.OrderBy = order.Select(Order).ToList();
+            return s;
+        }
+
         private Select Input(DbExpressionBinding binding, Func<Select, bool> canExtend)
         {
             Select s = Rel(binding.Expression);
@@ -222,7 +225,7 @@ namespace MySql.Data.EntityFramework
                 s = Wrap(s);
             vars[binding.VariableName] = s.Row;
             row.Add(binding.VariableName, s.Row);
-            return right && s.IsJoin ? "(" + s.From + ")" : s.From;
+            return right ? s.Nested : s.From;
         }
 
         // MariaDB has no LATERAL: an apply whose right side only filters becomes a join on that filter; one whose
@@ -234,9 +237,9 @@ namespace MySql.Data.EntityFramework
             Select s = new Select { From = JoinInput(a.Input, row, false), IsJoin = true };
             Select right = Rel(a.Apply.Expression);
             vars[a.Apply.VariableName] = right.Row;
-            if (right.GroupBy == null && right.OrderBy == null && right.Limit == null && right.Offset == null && !right.Distinct)
+            if (right.OnlyFiltered)
             {
-                s.From += (outer ? " LEFT OUTER JOIN " : " INNER JOIN ") + (right.IsJoin ? "(" + right.From + ")" : right.From)
+                s.From += (outer ? " LEFT OUTER JOIN " : " INNER JOIN ") + right.Nested
                     + " ON " + (right.Where.Count > 0 ? string.Join(" AND ", right.Where) : "1 = 1");
                 row.Add(a.Apply.VariableName, right.Row);
             }
@@ -550,9 +553,10 @@ namespace MySql.Data.EntityFramework
         private string Function(DbFunctionExpression f)
         {
             var a = f.Arguments.Select(x => (string)Val(x)).ToList();
+            string name = f.Function.Name;
             if (f.Function.NamespaceName != "Edm")
-                return f.Function.Name + "(" + string.Join(", ", a) + ")";
-            switch (f.Function.Name)
+                return name + "(" + string.Join(", ", a) + ")";
+            switch (name)
             {
                 case "Concat": return "CONCAT(" + a[0] + ", " + a[1] + ")";
                 case "Contains": return "(LOCATE(" + a[1] + ", " + a[0] + ") > 0)";
@@ -560,46 +564,43 @@ namespace MySql.Data.EntityFramework
                 case "EndsWith": return "(RIGHT(" + a[0] + ", CHAR_LENGTH(" + a[1] + ")) = " + a[1] + ")";
                 case "IndexOf": return "LOCATE(" + a[0] + ", " + a[1] + ")";
                 case "Length": return "CHAR_LENGTH(" + a[0] + ")";
-                case "Substring": return "SUBSTRING(" + a[0] + ", " + a[1] + ", " + a[2] + ")";
-                case "Left": return "LEFT(" + a[0] + ", " + a[1] + ")";
-                case "Right": return "RIGHT(" + a[0] + ", " + a[1] + ")";
-                case "Replace": return "REPLACE(" + a[0] + ", " + a[1] + ", " + a[2] + ")";
-                case "Reverse": return "REVERSE(" + a[0] + ")";
                 case "ToLower": return "LOWER(" + a[0] + ")";
                 case "ToUpper": return "UPPER(" + a[0] + ")";
-                case "Trim": return "TRIM(" + a[0] + ")";
-                case "LTrim": return "LTRIM(" + a[0] + ")";
-                case "RTrim": return "RTRIM(" + a[0] + ")";
+                // the MariaDB function of the same name, with the same arguments
+                case "Substring": case "Left": case "Right": case "Replace": case "Reverse": case "Trim": case "LTrim": case "RTrim":
                 case "Year": case "Month": case "Day": case "Hour": case "Minute": case "Second": case "DayOfYear":
-                    return f.Function.Name.ToUpperInvariant() + "(" + a[0] + ")";
+                case "Abs": case "Floor": case "Ceiling": case "Round": case "Truncate": case "Power":
+                    return name.ToUpperInvariant() + "(" + string.Join(", ", a) + ")";
                 case "Millisecond": return "(MICROSECOND(" + a[0] + ") DIV 1000)";
                 case "CurrentDateTime": return "NOW(6)";
                 case "CurrentUtcDateTime": return "UTC_TIMESTAMP(6)";
                 case "TruncateTime": return "CAST(DATE(" + a[0] + ") AS DATETIME)";
                 case "CreateDateTime":
                     return "CAST(CONCAT(" + a[0] + ", '-', " + a[1] + ", '-', " + a[2] + ", ' ', " + a[3] + ", ':', " + a[4] + ", ':', " + a[5] + ") AS DATETIME(6))";
-                case "AddYears": return "DATE_ADD(" + a[0] + ", INTERVAL " + a[1] + " YEAR)";
-                case "AddMonths": return "DATE_ADD(" + a[0] + ", INTERVAL " + a[1] + " MONTH)";
-                case "AddDays": return "DATE_ADD(" + a[0] + ", INTERVAL " + a[1] + " DAY)";
-                case "AddHours": return "DATE_ADD(" + a[0] + ", INTERVAL " + a[1] + " HOUR)";
-                case "AddMinutes": return "DATE_ADD(" + a[0] + ", INTERVAL " + a[1] + " MINUTE)";
-                case "AddSeconds": return "DATE_ADD(" + a[0] + ", INTERVAL " + a[1] + " SECOND)";
-                case "DiffYears": return "TIMESTAMPDIFF(YEAR, " + a[0] + ", " + a[1] + ")";
-                case "DiffMonths": return "TIMESTAMPDIFF(MONTH, " + a[0] + ", " + a[1] + ")";
+                // AddYears .. AddSeconds, DiffYears .. DiffSeconds: the unit is the name's plural noun
+                case "AddYears": case "AddMonths": case "AddDays": case "AddHours": case "AddMinutes": case "AddSeconds":
+                    return "DATE_ADD(" + a[0] + ", INTERVAL " + a[1] + " " + Unit(name, 3) + ")";
                 case "DiffDays": return "DATEDIFF(" + a[1] + ", " + a[0] + ")";
-                case "DiffHours": return "TIMESTAMPDIFF(HOUR, " + a[0] + ", " + a[1] + ")";
-                case "DiffMinutes": return "TIMESTAMPDIFF(MINUTE, " + a[0] + ", " + a[1] + ")";
-                case "DiffSeconds": return "TIMESTAMPDIFF(SECOND, " + a[0] + ", " + a[1] + ")";
-                case "Abs": return "ABS(" + a[0] + ")";
-                case "Floor": return "FLOOR(" + a[0] + ")";
-                case "Ceiling": return "CEILING(" + a[0] + ")";
-                case "Round": return "ROUND(" + a[0] + (a.Count > 1 ? ", " + a[1] : "") + ")";
-                case "Truncate": return "TRUNCATE(" + a[0] + ", " + a[1] + ")";
-                case "Power": return "POWER(" + a[0] + ", " + a[1] + ")";
+                case "DiffYears": case "DiffMonths": case "DiffHours": case "DiffMinutes": case "DiffSeconds":
+                    return "TIMESTAMPDIFF(" + Unit(name, 4) + ", " + a[0] + ", " + a[1] + ")";
                 case "NewGuid": return "UUID()";
                 default:
                     throw new NotSupportedException("The MySql provider cannot translate the function Edm." + f.Function.Name + ".");
             }
+        }
+
+        /// <summary>The entity's columns, each named by its property and qualified by the alias (none: bare).</summary>
+        private static Row EntityRow(EntitySetBase set, string alias)
+        {
+            Row row = new Row();
+            foreach (EdmProperty p in set.ElementType.Members.OfType<EdmProperty>())
+                row.Add(p.Name, alias == null ? Quote(p.Name) : alias + "." + Quote(p.Name));
+            return row;
+        }
+
+        private static string Unit(string name, int prefixLength)
+        {
+            return name.Substring(prefixLength, name.Length - prefixLength - 1).ToUpperInvariant();
         }
 
         private static string Literal(object v)
