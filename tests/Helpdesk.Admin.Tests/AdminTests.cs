@@ -9,6 +9,7 @@ using System.Threading;
 using System.Web;
 using System.Web.Script.Serialization;
 using Helpdesk.WebUI.Http.Tests;
+using static Helpdesk.WebUI.Http.Tests.Browser;
 using Xunit;
 
 namespace Helpdesk.Admin.Tests
@@ -370,11 +371,6 @@ namespace Helpdesk.Admin.Tests
         {
             return Browser.IsRedirect(response) ? Browser.Location(response)
                 : (int)response.StatusCode + " " + Regex.Match(Text(response), "Sorry.*?<p>(.*?)</p>", RegexOptions.Singleline).Groups[1].Value;
-        }
-
-        private static string Text(HttpResponseMessage response)
-        {
-            return response.Content.ReadAsStringAsync().Result;
         }
 
         // jqGrid's cache breaker: the actions are output-cached by their parameters

@@ -9,7 +9,6 @@ using System.Net.Http;
 using System.Text;
 using System.Text.RegularExpressions;
 using Helpdesk.WebUI.Http.Tests;
-using MySql.Data.MySqlClient;
 using Xunit;
 
 namespace Helpdesk.KB.Tests
@@ -18,22 +17,13 @@ namespace Helpdesk.KB.Tests
     /// One browser with its own cookies and no automatic redirects, signed in as user (password user + "123") unless null.
     /// Each GET carries a fresh "nd" value, as jQuery's cache buster does, so no page cached for another request is served.
     /// </summary>
-    public sealed class Web : IDisposable
+    public sealed class Web : Browser
     {
-        private readonly HttpClient client;
-
-        public Web(string user = null)
+        public Web(string user = null) : base(true)
         {
             WebApp.EnsureStarted();
-            client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, CookieContainer = new CookieContainer() })
-            { BaseAddress = WebApp.Root, Timeout = TimeSpan.FromMinutes(3) };
             if (user != null)
                 Assert.Equal(HttpStatusCode.Found, Post("Account/Login", "userName", user, "password", user + "123").StatusCode);
-        }
-
-        public HttpResponseMessage Get(string path, bool fresh = true)
-        {
-            return client.GetAsync(path + (fresh ? (path.Contains("?") ? "&" : "?") + "nd=" + DateTime.Now.Ticks : "")).Result;
         }
 
         /// <summary>The page at path, after the redirects it answers with; it must be 200.</summary>
@@ -42,14 +32,7 @@ namespace Helpdesk.KB.Tests
             HttpResponseMessage r = Get(path);
             for (int i = 0; i < 5 && (int)r.StatusCode / 100 == 3; i++) r = Get(Location(r));
             Assert.Equal(HttpStatusCode.OK, r.StatusCode);
-            return Body(r);
-        }
-
-        public HttpResponseMessage Post(string path, params string[] nameValues)
-        {
-            var form = new List<KeyValuePair<string, string>>();
-            for (int i = 0; i + 1 < nameValues.Length; i += 2) form.Add(new KeyValuePair<string, string>(nameValues[i], nameValues[i + 1]));
-            return client.PostAsync(path, new FormUrlEncodedContent(form)).Result;
+            return Text(r);
         }
 
         public HttpResponseMessage Multipart(string path, string fileField, string fileName, byte[] file, params string[] nameValues)
@@ -62,41 +45,10 @@ namespace Helpdesk.KB.Tests
             return client.PostAsync(path, content).Result;
         }
 
-        public static string Body(HttpResponseMessage r) { return r.Content.ReadAsStringAsync().Result; }
-
-        public static string Location(HttpResponseMessage r)
+        public static new string Location(HttpResponseMessage r)
         {
             Assert.True(r.Headers.Location != null, "expected a redirect, got " + (int)r.StatusCode + " from " + r.RequestMessage.RequestUri);
             return new Uri(WebApp.Root, r.Headers.Location).PathAndQuery;
-        }
-
-        public void Dispose() { client.Dispose(); }
-    }
-
-    /// <summary>The app's database; @p0, @p1, ... are the arguments in order.</summary>
-    public static class Db
-    {
-        private const string ConnectionString = "server=127.0.0.1;port=3306;database=minozo;uid=minozo;pwd=minozo;SslMode=None";
-
-        /// <summary>Runs sql and returns the id it inserted, if any.</summary>
-        public static int Insert(string sql, params object[] args)
-        {
-            using (var c = Command(sql, args)) { c.ExecuteNonQuery(); return (int)c.LastInsertedId; }
-        }
-
-        public static T Value<T>(string sql, params object[] args)
-        {
-            using (var c = Command(sql, args)) return (T)Convert.ChangeType(c.ExecuteScalar(), typeof(T));
-        }
-
-        private static MySqlCommand Command(string sql, object[] args)
-        {
-            var connection = new MySqlConnection(ConnectionString);
-            connection.Open();
-            var command = new MySqlCommand(sql, connection);
-            for (int i = 0; i < args.Length; i++) command.Parameters.AddWithValue("@p" + i, args[i]);
-            command.Disposed += (s, e) => connection.Dispose();
-            return command;
         }
     }
 
@@ -107,9 +59,14 @@ namespace Helpdesk.KB.Tests
 
         private static int Article(string title, int category, int subCategory, bool endUser, string details = "text")
         {
-            return Db.Insert("INSERT INTO t_knowledgebase (title, details, category_id, subCategory_id, admin_kb, end_user_kb, approved, created_on, " +
+            return AppDatabase.Insert("INSERT INTO t_knowledgebase (title, details, category_id, subCategory_id, admin_kb, end_user_kb, approved, created_on, " +
                 "created_by_ID, number_of_views, rating, total_raters, average_rating) VALUES (@p0, @p1, @p2, @p3, @p4, @p5, 1, NOW(), 2, 0, 0, 0, 0)",
                 title, details, category, subCategory, !endUser, endUser);
+        }
+
+        private static T Value<T>(string sql, params object[] args)
+        {
+            return (T)Convert.ChangeType(AppDatabase.Scalar(sql, args), typeof(T));
         }
 
         private static int Count(string html, string pattern) { return Regex.Matches(html, pattern).Count; }
@@ -124,8 +81,8 @@ namespace Helpdesk.KB.Tests
         [Fact]
         public void BrowsingByCategoryListAndSearchShowsOnlyEndUserArticlesToAnonymousUsersAndClients()
         {
-            int cat = Db.Insert("INSERT INTO lt_category (code_desc, parent_id) VALUES (@p0, NULL)", tag + " top");
-            int sub = Db.Insert("INSERT INTO lt_category (code_desc, parent_id) VALUES (@p0, @p1)", tag + " sub", cat);
+            int cat = AppDatabase.Insert("INSERT INTO lt_category (code_desc, parent_id) VALUES (@p0, NULL)", tag + " top");
+            int sub = AppDatabase.Insert("INSERT INTO lt_category (code_desc, parent_id) VALUES (@p0, @p1)", tag + " sub", cat);
             Article(tag + " staff only", cat, sub, false);
             for (int i = 0; i < 11; i++) Article(tag + " public " + i, cat, sub, true);
 
@@ -159,8 +116,8 @@ namespace Helpdesk.KB.Tests
 
                 // a page cached for staff is not served to others
                 string same = "KB/KnowledgeBase/SearchKB?searchText=" + tag + "&nd=" + tag;
-                Assert.Contains("12 article(s)", Web.Body(tech.Get(same, false)));
-                Assert.Contains("11 article(s)", Web.Body(anonymous.Get(same, false)));
+                Assert.Contains("12 article(s)", Browser.Text(tech.Get(same, false)));
+                Assert.Contains("11 article(s)", Browser.Text(anonymous.Get(same, false)));
             }
         }
 
@@ -168,7 +125,7 @@ namespace Helpdesk.KB.Tests
         public void ReadingAnArticleCountsTheViewRatesOnceAndServesItsAttachmentAndPdf()
         {
             int id = Article(tag + " printer jam", 1, 2, true, "<p>Open tray 2</p>");
-            int attachment = Db.Insert("INSERT INTO t_attachments (knowledge_base_id, attachment, attach_filename, attach_mimetype) " +
+            int attachment = AppDatabase.Insert("INSERT INTO t_attachments (knowledge_base_id, attachment, attach_filename, attach_mimetype) " +
                 "VALUES (@p0, @p1, 'note.txt', 'text/plain')", id, NoteBytes);
 
             using (var reader = new Web())
@@ -183,11 +140,11 @@ namespace Helpdesk.KB.Tests
                 Assert.Contains("/KB/KnowledgeBase/PrintKB/" + id, page);
 
                 reader.Post("KB/KnowledgeBase/UpdateNumberViews/" + id);
-                Assert.Equal(1, Db.Value<int>("SELECT number_of_views FROM t_knowledgebase WHERE ID = @p0", id));
+                Assert.Equal(1, Value<int>("SELECT number_of_views FROM t_knowledgebase WHERE ID = @p0", id));
 
-                Assert.Contains("\"isAdded\":true", Web.Body(reader.Post("KB/KnowledgeBase/Rate/" + id, "score", "4")));
-                Assert.Contains("\"isAdded\":false", Web.Body(reader.Post("KB/KnowledgeBase/Rate/" + id, "score", "1")));
-                Assert.Equal("4/1", Db.Value<string>("SELECT CONCAT(rating, '/', total_raters) FROM t_knowledgebase WHERE ID = @p0", id));
+                Assert.Contains("\"isAdded\":true", Browser.Text(reader.Post("KB/KnowledgeBase/Rate/" + id, "score", "4")));
+                Assert.Contains("\"isAdded\":false", Browser.Text(reader.Post("KB/KnowledgeBase/Rate/" + id, "score", "1")));
+                Assert.Equal("4/1", Value<string>("SELECT CONCAT(rating, '/', total_raters) FROM t_knowledgebase WHERE ID = @p0", id));
 
                 HttpResponseMessage file = reader.Get("KB/KnowledgeBase/GetAttachment/" + attachment);
                 Assert.Equal(NoteBytes, file.Content.ReadAsByteArrayAsync().Result);
@@ -195,7 +152,7 @@ namespace Helpdesk.KB.Tests
 
                 HttpResponseMessage pdf = reader.Get("KB/KnowledgeBase/PrintKB/" + id);
                 Assert.Equal("application/pdf", pdf.Content.Headers.ContentType.MediaType);
-                Assert.StartsWith("%PDF", Web.Body(pdf));
+                Assert.StartsWith("%PDF", Browser.Text(pdf));
             }
         }
 
@@ -212,31 +169,31 @@ namespace Helpdesk.KB.Tests
                 HttpResponseMessage created = tech.Multipart("KB/KnowledgeBase/Create", "attachment1", "a.txt", NoteBytes,
                     fields.Concat(new[] { "kb.title", title, "kb.details", "<p>See <A href=\"http://vpn\">this</A></p>" }).ToArray());
                 Assert.Equal("/KB/KnowledgeBase", Web.Location(created));
-                int id = Db.Value<int>("SELECT ID FROM t_knowledgebase WHERE title = @p0 AND created_by_ID = 2", title);
-                string again = Web.Body(tech.Multipart("KB/KnowledgeBase/Create", "attachment1", "a.txt", NoteBytes, fields));
+                int id = Value<int>("SELECT ID FROM t_knowledgebase WHERE title = @p0 AND created_by_ID = 2", title);
+                string again = Browser.Text(tech.Multipart("KB/KnowledgeBase/Create", "attachment1", "a.txt", NoteBytes, fields));
                 Assert.Contains("Please enter the title for this KB article", again);
                 Assert.Contains("Log off", again);
-                Assert.Contains("<A target='_blank' href=", Db.Value<string>("SELECT details FROM t_knowledgebase WHERE ID = @p0", id));
+                Assert.Contains("<A target='_blank' href=", Value<string>("SELECT details FROM t_knowledgebase WHERE ID = @p0", id));
 
                 Assert.Contains(title, manager.Page("KB/KnowledgeBase/Edit/" + id));
                 HttpResponseMessage edited = manager.Multipart("KB/KnowledgeBase/Edit/" + id, "attachment1", "b.txt", NoteBytes,
                     fields.Concat(new[] { "kb.title", title + " again", "kb.details", "<p>Reconnect</p>" }).ToArray());
                 Assert.StartsWith("/KB/KnowledgeBase/Article/" + id + "/", Web.Location(edited));
-                Assert.Equal(3, Db.Value<int>("SELECT modified_by_ID FROM t_knowledgebase WHERE ID = @p0 AND title = @p1", id, title + " again"));
-                Assert.Equal(2, Db.Value<int>("SELECT COUNT(*) FROM t_attachments WHERE knowledge_base_id = @p0", id));
+                Assert.Equal(3, Value<int>("SELECT modified_by_ID FROM t_knowledgebase WHERE ID = @p0 AND title = @p1", id, title + " again"));
+                Assert.Equal(2, Value<int>("SELECT COUNT(*) FROM t_attachments WHERE knowledge_base_id = @p0", id));
 
-                int first = Db.Value<int>("SELECT MIN(ID) FROM t_attachments WHERE knowledge_base_id = @p0", id);
+                int first = Value<int>("SELECT MIN(ID) FROM t_attachments WHERE knowledge_base_id = @p0", id);
                 Assert.StartsWith("/Account/Login", Web.Location(client.Post("KB/KnowledgeBase/DeleteAttachment", "id", first.ToString())));
-                Assert.Contains("Attachment deleted", Web.Body(manager.Post("KB/KnowledgeBase/DeleteAttachment", "id", first.ToString())));
-                Assert.Equal("b.txt", Db.Value<string>("SELECT GROUP_CONCAT(attach_filename) FROM t_attachments WHERE knowledge_base_id = @p0", id));
+                Assert.Contains("Attachment deleted", Browser.Text(manager.Post("KB/KnowledgeBase/DeleteAttachment", "id", first.ToString())));
+                Assert.Equal("b.txt", Value<string>("SELECT GROUP_CONCAT(attach_filename) FROM t_attachments WHERE knowledge_base_id = @p0", id));
 
                 Assert.StartsWith("/Account/Login", Web.Location(client.Multipart("KB/KnowledgeBase/Create", "attachment1", "c.txt", NoteBytes,
                     fields.Concat(new[] { "kb.title", tag + " by a client", "kb.details", "x" }).ToArray())));
-                Assert.Equal(0, Db.Value<int>("SELECT COUNT(*) FROM t_knowledgebase WHERE title = @p0", tag + " by a client"));
+                Assert.Equal(0, Value<int>("SELECT COUNT(*) FROM t_knowledgebase WHERE title = @p0", tag + " by a client"));
 
                 // the editor's media browser
                 byte[] png = { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3 };
-                string saved = Web.Body(tech.Multipart("KB/KnowledgeBase/SaveMedia", "FileBrowser", tag + ".png", png));
+                string saved = Browser.Text(tech.Multipart("KB/KnowledgeBase/SaveMedia", "FileBrowser", tag + ".png", png));
                 string media = Regex.Match(saved, "\"id\":(\\d+)").Groups[1].Value;
                 Assert.Contains("\"name\":\"" + tag + ".png\"", saved);
                 Assert.Contains("/KB/KnowledgeBase/GetMedia/" + media, tech.Page("KB/KnowledgeBase/GetFileBrowser"));
@@ -250,9 +207,9 @@ namespace Helpdesk.KB.Tests
         public void ForumQuestionIsAskedReadRepliedToByMailAndAnswered()
         {
             string forum = tag + " forum", title = tag + " how to reset";
-            int cat = Db.Insert("INSERT INTO lt_forum_category (forum_name, forum_desc) VALUES (@p0, 'forum of a test')", forum);
+            int cat = AppDatabase.Insert("INSERT INTO lt_forum_category (forum_name, forum_desc) VALUES (@p0, 'forum of a test')", forum);
             for (int i = 0; i < 10; i++)
-                Db.Insert("INSERT INTO t_forum_thread (category_id, authorid, title, body, created_on, num_views, is_email_response, is_answered, " +
+                AppDatabase.Insert("INSERT INTO t_forum_thread (category_id, authorid, title, body, created_on, num_views, is_email_response, is_answered, " +
                     "is_duplicate) VALUES (@p0, 3, @p1, 'old', '2020-01-01' + INTERVAL @p2 DAY, 0, 0, 0, 0)", cat, tag + " old " + i, i);
             DateTime start = DateTime.Now.AddSeconds(-2);
 
@@ -265,28 +222,27 @@ namespace Helpdesk.KB.Tests
                 HttpResponseMessage asked = client.Post("Forums/Main/Create", "categoryId", cat.ToString(), "title", title,
                     "body", "<p>My <b>password</b> expired</p>", "tags", "password", "isEmailReponses", "true", "isEmailReponses", "false");
                 Assert.StartsWith("/Forums/Main/Edit/", Web.Location(asked));
-                int id = Db.Value<int>("SELECT ID FROM t_forum_thread WHERE title = @p0 AND authorid = 4", title);
+                int id = Value<int>("SELECT ID FROM t_forum_thread WHERE title = @p0 AND authorid = 4", title);
                 Assert.Equal("/Forums/Main/Edit/" + id, Web.Location(asked));
 
                 // a question without a title is asked again
                 HttpResponseMessage refused = client.Post("Forums/Main/Create", "categoryId", cat.ToString(), "title", "", "body", tag + " no title");
                 Assert.Equal(HttpStatusCode.OK, refused.StatusCode);
-                Assert.Contains("Please enter the title for this forum thread", Web.Body(refused));
+                Assert.Contains("Please enter the title for this forum thread", Browser.Text(refused));
 
                 HttpResponseMessage moved = anonymous.Get("Forums/Main/Details/" + id);
                 Assert.Equal("/Forums/Main/Details/" + id + "/" + tag.ToLower() + "-how-to-reset", Web.Location(moved));
                 Assert.Contains("<p>My <b>password</b> expired</p>", anonymous.Page(Web.Location(moved)));
-                Assert.Equal(1, Db.Value<int>("SELECT num_views FROM t_forum_thread WHERE ID = @p0", id));
+                Assert.Equal(1, Value<int>("SELECT num_views FROM t_forum_thread WHERE ID = @p0", id));
 
                 Assert.Equal("/Forums/Main/Edit/" + id, Web.Location(tech.Post("Forums/Main/Edit/" + id, "message.msgBody", "<p>Use the reset link</p>")));
-                int message = Db.Value<int>("SELECT ID FROM t_forum_message WHERE thread_id = @p0 AND authorid = 2", id);
-                string mailDir = Path.Combine(WebRoot(), "App_Data", "Mail");
-                Assert.Contains(Directory.GetFiles(mailDir, "*.eml").Where(f => File.GetLastWriteTime(f) >= start).Select(File.ReadAllText),
+                int message = Value<int>("SELECT ID FROM t_forum_message WHERE thread_id = @p0 AND authorid = 2", id);
+                Assert.Contains(WebApp.MailFiles().Where(f => File.GetLastWriteTime(f) >= start).Select(File.ReadAllText),
                     mail => mail.Contains("To: client@minozo.local") && mail.Contains("Reply To Thread - " + title));
 
                 Assert.Contains("SetAsAnswer?threadId=" + id + "&amp;messageId=" + message, client.Page("Forums/Main/Edit/" + id + "/x"));
                 client.Get("Forums/Main/SetAsAnswer?threadId=" + id + "&messageId=" + message);
-                Assert.Equal("1/1", Db.Value<string>("SELECT CONCAT(t.is_answered, '/', m.is_answer) FROM t_forum_thread t " +
+                Assert.Equal("1/1", Value<string>("SELECT CONCAT(t.is_answered, '/', m.is_answer) FROM t_forum_thread t " +
                     "JOIN t_forum_message m ON m.thread_id = t.ID WHERE m.ID = @p0", message));
 
                 // lists: the latest five threads of all forums, the forum's threads by 10 newest first, search, my questions
@@ -304,18 +260,11 @@ namespace Helpdesk.KB.Tests
             }
         }
 
-        private static string WebRoot()
-        {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "start.sh"))) dir = Path.GetDirectoryName(dir.TrimEnd('/'));
-            return Path.Combine(dir, "003_MinoZo", "src");
-        }
-
         [Fact]
         public void FaqQuestionsAreWrittenByStaffAndReadByAll()
         {
             string category = tag + " accounts";
-            int cat = Db.Insert("INSERT INTO t_faq_category (category_desc) VALUES (@p0)", category);
+            int cat = AppDatabase.Insert("INSERT INTO t_faq_category (category_desc) VALUES (@p0)", category);
             using (var anonymous = new Web())
             using (var client = new Web("client"))
             using (var tech = new Web("tech"))
@@ -324,7 +273,7 @@ namespace Helpdesk.KB.Tests
                 Assert.StartsWith("/Account/Login", Web.Location(client.Get("FAQ/Main/Create")));
                 Assert.Contains(category, tech.Page("FAQ/Main/Create"));
                 Assert.Equal("/FAQ", Web.Location(tech.Post("FAQ/Main/Create", "categoryCode", cat.ToString(), "question", tag + " log in?", "answer", "Name")));
-                int id = Db.Value<int>("SELECT ID FROM t_faq_category_question WHERE category_id = @p0", cat);
+                int id = Value<int>("SELECT ID FROM t_faq_category_question WHERE category_id = @p0", cat);
 
                 Assert.Contains(tag + " log in?", manager.Page("FAQ/Main/Edit/" + id));
                 Assert.Equal("/FAQ", Web.Location(manager.Post("FAQ/Main/Edit/" + id, "categoryCode", cat.ToString(),
@@ -358,11 +307,11 @@ namespace Helpdesk.KB.Tests
                 Assert.Equal("/Feedback/UserFeedback/FeedbackComplete", Web.Location(sent));
                 Assert.Contains("Thank you", client.Page(Web.Location(sent)));
 
-                int feedback = Db.Value<int>("SELECT feedback_id FROM t_user_feedback_answers WHERE answer = @p0", tag);
-                Assert.Equal(4, Db.Value<int>("SELECT submitted_by_user_id FROM t_user_feedback WHERE ID = @p0", feedback));
-                Assert.Equal(Count(form, "\\]\\.ID\""), Db.Value<int>("SELECT COUNT(*) FROM t_user_feedback_answers WHERE feedback_id = @p0", feedback));
+                int feedback = Value<int>("SELECT feedback_id FROM t_user_feedback_answers WHERE answer = @p0", tag);
+                Assert.Equal(4, Value<int>("SELECT submitted_by_user_id FROM t_user_feedback WHERE ID = @p0", feedback));
+                Assert.Equal(Count(form, "\\]\\.ID\""), Value<int>("SELECT COUNT(*) FROM t_user_feedback_answers WHERE feedback_id = @p0", feedback));
                 Assert.Equal(string.Join(",", boxes.Select(b => b.Groups[2].Value)),
-                    Db.Value<string>("SELECT answer FROM t_user_feedback_answers WHERE feedback_id = @p0 AND answer LIKE '%,%'", feedback));
+                    Value<string>("SELECT answer FROM t_user_feedback_answers WHERE feedback_id = @p0 AND answer LIKE '%,%'", feedback));
             }
         }
     }

@@ -7,7 +7,6 @@ using MailKit;
 using MailKit.Net.Imap;
 using MailKit.Search;
 using MimeKit;
-using MySql.Data.MySqlClient;
 using Xunit;
 
 namespace Helpdesk.Mail.Tests
@@ -18,8 +17,6 @@ namespace Helpdesk.Mail.Tests
     /// </summary>
     public class MailTicketTests
     {
-        private const string Db = "server=127.0.0.1;port=3306;database=minozo;user id=minozo;password=minozo;SslMode=None";
-
         public MailTicketTests()
         {
             WebApp.EnsureStarted();
@@ -115,24 +112,14 @@ namespace Helpdesk.Mail.Tests
 
         private static string Scalar(string sql, params object[] args)
         {
-            using (var conn = new MySqlConnection(Db))
-            using (var cmd = new MySqlCommand(sql, conn))
-            {
-                conn.Open();
-                for (int i = 0; i < args.Length; i++) cmd.Parameters.AddWithValue("@p" + i, args[i]);
-                object value = cmd.ExecuteScalar();
-                return value == null || value is DBNull ? null : Convert.ToString(value);
-            }
+            object value = AppDatabase.Scalar(sql, args);
+            return value == null || value is DBNull ? null : Convert.ToString(value);
         }
 
         /// <summary>The mails (.eml files) in the web app's pickup directory that contain the text.</summary>
         private static string[] Mails(string text)
         {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "start.sh")))
-                dir = Path.GetDirectoryName(dir.TrimEnd('/'));
-            return Directory.GetFiles(Path.Combine(dir, "003_MinoZo", "src", "App_Data", "Mail"), "*.eml")
-                .Select(File.ReadAllText).Where(m => m.Contains(text)).ToArray();
+            return WebApp.MailFiles().Select(File.ReadAllText).Where(m => m.Contains(text)).ToArray();
         }
     }
 }

@@ -8,7 +8,6 @@ using System.Net.Http;
 using System.Text;
 using System.Text.RegularExpressions;
 using Helpdesk.WebUI.Http.Tests;
-using MySql.Data.MySqlClient;
 using Xunit;
 
 namespace Helpdesk.Reports.Tests
@@ -20,68 +19,42 @@ namespace Helpdesk.Reports.Tests
     /// </summary>
     public sealed class ReportData : IDisposable
     {
-        public const string Db = "server=127.0.0.1;port=3306;database=minozo;user id=minozo;password=minozo;SslMode=None";
         public readonly string Tok = Guid.NewGuid().ToString("N").Substring(0, 7);
         public readonly int Client, Project, User, Open, Closed, Unassigned, Feedback, Notification, Article;
 
         public ReportData()
         {
             DateTime now = DateTime.Now;
-            Client = Insert("INSERT INTO lt_client (client_name) VALUES (@p0)", "C" + Tok);
-            Project = Insert("INSERT INTO lt_project (project_name, project_code, client_id) VALUES (@p0, @p0, @p1)", "P" + Tok, Client);
-            User = Insert("INSERT INTO t_user (userName, clientId) VALUES (@p0, @p1)", "U" + Tok, Client);
+            Client = AppDatabase.Insert("INSERT INTO lt_client (client_name) VALUES (@p0)", "C" + Tok);
+            Project = AppDatabase.Insert("INSERT INTO lt_project (project_name, project_code, client_id) VALUES (@p0, @p0, @p1)", "P" + Tok, Client);
+            User = AppDatabase.Insert("INSERT INTO t_user (userName, clientId) VALUES (@p0, @p1)", "U" + Tok, Client);
             Open = Ticket("A" + Tok, User, User, 1, now, now.AddDays(1), now.AddHours(2), null, 4m);
             Closed = Ticket("B" + Tok, User, User, 2, now.AddDays(-3), now.AddDays(1), null, now, null);
             Unassigned = Ticket("D" + Tok, User, null, 1, now, null, null, null, null);
-            Feedback = Insert("INSERT INTO t_user_feedback (client_id, feedback_date, submitted_by_user_id, survey_id) VALUES (@p0, '2001-01-01', @p1, 1)", Client, User);
-            Insert("INSERT INTO t_user_feedback_answers (feedback_id, question_id, answer) VALUES (@p0, 2, 'Speed'), (@p0, 3, @p1)", Feedback, "F" + Tok);
-            Notification = Insert("INSERT INTO t_notification (name, summary, detail, notif_type, publish_on_client_site, start_date) VALUES (@p0, 'Read me', @p1, 'web', 1, '2001-01-01')", "N" + Tok, "<p>Detail " + Tok + "</p>");
-            Article = Insert("INSERT INTO t_knowledgebase (title, details, category_id, subCategory_id, end_user_kb, created_on, created_by_ID, number_of_views) VALUES (@p0, @p1, 1, 1, 1, @p2, @p3, 0)", "K" + Tok, "Steps " + Tok, now.AddMinutes(1), User);
+            Feedback = AppDatabase.Insert("INSERT INTO t_user_feedback (client_id, feedback_date, submitted_by_user_id, survey_id) VALUES (@p0, '2001-01-01', @p1, 1)", Client, User);
+            AppDatabase.Insert("INSERT INTO t_user_feedback_answers (feedback_id, question_id, answer) VALUES (@p0, 2, 'Speed'), (@p0, 3, @p1)", Feedback, "F" + Tok);
+            Notification = AppDatabase.Insert("INSERT INTO t_notification (name, summary, detail, notif_type, publish_on_client_site, start_date) VALUES (@p0, 'Read me', @p1, 'web', 1, '2001-01-01')", "N" + Tok, "<p>Detail " + Tok + "</p>");
+            Article = AppDatabase.Insert("INSERT INTO t_knowledgebase (title, details, category_id, subCategory_id, end_user_kb, created_on, created_by_ID, number_of_views) VALUES (@p0, @p1, 1, 1, 1, @p2, @p3, 0)", "K" + Tok, "Steps " + Tok, now.AddMinutes(1), User);
         }
 
         public int Ticket(string summary, int identifiedBy, int? assignedTo, int status, DateTime identified, DateTime? target, DateTime? firstResponse, DateTime? resolved, decimal? rating)
         {
-            return Insert("INSERT INTO t_issues (issue_summary, identified_by, identified_on, target_resolution_date, assigned_to, category_id, client_id, project_id, status_id, " +
+            return AppDatabase.Insert("INSERT INTO t_issues (issue_summary, identified_by, identified_on, target_resolution_date, assigned_to, category_id, client_id, project_id, status_id, " +
                 "priority_id, urgency_id, impact_id, ticket_type, service_type_id, created_on, created_by, first_response_date, actual_resolution_date, total_raters, average_rating) " +
                 "VALUES (@p0, @p1, @p2, @p3, @p4, 1, @p5, @p6, @p7, 1, 1, 1, 1, 1, @p2, @p1, @p8, @p9, @p10, @p11)",
                 summary, identifiedBy, identified, target, assignedTo, Client, Project, status, firstResponse, resolved, rating == null ? (int?)null : 1, rating);
         }
 
-        public static int Insert(string sql, params object[] args)
-        {
-            using (var connection = new MySqlConnection(Db))
-            using (var command = new MySqlCommand(sql, connection))
-            {
-                connection.Open();
-                for (int i = 0; i < args.Length; i++)
-                    command.Parameters.AddWithValue("@p" + i, args[i] ?? DBNull.Value);
-                command.ExecuteNonQuery();
-                return (int)command.LastInsertedId;
-            }
-        }
-
-        public static object Scalar(string sql, params object[] args)
-        {
-            using (var connection = new MySqlConnection(Db))
-            using (var command = new MySqlCommand(sql, connection))
-            {
-                connection.Open();
-                for (int i = 0; i < args.Length; i++)
-                    command.Parameters.AddWithValue("@p" + i, args[i]);
-                return command.ExecuteScalar();
-            }
-        }
-
         public void Dispose()
         {
-            Insert("DELETE FROM t_issues WHERE client_id = @p0", Client);
-            Insert("DELETE FROM t_user_feedback_answers WHERE feedback_id = @p0", Feedback);
-            Insert("DELETE FROM t_user_feedback WHERE ID = @p0", Feedback);
-            Insert("DELETE FROM t_notification WHERE ID = @p0", Notification);
-            Insert("DELETE FROM t_knowledgebase WHERE ID = @p0", Article);
-            Insert("DELETE FROM t_user WHERE clientId = @p0", Client);
-            Insert("DELETE FROM lt_project WHERE ID = @p0", Project);
-            Insert("DELETE FROM lt_client WHERE ID = @p0", Client);
+            AppDatabase.Insert("DELETE FROM t_issues WHERE client_id = @p0", Client);
+            AppDatabase.Insert("DELETE FROM t_user_feedback_answers WHERE feedback_id = @p0", Feedback);
+            AppDatabase.Insert("DELETE FROM t_user_feedback WHERE ID = @p0", Feedback);
+            AppDatabase.Insert("DELETE FROM t_notification WHERE ID = @p0", Notification);
+            AppDatabase.Insert("DELETE FROM t_knowledgebase WHERE ID = @p0", Article);
+            AppDatabase.Insert("DELETE FROM t_user WHERE clientId = @p0", Client);
+            AppDatabase.Insert("DELETE FROM lt_project WHERE ID = @p0", Project);
+            AppDatabase.Insert("DELETE FROM lt_client WHERE ID = @p0", Client);
         }
     }
 
@@ -102,7 +75,7 @@ namespace Helpdesk.Reports.Tests
         [Fact]
         public void TechnicianWidgetsShowTheirGridChartAndNotificationsAndNoOtherUsersRows()
         {
-            int status = ReportData.Insert("INSERT INTO lt_status (code_desc) VALUES (@p0)", "S" + data.Tok);
+            int status = AppDatabase.Insert("INSERT INTO lt_status (code_desc) VALUES (@p0)", "S" + data.Tok);
             string summary = "E" + data.Tok + " " + new string('x', 60);
             int ticket = data.Ticket(summary, 4, 2, status, DateTime.Now, DateTime.Today.AddDays(2), null, null, null);
             try
@@ -127,8 +100,8 @@ namespace Helpdesk.Reports.Tests
             }
             finally
             {
-                ReportData.Insert("DELETE FROM t_issues WHERE ID = @p0", ticket);
-                ReportData.Insert("DELETE FROM lt_status WHERE ID = @p0", status);
+                AppDatabase.Insert("DELETE FROM t_issues WHERE ID = @p0", ticket);
+                AppDatabase.Insert("DELETE FROM lt_status WHERE ID = @p0", status);
             }
         }
 
@@ -154,14 +127,14 @@ namespace Helpdesk.Reports.Tests
 
                     Assert.DoesNotContain("data-method=\"StatusCount\"", shown);
                     Assert.Contains("data-method=\"OpenIssuesByUrgency\"", shown);
-                    Assert.Equal(1L, Convert.ToInt64(ReportData.Scalar("SELECT COUNT(*) FROM t_user_dashboard_reports WHERE userid = 1 AND NOT displayed")));
+                    Assert.Equal(1L, Convert.ToInt64(AppDatabase.Scalar("SELECT COUNT(*) FROM t_user_dashboard_reports WHERE userid = 1 AND NOT displayed")));
 
                     Assert.Equal("", Text(admin.Post("Dashboard/TechHome/RemoveReport", "reportName", "Open tickets by urgency")));
                 }
                 using (Browser again = As("admin"))
                     Assert.DoesNotContain("data-method=\"OpenIssuesByUrgency\"", Text(again.Get("Dashboard/TechHome")));
             }
-            finally { ReportData.Insert("DELETE FROM t_user_dashboard_reports WHERE userid = 1"); }
+            finally { AppDatabase.Insert("DELETE FROM t_user_dashboard_reports WHERE userid = 1"); }
         }
 
         [Fact]
@@ -172,7 +145,7 @@ namespace Helpdesk.Reports.Tests
                 Assert.True(Browser.IsRedirect(admin.Post("UserMgt/User/Create", "user.userName", name, "password", "Pw-" + name, "user.firstName", "R",
                     "user.lastName", "T", "user.email", name + "@minozo.local", "user.clientId", data.Client.ToString(), "user.projectId", "",
                     "user.isRequestApprover", "false", "roles", "client")));
-            int me = Convert.ToInt32(ReportData.Scalar("SELECT userId FROM t_user WHERE userName = @p0", name));
+            int me = Convert.ToInt32(AppDatabase.Scalar("SELECT userId FROM t_user WHERE userName = @p0", name));
             try
             {
                 data.Ticket("G" + data.Tok, me, data.User, 1, DateTime.Now.AddDays(-2), DateTime.Now.AddDays(-1), null, null, null);
@@ -197,10 +170,10 @@ namespace Helpdesk.Reports.Tests
             }
             finally
             {
-                ReportData.Insert("DELETE FROM t_issues WHERE identified_by = @p0", me);
-                ReportData.Insert("DELETE FROM webpages_UsersInRoles WHERE userId = @p0", me);
-                ReportData.Insert("DELETE FROM webpages_Membership WHERE UserId = @p0", me);
-                ReportData.Insert("DELETE FROM t_user WHERE userId = @p0", me);
+                AppDatabase.Insert("DELETE FROM t_issues WHERE identified_by = @p0", me);
+                AppDatabase.Insert("DELETE FROM webpages_UsersInRoles WHERE userId = @p0", me);
+                AppDatabase.Insert("DELETE FROM webpages_Membership WHERE UserId = @p0", me);
+                AppDatabase.Insert("DELETE FROM t_user WHERE userId = @p0", me);
             }
         }
 
@@ -212,7 +185,7 @@ namespace Helpdesk.Reports.Tests
             {
                 string catalogue = Text(manager.Get("Reports/IssuesReport"));
 
-                Assert.Equal(Convert.ToInt32(ReportData.Scalar("SELECT COUNT(*) FROM t_report_list WHERE is_public")), Regex.Matches(catalogue, "class=\"report\"").Count);
+                Assert.Equal(Convert.ToInt32(AppDatabase.Scalar("SELECT COUNT(*) FROM t_report_list WHERE is_public")), Regex.Matches(catalogue, "class=\"report\"").Count);
                 foreach (Match m in Regex.Matches(catalogue, "data-url=\"/Reports/IssuesReport/(\\w+)\" data-name=\"(\\w+)\"").Cast<Match>().GroupBy(x => x.Groups[1].Value).Select(g => g.First()))
                 {
                     string form = Text(manager.Post("Reports/IssuesReport/" + m.Groups[1].Value, "reportName", m.Groups[2].Value, "ticketType", "Incident", "reportSource", "IssuesReport"));
@@ -284,7 +257,7 @@ namespace Helpdesk.Reports.Tests
         private static string Text(HttpResponseMessage response)
         {
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-            return response.Content.ReadAsStringAsync().Result;
+            return Browser.Text(response);
         }
     }
 }

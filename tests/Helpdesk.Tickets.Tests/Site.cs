@@ -7,7 +7,6 @@ using System.Net.Http;
 using System.Text.RegularExpressions;
 using System.Web.Script.Serialization;
 using Helpdesk.WebUI.Http.Tests;
-using MySql.Data.MySqlClient;
 using Xunit;
 
 namespace Helpdesk.Tickets.Tests
@@ -16,30 +15,13 @@ namespace Helpdesk.Tickets.Tests
     /// A signed-in user of the app started as start.sh starts it (WebApp): posts the forms as the pages render them,
     /// with the cookies of one browser and no automatic redirects.
     /// </summary>
-    public sealed class Session : IDisposable
+    public sealed class Session : Browser
     {
-        private readonly HttpClient client;
-
-        public Session(string user)
+        // each GET with a fresh query string, so no page another user fetched is served
+        public Session(string user) : base(true)
         {
             WebApp.EnsureStarted();
-            client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, CookieContainer = new CookieContainer() })
-            { BaseAddress = WebApp.Root, Timeout = TimeSpan.FromMinutes(3) };
             Post("Account/Login", "userName", user, "password", user + "123");
-        }
-
-        public HttpResponseMessage Get(string path)
-        {
-            // a fresh query string, as jqGrid's nd and jQuery's cache buster do, so no page another user fetched is served
-            return client.GetAsync(path + (path.Contains("?") ? "&" : "?") + "nd=" + DateTime.Now.Ticks).Result;
-        }
-
-        public HttpResponseMessage Post(string path, params string[] nameValues)
-        {
-            var form = new List<KeyValuePair<string, string>>();
-            for (int i = 0; i + 1 < nameValues.Length; i += 2)
-                form.Add(new KeyValuePair<string, string>(nameValues[i], nameValues[i + 1]));
-            return client.PostAsync(path, new FormUrlEncodedContent(form)).Result;
         }
 
         public HttpResponseMessage PostMultipart(string path, IEnumerable<KeyValuePair<string, string>> form, string fileName = null, byte[] file = null)
@@ -55,35 +37,21 @@ namespace Helpdesk.Tickets.Tests
             return client.PostAsync(path, content).Result;
         }
 
-        public string Text(string path) { return Site.Text(Get(path)); }
+        public string Text(string path) { return Text(Get(path)); }
 
         public Dictionary<string, object> Json(string path, params string[] nameValues)
         {
-            return new JavaScriptSerializer().Deserialize<Dictionary<string, object>>(Site.Text(Post(path, nameValues)));
+            return new JavaScriptSerializer().Deserialize<Dictionary<string, object>>(Text(Post(path, nameValues)));
         }
-
-        public void Dispose() { client.Dispose(); }
     }
 
     public static class Site
     {
-        public static readonly string Web = Environment.GetEnvironmentVariable("MINOZO_WEB") ?? FindWebRoot();
-        public const string ConnectionString = "server=127.0.0.1;port=3306;database=minozo;uid=minozo;pwd=minozo;SslMode=None";
-
-        private static string FindWebRoot()
-        {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (dir != null && !File.Exists(Path.Combine(dir, "start.sh"))) dir = Path.GetDirectoryName(dir.TrimEnd('/'));
-            return Path.Combine(dir ?? ".", "003_MinoZo", "src");
-        }
-
         public static string Unique(string word) { return word + Guid.NewGuid().ToString("N").Substring(0, 10); }
-
-        public static string Text(HttpResponseMessage r) { return r.Content.ReadAsStringAsync().Result; }
 
         public static string Location(HttpResponseMessage r)
         {
-            Assert.True((int)r.StatusCode >= 300 && (int)r.StatusCode < 400, "expected a redirect, got " + r.StatusCode + ": " + Text(r));
+            Assert.True((int)r.StatusCode >= 300 && (int)r.StatusCode < 400, "expected a redirect, got " + r.StatusCode + ": " + Browser.Text(r));
             return new Uri(WebApp.Root, r.Headers.Location).AbsolutePath;
         }
 
@@ -129,7 +97,7 @@ namespace Helpdesk.Tickets.Tests
             Set(form, "issue.issueSummary", summary);
             if (fill != null) fill(form);
             Assert.Equal("/" + area + "/" + ctl, Location(s.PostMultipart(area + "/" + ctl + "/Create", form, fileName, file)));
-            return Convert.ToInt32(Scalar("SELECT ID FROM t_issues WHERE issue_summary = @p0", summary));
+            return Convert.ToInt32(AppDatabase.Scalar("SELECT ID FROM t_issues WHERE issue_summary = @p0", summary));
         }
 
         /// <summary>The grid's rows as jqGrid asks for them, searching issueSummary for the text.</summary>
@@ -145,22 +113,10 @@ namespace Helpdesk.Tickets.Tests
             return ((System.Collections.ArrayList)grid["rows"]).Cast<Dictionary<string, object>>().Select(r => (string)((System.Collections.ArrayList)r["cell"])[cell]).ToList();
         }
 
-        public static object Scalar(string sql, params object[] args)
-        {
-            using (var c = new MySqlConnection(ConnectionString))
-            using (var cmd = new MySqlCommand(sql, c))
-            {
-                for (int i = 0; i < args.Length; i++) cmd.Parameters.AddWithValue("p" + i, args[i]);
-                c.Open();
-                return cmd.ExecuteScalar();
-            }
-        }
-
         /// <summary>The mails in the pickup directory that mention the text: "To: ...\nSubject: ..." each.</summary>
         public static List<string> Mails(string text)
         {
-            string dir = Path.Combine(Web, "App_Data", "Mail");
-            return Directory.GetFiles(dir, "*.eml").Select(File.ReadAllText).Where(m => m.Contains(text))
+            return WebApp.MailFiles().Select(File.ReadAllText).Where(m => m.Contains(text))
                 .Select(m => string.Join("\n", m.Split('\n').Where(l => l.StartsWith("To:") || l.StartsWith("Subject:")).Select(l => l.Trim()))).ToList();
         }
     }

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Web.Script.Serialization;
+using Helpdesk.WebUI.Http.Tests;
 using Xunit;
 
 namespace Helpdesk.Tickets.Tests
@@ -20,11 +21,11 @@ namespace Helpdesk.Tickets.Tests
             get { return new[] { new object[] { "Incidents", "Ticket", "Incident" }, new object[] { "ServiceRequests", "Request", "Service Request" } }; }
         }
 
-        private static string Db(string sql, params object[] args) { return Convert.ToString(Site.Scalar(sql, args)); }
+        private static string Db(string sql, params object[] args) { return Convert.ToString(AppDatabase.Scalar(sql, args)); }
 
         private static int Assigned(int userId)
         {
-            return Convert.ToInt32(Site.Scalar("SELECT no_of_tickets FROM t_assign_details WHERE technician_id = @p0 ORDER BY ID LIMIT 1", userId));
+            return Convert.ToInt32(AppDatabase.Scalar("SELECT no_of_tickets FROM t_assign_details WHERE technician_id = @p0 ORDER BY ID LIMIT 1", userId));
         }
 
         [Theory, MemberData(nameof(Types))]
@@ -171,7 +172,7 @@ namespace Helpdesk.Tickets.Tests
                 var pdf = export("PDF");
                 Assert.Equal("application/pdf", pdf.Content.Headers.ContentType.MediaType);
                 Assert.StartsWith("%PDF", Encoding.ASCII.GetString(pdf.Content.ReadAsByteArrayAsync().Result, 0, 4));
-                string[] csv = Site.Text(export("CSV")).Split('\n');
+                string[] csv = Browser.Text(export("CSV")).Split('\n');
                 Assert.Contains(csv, l => l.StartsWith("\"ID\",\"Summary\",\"Description\""));
                 Assert.Equal(1, csv.Count(l => l.StartsWith("\"" + id + "\",\"" + summary + "\"")));
             }
@@ -204,7 +205,7 @@ namespace Helpdesk.Tickets.Tests
                 Assert.Contains("Incidents/Ticket/GetAttachment/" + attachment, tech.Text("Incidents/Ticket/Edit/" + id));
 
                 var file = tech.Get("Incidents/Ticket/GetAttachment/" + attachment);
-                Assert.Equal(summary, Site.Text(file));
+                Assert.Equal(summary, Browser.Text(file));
                 Assert.Equal("text/plain", file.Content.Headers.ContentType.MediaType);
                 Assert.Equal("Attachment deleted", tech.Json("Incidents/Ticket/DeleteAttachment", "id", attachment)["message"]);
                 Assert.Equal("0", Db("SELECT COUNT(*) FROM t_attachments WHERE issue_id = @p0", id));
@@ -247,11 +248,11 @@ namespace Helpdesk.Tickets.Tests
                 Assert.Contains(box, tech.Text("Incidents/RelatedIssues/SearchIssues?parentId=" + parent + "&str=" + tag));
                 Assert.Contains(box, tech.Text("Incidents/RelatedIssues/SearchIssueCategory?parentId=" + parent + "&categoryId=3&subCategoryId=5"));
 
-                Assert.Contains(box, Site.Text(tech.Post("Incidents/RelatedIssues/LinkIssuesById", "parentId", parent.ToString(), "issueIds", other.ToString())));
+                Assert.Contains(box, Browser.Text(tech.Post("Incidents/RelatedIssues/LinkIssuesById", "parentId", parent.ToString(), "issueIds", other.ToString())));
                 Assert.Equal("1", Db("SELECT COUNT(*) FROM t_related_issues WHERE parent_issue_id = @p0 AND related_issue_id = @p1", parent, other));
                 Assert.Contains("data-id=\"" + other + "\"", tech.Text("Incidents/Ticket/Edit/" + parent));
 
-                Assert.DoesNotContain(box, Site.Text(tech.Post("Incidents/RelatedIssues/UnLinkIssues", "parentId", parent.ToString(), "issueIds", other.ToString())));
+                Assert.DoesNotContain(box, Browser.Text(tech.Post("Incidents/RelatedIssues/UnLinkIssues", "parentId", parent.ToString(), "issueIds", other.ToString())));
                 Assert.Equal("0", Db("SELECT COUNT(*) FROM t_related_issues WHERE parent_issue_id = @p0", parent));
             }
         }
@@ -264,7 +265,7 @@ namespace Helpdesk.Tickets.Tests
             {
                 int id = Site.Create(client, "ServiceRequests", "Request", "Need " + word + " please");
                 var json = new JavaScriptSerializer();
-                Func<string, string[], string> post = (path, args) => Site.Text(client.Post(path, args));
+                Func<string, string[], string> post = (path, args) => Browser.Text(client.Post(path, args));
 
                 var found = json.Deserialize<List<Dictionary<string, object>>>(post("Incidents/Search/SearchIssues", new[] { "str", word, "tktType", "Service Request" }));
                 Assert.Equal(id, found.Single()["ID"]);

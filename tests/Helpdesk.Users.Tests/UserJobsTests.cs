@@ -7,6 +7,7 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using Helpdesk.WebUI.Http.Tests;
 using MySql.Data.MySqlClient;
+using static Helpdesk.WebUI.Http.Tests.Browser;
 using Xunit;
 
 namespace Helpdesk.Users.Tests
@@ -18,8 +19,6 @@ namespace Helpdesk.Users.Tests
     /// </summary>
     public class UserJobsTests
     {
-        private const string Db = "server=127.0.0.1;port=3306;database=minozo;user id=minozo;password=minozo;SslMode=None";
-
         public UserJobsTests()
         {
             WebApp.EnsureStarted();
@@ -248,11 +247,6 @@ namespace Helpdesk.Users.Tests
             }
         }
 
-        private static string Text(HttpResponseMessage response)
-        {
-            return response.Content.ReadAsStringAsync().Result;
-        }
-
         /// <summary>The time stamp jqGrid adds to each request, so that output caching (VaryByParam="*") serves no stale grid.</summary>
         private static string Nd()
         {
@@ -285,27 +279,19 @@ namespace Helpdesk.Users.Tests
         /// <summary>The mails (.eml files) written to the web app's pickup directory since the given time.</summary>
         private static IEnumerable<string> Mails(DateTime since)
         {
-            string dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "start.sh")))
-                dir = Path.GetDirectoryName(dir.TrimEnd('/'));
-            return new DirectoryInfo(Path.Combine(dir, "003_MinoZo", "src", "App_Data", "Mail")).GetFiles("*.eml")
-                .Where(f => f.LastWriteTimeUtc >= since).Select(f => File.ReadAllText(f.FullName)).ToList();
+            return WebApp.MailFiles().Where(f => File.GetLastWriteTimeUtc(f) >= since).Select(File.ReadAllText).ToList();
         }
 
         private static object Scalar(string sql, params object[] args)
         {
-            object[] row = Row(sql, args);
-            return row == null || row[0] is DBNull ? null : row[0];
+            object value = AppDatabase.Scalar(sql, args);
+            return value is DBNull ? null : value;
         }
 
         private static object[] Row(string sql, params object[] args)
         {
-            using (var connection = new MySqlConnection(Db))
-            using (var command = new MySqlCommand(sql, connection))
+            return AppDatabase.Run(sql, args, command =>
             {
-                connection.Open();
-                for (int i = 0; i < args.Length; i++)
-                    command.Parameters.AddWithValue("@p" + i, args[i]);
                 using (MySqlDataReader reader = command.ExecuteReader())
                 {
                     if (!reader.Read()) return null;
@@ -313,7 +299,7 @@ namespace Helpdesk.Users.Tests
                     reader.GetValues(row);
                     return row;
                 }
-            }
+            });
         }
     }
 }

@@ -38,7 +38,7 @@ namespace Helpdesk.WebUI.Http.Tests
                 HttpResponseMessage response = browser.LogIn("admin", "not-the-password");
 
                 Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-                Assert.Contains("The user name or password provided is incorrect.", response.Content.ReadAsStringAsync().Result);
+                Assert.Contains("The user name or password provided is incorrect.", Browser.Text(response));
                 Assert.True(Browser.IsRedirect(browser.Get("Dashboard/TechHome")));
             }
         }

@@ -14,6 +14,10 @@ namespace Helpdesk.WebUI.Http.Tests
     public static class WebApp
     {
         public static readonly Uri Root = new Uri(Environment.GetEnvironmentVariable("MINOZO_URL") ?? "http://127.0.0.1:8080/");
+        private static readonly string repository = FindRepository();
+
+        /// <summary>The web app's folder in the repository (003_MinoZo/src), which start.sh serves.</summary>
+        public static readonly string WebRoot = Path.Combine(repository ?? ".", "003_MinoZo", "src");
         private static readonly object gate = new object();
         private static bool started;
 
@@ -22,11 +26,8 @@ namespace Helpdesk.WebUI.Http.Tests
             lock (gate)
             {
                 if (started || Answers()) { started = true; return; }
-                string dir = AppDomain.CurrentDomain.BaseDirectory;
-                while (dir != null && !File.Exists(Path.Combine(dir, "start.sh")))
-                    dir = Path.GetDirectoryName(dir.TrimEnd('/'));
-                if (dir == null) throw new InvalidOperationException("start.sh not found above " + AppDomain.CurrentDomain.BaseDirectory);
-                var info = new ProcessStartInfo("bash", "start.sh") { WorkingDirectory = dir, UseShellExecute = false };
+                if (repository == null) throw new InvalidOperationException("start.sh not found above " + AppDomain.CurrentDomain.BaseDirectory);
+                var info = new ProcessStartInfo("bash", "start.sh") { WorkingDirectory = repository, UseShellExecute = false };
                 info.EnvironmentVariables["PORT"] = Root.Port.ToString();
                 using (Process p = Process.Start(info))
                 {
@@ -35,6 +36,21 @@ namespace Helpdesk.WebUI.Http.Tests
                 }
                 started = true;
             }
+        }
+
+        /// <summary>The mails (.eml files) the web app has written to its pickup directory, App_Data/Mail.</summary>
+        public static string[] MailFiles()
+        {
+            return Directory.GetFiles(Path.Combine(WebRoot, "App_Data", "Mail"), "*.eml");
+        }
+
+        /// <summary>The folder above the tests' binaries that holds start.sh, or null.</summary>
+        private static string FindRepository()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (dir != null && !File.Exists(Path.Combine(dir, "start.sh")))
+                dir = Path.GetDirectoryName(dir.TrimEnd('/'));
+            return dir;
         }
 
         private static bool Answers()
@@ -48,19 +64,30 @@ namespace Helpdesk.WebUI.Http.Tests
         }
     }
 
-    public sealed class Browser : IDisposable
+    public class Browser : IDisposable
     {
-        private readonly HttpClient client;
+        protected readonly HttpClient client;
+        private readonly bool freshGets;
 
-        public Browser()
+        public Browser() : this(false) { }
+
+        /// <param name="freshGets">whether each GET carries a fresh "nd" value, as jqGrid's and jQuery's cache busters do,
+        /// so that no page cached for another request is served</param>
+        protected Browser(bool freshGets)
         {
+            this.freshGets = freshGets;
             client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, CookieContainer = new CookieContainer() })
             { BaseAddress = WebApp.Root, Timeout = TimeSpan.FromMinutes(3) };
         }
 
         public HttpResponseMessage Get(string path)
         {
-            return client.GetAsync(path).Result;
+            return Get(path, freshGets);
+        }
+
+        public HttpResponseMessage Get(string path, bool fresh)
+        {
+            return client.GetAsync(path + (fresh ? (path.Contains("?") ? "&" : "?") + "nd=" + DateTime.Now.Ticks : "")).Result;
         }
 
         public HttpResponseMessage Post(string path, params string[] nameValues)
@@ -88,6 +115,11 @@ namespace Helpdesk.WebUI.Http.Tests
         public HttpResponseMessage LogIn(string userName, string password)
         {
             return Post("Account/Login", "userName", userName, "password", password);
+        }
+
+        public static string Text(HttpResponseMessage response)
+        {
+            return response.Content.ReadAsStringAsync().Result;
         }
 
         public static bool IsRedirect(HttpResponseMessage response)
