@@ -6,16 +6,15 @@ namespace Mail.ImapMain
     {
         private readonly byte[] data;
 
-        public Attachment(string filename, string contentType, byte[] data, bool isAttachment = true)
+        public Attachment(string filename, string contentType, byte[] data)
         {
             Filename = filename;
             ContentType = contentType;
-            IsAttachment = isAttachment;
             this.data = data ?? new byte[0];
         }
 
-        /// <summary>True when the part is a file attached to the message, not its body.</summary>
-        public bool IsAttachment { get; private set; }
+        /// <summary>True when the part is a file attached to the message, not its body: the reader makes only those.</summary>
+        public bool IsAttachment { get { return true; } }
 
         public string Filename { get; private set; }
 

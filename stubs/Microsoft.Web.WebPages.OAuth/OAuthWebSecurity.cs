@@ -2,34 +2,26 @@
 // it records the external sign-in clients that AuthConfig.RegisterAuth registers; it talks to no provider.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace Microsoft.Web.WebPages.OAuth
 {
     public static class OAuthWebSecurity
     {
-        private static readonly Dictionary<string, IDictionary<string, string>> clients =
-            new Dictionary<string, IDictionary<string, string>>(StringComparer.OrdinalIgnoreCase);
-
-        /// <summary>Names of the registered providers, in the order they were registered.</summary>
-        public static ICollection<string> RegisteredClientData
-        {
-            get { lock (clients) { return clients.Keys.ToList(); } }
-        }
+        private static readonly HashSet<string> clients = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
         public static void RegisterMicrosoftClient(string clientId, string clientSecret)
         {
-            Register("microsoft", "clientId", clientId, "clientSecret", clientSecret);
+            Register("microsoft");
         }
 
         public static void RegisterTwitterClient(string consumerKey, string consumerSecret)
         {
-            Register("twitter", "consumerKey", consumerKey, "consumerSecret", consumerSecret);
+            Register("twitter");
         }
 
         public static void RegisterFacebookClient(string appId, string appSecret)
         {
-            Register("facebook", "appId", appId, "appSecret", appSecret);
+            Register("facebook");
         }
 
         public static void RegisterGoogleClient()
@@ -42,16 +34,12 @@ namespace Microsoft.Web.WebPages.OAuth
             Register("yahoo");
         }
 
-        private static void Register(string provider, params string[] keysAndValues)
+        private static void Register(string provider)
         {
-            var settings = new Dictionary<string, string>();
-            for (int i = 0; i + 1 < keysAndValues.Length; i += 2)
-                settings[keysAndValues[i]] = keysAndValues[i + 1];
             lock (clients)
             {
-                if (clients.ContainsKey(provider))
+                if (!clients.Add(provider))
                     throw new ArgumentException("A client named '" + provider + "' is already registered.");
-                clients.Add(provider, settings);
             }
         }
     }

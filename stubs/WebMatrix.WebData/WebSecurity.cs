@@ -15,25 +15,14 @@ namespace WebMatrix.WebData
     {
         /// <summary>
         /// Points membership at the connection string and at the application's user table, its id and its user name column.
-        /// With autoCreateTables the webpages_* tables are created when missing.
+        /// The tables come from the application's schema; autoCreateTables (false where the app calls it) is not supported.
         /// </summary>
         public static void InitializeDatabaseConnection(string connectionStringName, string userTableName, string userIdColumn,
                                                         string userNameColumn, bool autoCreateTables)
         {
+            if (autoCreateTables)
+                throw new NotSupportedException("autoCreateTables");
             MembershipDatabase.Initialize(connectionStringName, userTableName, userIdColumn, userNameColumn);
-            if (!autoCreateTables)
-                return;
-            using (DbConnection conn = MembershipDatabase.Open())
-            {
-                MembershipDatabase.Execute(conn, null, "CREATE TABLE IF NOT EXISTS " + MembershipDatabase.MembershipTable +
-                    " (UserId INT NOT NULL PRIMARY KEY, CreateDate DATETIME NULL, ConfirmationToken VARCHAR(128) NULL, IsConfirmed BIT NOT NULL," +
-                    " LastPasswordFailureDate DATETIME NULL, PasswordFailuresSinceLastSuccess INT NOT NULL, Password VARCHAR(128) NOT NULL," +
-                    " PasswordChangedDate DATETIME NULL, PasswordSalt VARCHAR(128) NOT NULL)");
-                MembershipDatabase.Execute(conn, null, "CREATE TABLE IF NOT EXISTS " + MembershipDatabase.RolesTable +
-                    " (roleid INT NOT NULL AUTO_INCREMENT PRIMARY KEY, rolename VARCHAR(100) NOT NULL UNIQUE)");
-                MembershipDatabase.Execute(conn, null, "CREATE TABLE IF NOT EXISTS " + MembershipDatabase.UsersInRolesTable +
-                    " (userId INT NOT NULL, roleId INT NOT NULL, PRIMARY KEY (userId, roleId))");
-            }
         }
 
         /// <summary>The id of the signed-in user, or -1 when nobody is signed in.</summary>
