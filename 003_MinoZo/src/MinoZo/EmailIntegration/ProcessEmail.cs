@@ -76,19 +76,21 @@ namespace Helpdesk.WebUI.EmailIntegration
         /// <summary>
         /// to and cc may each hold several addresses split by ";" or ","; nothing is sent when to holds none.
         /// </summary>
+        private static void AddAddresses(MailAddressCollection list, string addresses)
+        {
+            foreach (string address in (addresses ?? "").Split(separators, System.StringSplitOptions.RemoveEmptyEntries))
+            {
+                if (address.Trim().Length > 0) list.Add(address.Trim());
+            }
+        }
+
         public void SendEmail(string to, string subject, string body, string cc = null)
         {
             using (var message = new MailMessage())
             {
-                foreach (string address in (to ?? "").Split(separators, System.StringSplitOptions.RemoveEmptyEntries))
-                {
-                    if (address.Trim().Length > 0) message.To.Add(address.Trim());
-                }
+                AddAddresses(message.To, to);
                 if (message.To.Count == 0) return;
-                foreach (string address in (cc ?? "").Split(separators, System.StringSplitOptions.RemoveEmptyEntries))
-                {
-                    if (address.Trim().Length > 0) message.CC.Add(address.Trim());
-                }
+                AddAddresses(message.CC, cc);
                 var smtp = (SmtpSection)ConfigurationManager.GetSection("system.net/mailSettings/smtp");
                 message.From = new MailAddress(smtp.From);
                 message.Subject = subject;

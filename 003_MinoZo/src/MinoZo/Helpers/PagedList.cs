@@ -12,14 +12,12 @@ namespace Helpdesk.WebUI.Helpers
         public PagedList(IQueryable<T> source, int pageIndex, int pageSize)
         {
             PageIndex = pageIndex;
-            PageSize = pageSize;
             TotalCount = source.Count();
             TotalPages = (int)Math.Ceiling(TotalCount / (double)pageSize);
             AddRange(source.Skip(pageIndex * pageSize).Take(pageSize));
         }
 
         public int PageIndex { get; private set; }
-        public int PageSize { get; private set; }
         public int TotalCount { get; private set; }
         public int TotalPages { get; private set; }
 

@@ -206,7 +206,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
             MySqlParameter paramCategoryId = new MySqlParameter ("categoryId", categoryId.HasValue ? categoryId : 0);
             MySqlParameter paramIdentifiedDate = new MySqlParameter ("identifiedDate", DateTime.Now);
             
-            DateTime targetDate = context.Database.SqlQuery<DateTime> ("CALL GetSLATargetDate(@clientId, @priorityId, @projectId, @urgencyId, @categoryId, @subCategoryId, @identifiedDate)",
+            DateTime? targetDate = context.Database.SqlQuery<DateTime?> ("CALL GetSLATargetDate(@clientId, @priorityId, @projectId, @urgencyId, @categoryId, @subCategoryId, @identifiedDate)",
                 paramClientId, 
                 paramPriorityId, 
                 paramProjectId, 
@@ -216,7 +216,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
                 paramIdentifiedDate).FirstOrDefault ();
 
             var results = new {
-                targetDate = targetDate.ToString("dd/MM/yyyy HH:mm:ss")
+                targetDate = targetDate.HasValue ? targetDate.Value.ToString("dd/MM/yyyy HH:mm:ss") : null
             };
 
             return Json (results);
