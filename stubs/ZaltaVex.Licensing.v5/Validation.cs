@@ -11,7 +11,6 @@ using ZaltaVex.Licensing.v5.Controller;
 namespace ZaltaVex.Licensing.v5 {
 	public enum ValidationResult {
 		Success,
-		Licensed,
 		Grace,
 		Invalid,
 		Canceled

@@ -251,7 +251,7 @@ namespace ZaltaVex.Licensing.Nlm.v5
         private void HandleConnectResult(object sender, EventArgs e)
         {
             AsyncValidationRequest request = sender as AsyncValidationRequest;
-            if (request != null && request.GetResult() == ValidationResult.Licensed)
+            if (request != null && request.GetResult() == ValidationResult.Success)
             {
                 System.Windows.Forms.Timer timer = _searchingProgress.Tag as System.Windows.Forms.Timer;
 
