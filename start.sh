@@ -25,11 +25,13 @@ dotnet build 003_MinoZo/src/Helpdesk.WebUI.csproj
 mkdir -p "$run" "$web/App_Data/Mail"
 for server in fastcgi nginx; do
   if [ -f "$run/$server.pid" ]; then
-    kill "$(cat "$run/$server.pid")" 2>/dev/null || true
+    pid="$(cat "$run/$server.pid")"
+    kill "$pid" 2>/dev/null || true
+    # Wait until it has ended and let go of its port (a zombie nobody reaps counts as ended).
+    while grep -qs '^State:[[:space:]]*[^Z]' "/proc/$pid/status"; do sleep 0.2; done
     rm -f "$run/$server.pid"
   fi
 done
-sleep 1
 
 (cd "$web" && exec setsid fastcgi-mono-server4 /applications=/:"$web" /socket=tcp:127.0.0.1:"$fcgi" \
    /logfile="$run/fastcgi-mono.log" /loglevels=Standard >"$run/fastcgi.out" 2>&1) &
