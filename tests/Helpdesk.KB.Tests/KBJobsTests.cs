@@ -176,6 +176,10 @@ namespace Helpdesk.KB.Tests
                 Assert.Contains("<A target='_blank' href=", Value<string>("SELECT details FROM t_knowledgebase WHERE ID = @p0", id));
 
                 Assert.Contains(title, manager.Page("KB/KnowledgeBase/Edit/" + id));
+                string untitled = Browser.Text(manager.Multipart("KB/KnowledgeBase/Edit/" + id, "attachment1", "b.txt", NoteBytes,
+                    fields.Concat(new[] { "kb.title", "", "kb.details", "<p>Reconnect</p>" }).ToArray()));
+                Assert.Contains("Please enter the title for this KB article", untitled);
+                Assert.Equal(title, Value<string>("SELECT title FROM t_knowledgebase WHERE ID = @p0", id));
                 HttpResponseMessage edited = manager.Multipart("KB/KnowledgeBase/Edit/" + id, "attachment1", "b.txt", NoteBytes,
                     fields.Concat(new[] { "kb.title", title + " again", "kb.details", "<p>Reconnect</p>" }).ToArray());
                 Assert.StartsWith("/KB/KnowledgeBase/Article/" + id + "/", Web.Location(edited));
@@ -193,10 +197,14 @@ namespace Helpdesk.KB.Tests
 
                 // the editor's media browser
                 byte[] png = { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3 };
-                string saved = Browser.Text(tech.Multipart("KB/KnowledgeBase/SaveMedia", "FileBrowser", tag + ".png", png));
+                Func<string, string> upload = name => Browser.Text(tech.Multipart("KB/KnowledgeBase/SaveMedia?rand=" + Guid.NewGuid(), "FileBrowser", name, png));
+                string saved = upload(tag + ".png"), second = upload(tag + "b.png");
                 string media = Regex.Match(saved, "\"id\":(\\d+)").Groups[1].Value;
                 Assert.Contains("\"name\":\"" + tag + ".png\"", saved);
-                Assert.Contains("/KB/KnowledgeBase/GetMedia/" + media, tech.Page("KB/KnowledgeBase/GetFileBrowser"));
+                Assert.Contains("\"name\":\"" + tag + "b.png\"", second);
+                string browser = tech.Page("KB/KnowledgeBase/GetFileBrowser");
+                Assert.Contains("/KB/KnowledgeBase/GetMedia/" + media, browser);
+                Assert.Contains("/KB/KnowledgeBase/GetMedia/" + Regex.Match(second, "\"id\":(\\d+)").Groups[1].Value, browser);
                 HttpResponseMessage fetched = tech.Get("KB/KnowledgeBase/GetMedia/" + media + "/" + tag + ".png");
                 Assert.Equal("image/png", fetched.Content.Headers.ContentType.MediaType);
                 Assert.Equal(png, fetched.Content.ReadAsByteArrayAsync().Result);
@@ -276,6 +284,8 @@ namespace Helpdesk.KB.Tests
                 int id = Value<int>("SELECT ID FROM t_faq_category_question WHERE category_id = @p0", cat);
 
                 Assert.Contains(tag + " log in?", manager.Page("FAQ/Main/Edit/" + id));
+                Assert.Contains("The Answer field is required.", Browser.Text(manager.Post("FAQ/Main/Edit/" + id, "categoryCode", cat.ToString(), "question", tag + " sign in?", "answer", "")));
+                Assert.Equal("Name", Value<string>("SELECT answer FROM t_faq_category_question WHERE ID = @p0", id));
                 Assert.Equal("/FAQ", Web.Location(manager.Post("FAQ/Main/Edit/" + id, "categoryCode", cat.ToString(),
                     "question", tag + " sign in?", "answer", "With your name and password")));
 

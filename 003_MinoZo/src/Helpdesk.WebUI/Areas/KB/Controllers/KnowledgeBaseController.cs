@@ -110,13 +110,12 @@ namespace Helpdesk.WebUI.Areas.KB.Controllers
             var db = HelpdeskDBContext.Context;
             KnowledgeBase updatedKB = db.knowledgeBase.Find(id);
 
-            if (ModelState.IsValid)
+            if (TryUpdateModel(updatedKB, "kb"))
             {
                 try
                 {
                     addAttachments(updatedKB, db);
 
-                    UpdateModel(updatedKB, "kb");
                     if (updatedKB.details.Contains("A href"))
                     {
                         updatedKB.details = updatedKB.details.Replace("A href", "A target='_blank' href");

@@ -67,11 +67,10 @@ namespace Helpdesk.WebUI.Areas.FAQ.Controllers
         {
             MinoZoDB db = HelpdeskDBContext.Context;
             FAQCategoryQuestion q = db.faqQuestion.Find(id);
-            if (ModelState.IsValid)
+            if (TryUpdateModel(q))
             {
                 try
                 {
-                    UpdateModel(q);
                     db.SaveChanges();
                     return RedirectToAction("Index");
                 }
