@@ -103,9 +103,19 @@ namespace Helpdesk.Tickets.Tests
         /// <summary>The grid's rows as jqGrid asks for them, searching issueSummary for the text.</summary>
         public static Dictionary<string, object> Grid(Session s, string area, string ctl, string contains, string sidx = "ID", string sord = "desc", int page = 1, int rows = 10)
         {
-            string filters = "{\"groupOp\":\"AND\",\"rules\":[{\"field\":\"issueSummary\",\"op\":\"cn\",\"data\":\"" + contains + "\"}]}";
             return s.Json(area + "/" + ctl + "/IssueGrid", "_search", "true", "rows", rows.ToString(),
-                "page", page.ToString(), "sidx", sidx, "sord", sord, "filters", filters);
+                "page", page.ToString(), "sidx", sidx, "sord", sord, "filters", Filters(contains));
+        }
+
+        /// <summary>The list as the grid's export posts it: the tickets of the type whose summary contains the text, as "PDF" or "CSV".</summary>
+        public static HttpResponseMessage Export(Session s, string type, string contains, string colNames, string kind)
+        {
+            return s.Post("Incidents/Ticket/DownloadReport", "colNames", colNames, "filters", Filters(contains), "_search", "true", "printType", kind, "ticketType", type);
+        }
+
+        private static string Filters(string contains)
+        {
+            return "{\"groupOp\":\"AND\",\"rules\":[{\"field\":\"issueSummary\",\"op\":\"cn\",\"data\":\"" + contains + "\"}]}";
         }
 
         public static List<string> Cells(Dictionary<string, object> grid, int cell)
@@ -113,11 +123,11 @@ namespace Helpdesk.Tickets.Tests
             return ((System.Collections.ArrayList)grid["rows"]).Cast<Dictionary<string, object>>().Select(r => (string)((System.Collections.ArrayList)r["cell"])[cell]).ToList();
         }
 
-        /// <summary>The mails in the pickup directory that mention the text: "To: ...\nSubject: ..." each.</summary>
+        /// <summary>The mails in the pickup directory that mention the text: "To: ...\nSubject: ..." and the greeting each.</summary>
         public static List<string> Mails(string text)
         {
             return WebApp.MailFiles().Select(File.ReadAllText).Where(m => m.Contains(text))
-                .Select(m => string.Join("\n", m.Split('\n').Where(l => l.StartsWith("To:") || l.StartsWith("Subject:")).Select(l => l.Trim()))).ToList();
+                .Select(m => string.Join("\n", m.Split('\n').Where(l => l.StartsWith("To:") || l.StartsWith("Subject:") || l.StartsWith("<p>Dear")).Select(l => l.Trim()))).ToList();
         }
     }
 }

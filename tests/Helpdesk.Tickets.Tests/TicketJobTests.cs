@@ -34,9 +34,10 @@ namespace Helpdesk.Tickets.Tests
             string tag = Site.Unique("grid");
             using (var client = new Session("client"))
             using (var manager = new Session("manager"))
+            using (var tech = new Session("tech"))
             {
                 Site.Create(client, area, ctl, tag + " b");
-                int adminTicket = Site.Create(manager, area, ctl, tag + " a", f => Site.Set(f, "issue.identifiedBy", "1"));
+                int adminTicket = Site.Create(manager, area, ctl, tag + " a", f => { Site.Set(f, "issue.identifiedBy", "1"); Site.Set(f, "issue.assignedTo", "3"); });
 
                 var page1 = Site.Grid(manager, area, ctl, tag, "issueSummary", "asc", 1, 1);
                 var page2 = Site.Grid(manager, area, ctl, tag, "issueSummary", "asc", 2, 1);
@@ -50,6 +51,11 @@ namespace Helpdesk.Tickets.Tests
                 Assert.Equal(2, Site.Cells(Site.Grid(manager, area, ctl, tag), 1).Count);
                 Assert.Equal(new[] { tag + " b" }, Site.Cells(Site.Grid(client, area, ctl, tag), 1));
                 Assert.Contains("not found or you may not see it", client.Text(area + "/" + ctl + "/Edit/" + adminTicket));
+
+                // the seed shows all tickets to technicians: the manager's ticket is listed, opens and exports for the technician
+                Assert.Equal(2, Site.Cells(Site.Grid(tech, area, ctl, tag), 1).Count);
+                Assert.DoesNotContain("not found or you may not see it", tech.Text(area + "/" + ctl + "/Edit/" + adminTicket));
+                Assert.Contains("\"" + adminTicket + "\",\"" + tag + " a\"", Browser.Text(Site.Export(tech, type, tag, "ID,Summary", "CSV")));
             }
         }
 
@@ -91,7 +97,7 @@ namespace Helpdesk.Tickets.Tests
                 Assert.Equal(customValue, Db("SELECT data_value FROM t_custom_field_data d JOIN t_custom_fields f ON f.ID = d.column_id WHERE d.ref_table_id = @p0 AND f.column_name = @p1", id, custom.Substring(13)));
                 var mails = Site.Mails(summary);
                 Assert.Contains(mails, m => m.Contains("To: client@minozo.local") && m.Contains("Subject: [Ticket:" + id + "]"));
-                Assert.Contains(mails, m => m.Contains("To: tech@minozo.local") && m.Contains("assigned to you"));
+                Assert.Contains(mails, m => m.Contains("To: tech@minozo.local") && m.Contains("assigned to you") && m.Contains("Dear tech,"));
             }
         }
 
@@ -163,18 +169,16 @@ namespace Helpdesk.Tickets.Tests
             string summary = Site.Unique("export");
             using (var manager = new Session("manager"))
             {
-                int id = Site.Create(manager, area, ctl, summary);
-                string filters = "{\"groupOp\":\"AND\",\"rules\":[{\"field\":\"issueSummary\",\"op\":\"cn\",\"data\":\"" + summary + "\"}]}";
-                Func<string, System.Net.Http.HttpResponseMessage> export = kind => manager.Post("Incidents/Ticket/DownloadReport",
-                    "colNames", "ID,Summary,Description,Identified By,Identified Date,Target Resolution Date,Project,Status", "filters", filters,
-                    "_search", "true", "printType", kind, "ticketType", type);
+                int id = Site.Create(manager, area, ctl, summary, f => Site.Set(f, "issue.requestCost", "850.50"));
+                Func<string, System.Net.Http.HttpResponseMessage> export = kind => Site.Export(manager, type, summary,
+                    "ID,Summary,Description,Identified By,Identified Date,Target Resolution Date,Project,Status,Request Cost,Authorized By,Authorized Date", kind);
 
                 var pdf = export("PDF");
                 Assert.Equal("application/pdf", pdf.Content.Headers.ContentType.MediaType);
                 Assert.StartsWith("%PDF", Encoding.ASCII.GetString(pdf.Content.ReadAsByteArrayAsync().Result, 0, 4));
                 string[] csv = Browser.Text(export("CSV")).Split('\n');
                 Assert.Contains(csv, l => l.StartsWith("\"ID\",\"Summary\",\"Description\""));
-                Assert.Equal(1, csv.Count(l => l.StartsWith("\"" + id + "\",\"" + summary + "\"")));
+                Assert.Equal(1, csv.Count(l => l.StartsWith("\"" + id + "\",\"" + summary + "\"") && l.Contains("\"850.50\",\"\",\"\",")));
             }
         }
 

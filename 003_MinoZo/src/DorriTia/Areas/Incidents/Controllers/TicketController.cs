@@ -130,7 +130,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
             {
                 issuesQuery = issuesQuery.Where(i => i.identifiedBy == currentUserId);
             }
-            else if(User.IsInRole("technician") && !User.IsInRole("manager")){
+            else if(User.IsInRole("technician") && !User.IsInRole("manager") && !Helpers.CustomizationLoader.Customization.displayAllTicketsToTech){
                 issuesQuery = issuesQuery.Where(i => i.identifiedBy == currentUserId || i.assignedTo == null || i.assignedTo == currentUserId);
             }
 
@@ -286,7 +286,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
                               where i.identifiedBy == currentUserId
                               select i;
             }
-            else if (User.IsInRole("technician") && !User.IsInRole("manager"))
+            else if (User.IsInRole("technician") && !User.IsInRole("manager") && !Helpers.CustomizationLoader.Customization.displayAllTicketsToTech)
             {
                 issuesQuery = issuesQuery.Where(i => i.identifiedBy == currentUserId || i.assignedTo == null || i.assignedTo == currentUserId);
             }

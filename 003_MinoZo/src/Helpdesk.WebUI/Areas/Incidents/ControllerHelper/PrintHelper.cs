@@ -728,6 +728,9 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
                         case "Priority": result.Append(quote).Append(issue.priority.codeDesc).Append(quote).Append(comma); break;
                         case "Urgency": result.Append(quote).Append(issue.urgency.codeDesc).Append(quote).Append(comma); break;
                         case "Impact": result.Append(quote).Append(issue.impact.codeDesc).Append(quote).Append(comma); break;
+                        case "Request Cost": result.Append(quote).Append(issue.requestCost == null ? null : issue.requestCost.Value.ToString()).Append(quote).Append(comma); break;
+                        case "Authorized By": result.Append(quote).Append(issue.approvedBy == null ? string.Empty : issue.approvedByUser.userName).Append(quote).Append(comma); break;
+                        case "Authorized Date": result.Append(quote).Append(issue.approvedDate == null ? null : issue.approvedDate.Value.ToString()).Append(quote).Append(comma); break;
                     }
                 }
                 result.Append(Environment.NewLine);

@@ -135,7 +135,7 @@ namespace Helpdesk.WebUI.Areas.ServiceRequests.Controllers
             {
               issue = issue.Where(i => i.identifiedBy == currentUserId);
             }
-            else if (User.IsInRole("technician") && !User.IsInRole("manager"))
+            else if (User.IsInRole("technician") && !User.IsInRole("manager") && !Helpers.CustomizationLoader.Customization.displayAllTicketsToTech)
             {
                 var currentTech = User.Identity.Name;
                 issue = issue.Where(i => i.identifiedBy == currentUserId || i.assignedTo == null || i.assignedTo == currentUserId);

@@ -483,6 +483,8 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
             if (assignment.techEmail != null)
             {
                 log.Debug("In IssueService.SetAutoAssignment. TechEmail is " + assignment.techEmail);
+                db.Entry(issue).Reload();
+                db.Entry(issue).Reference(i => i.assignedToUser).Load();
                 issueNotif.SendAutoAssignEmail(issue, db, assignment.techEmail, hostname, assignment.subject, assignment.body);
                 log.Debug("In IssueService.SetAutoAssignment. Completed");
             }
