@@ -32,5 +32,10 @@ namespace Helpdesk.WebUI
             int interval = int.Parse(System.Configuration.ConfigurationManager.AppSettings["imapInterval"]) * 1000;
             mailReader = new System.Threading.Timer(state => new EmailIntegration.ProcessEmail().ReadEmail(), null, interval, interval);
         }
+
+        public override string GetVaryByCustomString(System.Web.HttpContext context, string custom)
+        {
+            return custom == "logo" ? Controllers.LogoController.Version.ToString() : base.GetVaryByCustomString(context, custom);
+        }
     }
 }

@@ -295,11 +295,12 @@ namespace Helpdesk.Admin.Tests
             string[] field = { "customFields.tableName", "Incident", "customFields.columnDisplayName", "Cf " + u, "customFields.dataType", "nvarchar",
                 "customFields.columnEditorType", "TextBox", "customFields.defaultValue", "", "customFields.scaleLength", "20", "customFields.precision", "0",
                 "customFields.listValues", "", "customFields.required", "false", "customFields.active", "false" };
+            Func<string, string, string, string> duplicate = (table, name, id) =>
+                Text(admin.Post("Admin/CustomField/CheckDuplicateColumnName", "tableName", table, "columnName", name, "ID", id, "rand", Nd()));
+            Assert.Contains("false", duplicate("Incident", "Cf " + u, "0"));
             Assert.Equal("/Admin/CustomField", Where(admin.Post("Admin/CustomField/Create/0", field)));
             string[] row = Row("CustomField", "columnDisplayName", "Cf " + u);
             Assert.Equal(new[] { "Incident", "Cf " + u, "nvarchar", "TextBox" }, row.Skip(1).Take(4));
-            Func<string, string, string, string> duplicate = (table, name, id) =>
-                Text(admin.Post("Admin/CustomField/CheckDuplicateColumnName", "tableName", table, "columnName", name, "ID", id, "nd", Nd()));
             Assert.Contains("true", duplicate("Incident", "Cf " + u, "0"));
             Assert.Contains("false", duplicate("Service Request", "Cf " + u, "0"));
             Assert.Contains("false", duplicate("Incident", "Cf " + u, row[0]));

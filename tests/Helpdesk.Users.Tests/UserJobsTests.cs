@@ -33,7 +33,10 @@ namespace Helpdesk.Users.Tests
                 try
                 {
                     Assert.Equal(HttpStatusCode.Redirect, CreateUser(manager, name, "client").StatusCode);
-                    Assert.Contains("jqGrid", Text(manager.Get("UserMgt/User")));
+                    using (Browser admin = As("admin")) admin.Get("UserMgt/User");
+                    string page = Text(manager.Get("UserMgt/User"));
+                    Assert.Contains("jqGrid", page);
+                    Assert.Contains("user-name\">manager<", page);
 
                     string all = Text(manager.Post("UserMgt/User/GetData", "sidx", "client", "sord", "asc", "page", "1", "rows", "500", "_search", "false", "nd", Nd()));
                     string found = Text(manager.Post("UserMgt/User/GetData", "sidx", "userId", "sord", "asc", "page", "1", "rows", "10", "_search", "true", "nd", Nd(),
@@ -191,17 +194,16 @@ namespace Helpdesk.Users.Tests
         {
             byte[] gif = { 0x47, 0x49, 0x46, 0x38, 0x39, 0x61, 1, 0, 1, 0, 0, 0, 0, 0x3b };
             object[] old = Row("SELECT logo_file, file_name, mimetype FROM lt_logo WHERE ID = 1");
+            using (var anonymous = new Browser())
             try
             {
+                anonymous.Get("Logo/GetLogoFile"); // the layout's address, now cached
                 Assert.Equal("/Account/Login?ReturnUrl=%2fLogo%2fUpdateLogo", Browser.Location(Upload("manager", gif)));
                 Assert.Equal("/Admin", Browser.Location(Upload("admin", gif)));
 
-                using (var anonymous = new Browser())
-                {
-                    HttpResponseMessage served = anonymous.Get("Logo/GetLogoFile?id=1&nd=" + Nd());
-                    Assert.Equal("image/gif", served.Content.Headers.ContentType.MediaType);
-                    Assert.Equal(gif, served.Content.ReadAsByteArrayAsync().Result);
-                }
+                HttpResponseMessage served = anonymous.Get("Logo/GetLogoFile");
+                Assert.Equal("image/gif", served.Content.Headers.ContentType.MediaType);
+                Assert.Equal(gif, served.Content.ReadAsByteArrayAsync().Result);
             }
             finally { Scalar("UPDATE lt_logo SET logo_file = @p0, file_name = @p1, mimetype = @p2 WHERE ID = 1", old); }
         }

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Web;
 using System.Web.Mvc;
+using System.Web.UI;
 
 using Helpdesk.Domain.Entities;
 using Helpdesk.Domain.Entities.Admin;
@@ -15,8 +16,11 @@ namespace Helpdesk.WebUI.Controllers
     {
         const int DISPLAY_LOGOID = 1;
 
+        /// <summary>Changes with each upload; the cached logo varies by it (MvcApplication.GetVaryByCustomString).</summary>
+        public static long Version = DateTime.UtcNow.Ticks;
+
         [Authorize(Roles = "admin")]
-        [OutputCache(Duration = 10, VaryByParam = "*")]
+        [OutputCache(Duration = 10, VaryByParam = "*", VaryByHeader = "Cookie")]
         public ActionResult Index()
         {
             return View();
@@ -43,6 +47,7 @@ namespace Helpdesk.WebUI.Controllers
                     byte[] data = target.ToArray();
                     displayLogo.logoFile = data;
                     db.SaveChanges();
+                    Version = DateTime.UtcNow.Ticks;
                 }
             }
 
@@ -50,7 +55,7 @@ namespace Helpdesk.WebUI.Controllers
         }
 
         [HttpGet]
-        [OutputCache(Duration = 3600, VaryByParam = "*")]
+        [OutputCache(Duration = 3600, VaryByParam = "*", VaryByCustom = "logo", Location = OutputCacheLocation.Server)]
         public FileContentResult GetLogoFile(int id = DISPLAY_LOGOID)
         {
             var db = HelpdeskDBContext.Context;

@@ -15,7 +15,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
     /// <summary>
     /// Class ActiveDirectoryController.
     /// </summary>
-    [OutputCache(Duration = 30, VaryByParam = "*")]
+    [OutputCache(Duration = 30, VaryByParam = "*", VaryByHeader = "Cookie")]
     [Authorize(Roles = "admin")]
     public class ActiveDirectoryController : AdminController
     {

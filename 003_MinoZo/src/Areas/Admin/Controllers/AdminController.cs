@@ -16,7 +16,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
     /// <summary>
     /// Class AdminController
     /// </summary>
-    [OutputCache(Duration = 3600, VaryByParam = "*")]
+    [OutputCache(Duration = 3600, VaryByParam = "*", VaryByHeader = "Cookie")]
     public abstract class AdminController : CalvivelBaseController
     {
 		//

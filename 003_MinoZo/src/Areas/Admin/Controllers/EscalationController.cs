@@ -10,7 +10,7 @@ using System.Text;
 namespace Helpdesk.WebUI.Areas.Admin.Controllers
 {
     [Authorize(Roles = DefaultRole.Admin)]
-    [OutputCache(Duration = 10, VaryByParam = "*")]
+    [OutputCache(Duration = 10, VaryByParam = "*", VaryByHeader = "Cookie")]
     public class EscalationController : AdminController
     {
         //

@@ -10,7 +10,7 @@ using Helpdesk.Domain.Entities.Admin;
 
 namespace Helpdesk.WebUI.Areas.Admin.Controllers
 {
-    [OutputCache(Duration = 600, VaryByParam = "*")]
+    [OutputCache(Duration = 600, VaryByParam = "*", VaryByHeader = "Cookie")]
     [Authorize(Roles = DefaultRole.Admin)]
     public class ForumCategoryController : Controller
     {

@@ -10,7 +10,7 @@ using Helpdesk.WebUI.Models.SearchGrid;
 namespace Helpdesk.WebUI.Areas.Admin.Controllers
 {
     [Authorize(Roles = "admin")]
-    [OutputCache(Duration = 600, VaryByParam = "*")]
+    [OutputCache(Duration = 600, VaryByParam = "*", VaryByHeader = "Cookie")]
     public class HolidayController : AdminController
     {        
         public ActionResult Index()

@@ -11,7 +11,7 @@ using Helpdesk.Domain.Entities.Admin;
 namespace Helpdesk.WebUI.Areas.Admin.Controllers
 {
     [Authorize(Roles = "admin")]
-    [OutputCache(Duration = 600, VaryByParam = "*")]
+    [OutputCache(Duration = 600, VaryByParam = "*", VaryByHeader = "Cookie")]
     public class HoursController : AdminController
     {
         public ActionResult Index()

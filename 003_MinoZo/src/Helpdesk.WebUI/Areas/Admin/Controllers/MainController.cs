@@ -10,7 +10,7 @@ using Helpdesk.WebUI.Models.SearchGrid;
 namespace Helpdesk.WebUI.Areas.Admin.Controllers
 {
     [Authorize(Roles = "admin")]
-    [OutputCache(Duration = 30, VaryByParam = "*")]
+    [OutputCache(Duration = 30, VaryByParam = "*", VaryByHeader = "Cookie")]
     public class MainController : AdminController
     {
         // GET: Admin/Main

@@ -7,7 +7,7 @@ using Helpdesk.Domain.Entities.Admin;
 
 namespace Helpdesk.WebUI.Areas.Admin.Controllers
 {
-    [OutputCache(Duration = 10, VaryByParam = "*")]
+    [OutputCache(Duration = 10, VaryByParam = "*", VaryByHeader = "Cookie")]
     [Authorize(Roles = "admin")]
     public class NotifPreferencesController : AdminController
     {

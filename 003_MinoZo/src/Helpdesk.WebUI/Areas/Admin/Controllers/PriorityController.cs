@@ -9,7 +9,7 @@ using Helpdesk.WebUI.Models.SearchGrid;
 
 namespace Helpdesk.WebUI.Areas.Admin.Controllers
 {
-    [OutputCache(Duration = 60, VaryByParam = "*")]
+    [OutputCache(Duration = 60, VaryByParam = "*", VaryByHeader = "Cookie")]
     [Authorize(Roles = "admin")]
     public class PriorityController : AdminController
     {

@@ -10,7 +10,7 @@ using System.Globalization;
 
 namespace Helpdesk.WebUI.Areas.Admin.Controllers
 {
-    [OutputCache(Duration = 60, VaryByParam = "*")]
+    [OutputCache(Duration = 60, VaryByParam = "*", VaryByHeader = "Cookie")]
     [Authorize(Roles = "admin")]
     public class ProjectController : AdminController
     {

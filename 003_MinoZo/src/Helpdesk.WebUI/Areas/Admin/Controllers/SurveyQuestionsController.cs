@@ -16,7 +16,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
     /// Class for controlling working with CSI questions
     /// </summary>
     [Authorize(Roles = "admin")]
-    [OutputCache(Duration = 10, VaryByParam = "*")]
+    [OutputCache(Duration = 10, VaryByParam = "*", VaryByHeader = "Cookie")]
     public class SurveyQuestionsController : AdminController
     {
         public ActionResult Index()

@@ -12,7 +12,7 @@ using Helpdesk.Domain.Entities.Admin;
 namespace Helpdesk.WebUI.Areas.Admin.Controllers
 {
         [Authorize(Roles = "admin")]
-        [OutputCache(Duration = 60, VaryByParam = "*")]
+        [OutputCache(Duration = 60, VaryByParam = "*", VaryByHeader = "Cookie")]
         public class UrgencyController : AdminController
         {
 

@@ -10,7 +10,7 @@ using MySql.Data.MySqlClient;
 namespace Helpdesk.WebUI.Areas.Incidents.Controllers
 {
     [Authorize(Roles = "technician, manager")]
-    [OutputCache(Duration = 10, VaryByParam = "*")]
+    [OutputCache(Duration = 10, VaryByParam = "*", VaryByHeader = "Cookie")]
     public class RelatedIssuesController : CalvivelBaseController
     {
         public ActionResult Index(int parentId, string controllerName, string areaName){

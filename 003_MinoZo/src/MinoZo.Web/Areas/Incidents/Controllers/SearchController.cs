@@ -8,7 +8,7 @@ using System.Web.Mvc;
 
 namespace Helpdesk.WebUI.Areas.Incidents.Controllers
 {
-    [OutputCache(Duration = 10, VaryByParam = "*")]
+    [OutputCache(Duration = 10, VaryByParam = "*", VaryByHeader = "Cookie")]
     public class SearchController : CalvivelBaseController
     {
         public ActionResult Index()

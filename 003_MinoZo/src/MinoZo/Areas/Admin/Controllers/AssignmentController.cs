@@ -16,7 +16,7 @@ using Helpdesk.WebUI.Controllers;
 namespace Helpdesk.WebUI.Areas.Admin.Controllers
 {
     [Authorize(Roles = "admin")]
-    [OutputCache(Duration = 60, VaryByParam = "*")]
+    [OutputCache(Duration = 60, VaryByParam = "*", VaryByHeader = "Cookie")]
     public class AssignmentController : AdminController
     {
         //

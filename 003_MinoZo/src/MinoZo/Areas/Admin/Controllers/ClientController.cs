@@ -12,7 +12,7 @@ using Helpdesk.Domain.Entities.Admin;
 namespace Helpdesk.WebUI.Areas.Admin.Controllers
 {
     [Authorize(Roles = "admin")]
-    [OutputCache(Duration = 10, VaryByParam = "*")]
+    [OutputCache(Duration = 10, VaryByParam = "*", VaryByHeader = "Cookie")]
     public class ClientController : AdminController
     {
         //

@@ -10,7 +10,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
 
     public class CustomizeController : AdminController
     {        
-        [OutputCache(Duration = 10, VaryByParam = "*")]
+        [OutputCache(Duration = 10, VaryByParam = "*", VaryByHeader = "Cookie")]
         [Authorize(Roles = DefaultRole.Admin)]        
         public ActionResult Index()
         {

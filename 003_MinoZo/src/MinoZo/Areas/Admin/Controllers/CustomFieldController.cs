@@ -14,7 +14,7 @@ using System.Text.RegularExpressions;
 namespace Helpdesk.WebUI.Areas.Admin.Controllers
 {    
     [Authorize(Roles = DefaultRole.Admin)]
-    [OutputCache(Duration = 10, VaryByParam = "*")]
+    [OutputCache(Duration = 10, VaryByParam = "*", VaryByHeader = "Cookie")]
     public class CustomFieldController : Controller
     {
 

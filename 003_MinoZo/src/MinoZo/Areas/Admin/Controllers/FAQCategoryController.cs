@@ -12,7 +12,7 @@ using Helpdesk.Domain.Entities.FAQ;
 namespace Helpdesk.WebUI.Areas.Admin.Controllers
 {
 
-    [OutputCache(Duration = 600, VaryByParam = "*")]
+    [OutputCache(Duration = 600, VaryByParam = "*", VaryByHeader = "Cookie")]
     [Authorize(Roles = DefaultRole.Admin)]
     public class FAQCategoryController : Controller
     {

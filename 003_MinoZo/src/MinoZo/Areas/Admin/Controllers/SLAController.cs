@@ -12,7 +12,7 @@ using MySql.Data.MySqlClient;
 
 namespace Helpdesk.WebUI.Areas.Admin.Controllers
 {
-    [OutputCache(Duration = 60, VaryByParam = "*")]
+    [OutputCache(Duration = 60, VaryByParam = "*", VaryByHeader = "Cookie")]
     public class SLAController : AdminController
     {
         [Authorize(Roles = "admin")]

@@ -14,7 +14,7 @@ using System.Data.SqlClient;
 
 namespace Helpdesk.WebUI.Areas.Admin.Controllers
 {
-    [OutputCache(Duration = 10, VaryByParam = "*")]
+    [OutputCache(Duration = 10, VaryByParam = "*", VaryByHeader = "Cookie")]
     [Authorize(Roles="admin")]
     public class SurveyController : AdminController
     {

@@ -20,7 +20,7 @@ using Helpdesk.WebUI.Controllers;
 
 namespace Helpdesk.WebUI.Areas.Reports.Controllers
 {
-    [OutputCache(Duration = 20, VaryByParam = "*")]
+    [OutputCache(Duration = 20, VaryByParam = "*", VaryByHeader = "Cookie")]
     [Authorize(Roles = "manager")]
     public class IssuesReportController : CalvivelBaseController
     {

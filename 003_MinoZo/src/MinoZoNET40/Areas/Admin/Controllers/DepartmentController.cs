@@ -11,7 +11,7 @@ using Helpdesk.Domain.Entities.Admin;
 namespace Helpdesk.WebUI.Areas.Admin.Controllers
 {
     [Authorize(Roles = DefaultRole.Admin)]
-    [OutputCache(Duration = 60, VaryByParam = "*")]
+    [OutputCache(Duration = 60, VaryByParam = "*", VaryByHeader = "Cookie")]
     public class DepartmentController : Controller
     {
         public ViewResult Index()

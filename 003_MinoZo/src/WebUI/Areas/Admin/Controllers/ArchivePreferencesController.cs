@@ -10,7 +10,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
     /// <summary>
     /// Class ArchivePreferencesController.
     /// </summary>
-    [OutputCache(Duration = 10, VaryByParam = "*")]
+    [OutputCache(Duration = 10, VaryByParam = "*", VaryByHeader = "Cookie")]
     public class ArchivePreferencesController : Controller
     {
         //

@@ -5,7 +5,7 @@ using Helpdesk.Domain.Entities;
 
 namespace Helpdesk.WebUI.Areas.Errors.Controllers
 {
-    [OutputCache(VaryByParam = "*", Duration = 18640)]
+    [OutputCache(VaryByParam = "*", Duration = 18640, VaryByHeader = "Cookie")]
     public class ErrorController : Controller
     {
         public ActionResult Index()
