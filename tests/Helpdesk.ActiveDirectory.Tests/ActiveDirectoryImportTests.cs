@@ -1,7 +1,9 @@
 // The Active Directory import (Admin/ActiveDirectory/UploadActiveDirectoryUsers) run in-process, with UseActiveDirectory
 // on (App.config), against the stand-in directory of tools/ldap.sh (ldap://127.0.0.1/dc=minozo,dc=local: a technician,
 // a manager and a client) and the minozo database. The imported users are removed before and after each test.
+// Also a mail from the directory's client, who is no helpdesk user yet (IssueService.CreateIssue, as the app's mail reader calls it).
 using System;
+using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Linq;
@@ -9,6 +11,9 @@ using System.Web;
 using System.Web.Mvc;
 using Helpdesk.Domain.Entities;
 using Helpdesk.WebUI.Areas.Admin.Controllers;
+using Helpdesk.WebUI.Areas.Incidents.Models;
+using Helpdesk.WebUI.EmailIntegration;
+using WebMatrix.WebData;
 using Xunit;
 
 namespace Helpdesk.ActiveDirectory.Tests
@@ -16,6 +21,7 @@ namespace Helpdesk.ActiveDirectory.Tests
     public class ActiveDirectoryImportTests : IDisposable
     {
         private static readonly string[] Names = { "tina.tech", "mike.manager", "carla.client" };
+        private const string CarlaFromMail = "cn=Carla Client,ou=Users,dc=minozo,dc=local";
 
         public ActiveDirectoryImportTests()
         {
@@ -76,6 +82,24 @@ namespace Helpdesk.ActiveDirectory.Tests
                 Assert.Equal(0, db.user.Count(u => Names.Contains(u.userName)));
         }
 
+        [Fact]
+        public void MailFromDirectoryUserWhoIsNoHelpdeskUserCreatesClientAccountAndTicket()
+        {
+            // as Application_Start does
+            WebSecurity.InitializeDatabaseConnection("MinoZoDB", "t_user", "userId", "userName", autoCreateTables: false);
+            string subject = "VPN down " + Guid.NewGuid().ToString("N");
+            using (var db = new MinoZoDB())
+                new IssueService().CreateIssue(db, "carla.client@minozo.local", DateTime.Now, subject, "<p>Since today.</p>",
+                    new List<Mail.ImapMain.Attachment>(), new ProcessEmail());
+
+            using (var db = new MinoZoDB())
+            {
+                var carla = db.user.Include("roles").Single(u => u.email == "carla.client@minozo.local");
+                Assert.Equal(CarlaFromMail + " Carla client", string.Join(" ", carla.userName, carla.firstName, carla.roles.Single().roleName));
+                Assert.Equal(carla.userId, db.issues.Single(i => i.issueSummary == subject).identifiedBy);
+            }
+        }
+
         /// <summary>One request's import (its own request context, hence its own database context), from the directory
         /// in ADConnectionString or, when given, from another.</summary>
         private static ViewResult Import(string directory = null)
@@ -100,8 +124,12 @@ namespace Helpdesk.ActiveDirectory.Tests
         {
             using (var db = new MinoZoDB())
             {
-                const string names = "('tina.tech', 'mike.manager', 'carla.client')";
-                db.Database.ExecuteSqlCommand("DELETE FROM webpages_UsersInRoles WHERE userId IN (SELECT userId FROM t_user WHERE userName IN " + names + ")");
+                const string names = "('tina.tech', 'mike.manager', 'carla.client', '" + CarlaFromMail + "')";
+                const string users = "(SELECT userId FROM t_user WHERE userName IN " + names + ")";
+                db.Database.ExecuteSqlCommand("DELETE FROM t_issue_progress WHERE issue_id IN (SELECT ID FROM t_issues WHERE identified_by IN " + users + ")");
+                db.Database.ExecuteSqlCommand("DELETE FROM t_issues WHERE identified_by IN " + users);
+                foreach (string table in new[] { "webpages_UsersInRoles", "webpages_Membership" })
+                    db.Database.ExecuteSqlCommand("DELETE FROM " + table + " WHERE userId IN " + users);
                 db.Database.ExecuteSqlCommand("DELETE FROM t_user WHERE userName IN " + names);
             }
         }

@@ -265,6 +265,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
                             searcher.PropertiesToLoad.Add("objectGuid");
                             searcher.PropertiesToLoad.Add("displayName");
                             searcher.PropertiesToLoad.Add("distinguishedName");
+                            searcher.PropertiesToLoad.Add("givenName");
                             searcher.Filter = filter;
 
                             return searcher.FindOne();
