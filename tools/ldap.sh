@@ -1,7 +1,7 @@
 #!/bin/bash
 # The stand-in for the Active Directory: Debian's slapd on ldap://127.0.0.1/ (port 389) with the suffix
 # dc=minozo,dc=local (cn=admin,dc=minozo,dc=local / minozo; anyone may read), the Active Directory attributes
-# MinoZo reads (tools/ldap/ad.ldif) and a technician, a manager and a client (tools/ldap/data.ldif).
+# MinoZo reads (tools/ldap/ad.ldif) and a technician, a manager, a client and a contractor (tools/ldap/data.ldif).
 # Installs slapd and ldap-utils when missing, then builds the directory afresh in MINOZO_LDAP
 # (default /var/lib/minozo-ldap) and (re)starts its server. Runs as root.
 set -e

@@ -22,6 +22,7 @@ namespace Helpdesk.ActiveDirectory.Tests
     {
         private static readonly string[] Names = { "tina.tech", "mike.manager", "carla.client" };
         private const string CarlaFromMail = "cn=Carla Client,ou=Users,dc=minozo,dc=local";
+        private const string CoraFromMail = "cn=Cora Contractor,ou=Contractors,dc=minozo,dc=local";
 
         public ActiveDirectoryImportTests()
         {
@@ -98,6 +99,13 @@ namespace Helpdesk.ActiveDirectory.Tests
                 Assert.Equal(CarlaFromMail + " Carla client", string.Join(" ", carla.userName, carla.firstName, carla.roles.Single().roleName));
                 Assert.Equal(carla.userId, db.issues.Single(i => i.issueSummary == subject).identifiedBy);
             }
+
+            // one who is in another container of the directory than the first is found too
+            using (var db = new MinoZoDB())
+                new IssueService().CreateIssue(db, "cora.contractor@minozo.local", DateTime.Now, subject + " too", "<p>Here too.</p>",
+                    new List<Mail.ImapMain.Attachment>(), new ProcessEmail());
+            using (var db = new MinoZoDB())
+                Assert.Equal(CoraFromMail, db.issues.Include("identifiedByUser").Single(i => i.issueSummary == subject + " too").identifiedByUser.userName);
         }
 
         /// <summary>One request's import (its own request context, hence its own database context), from the directory
@@ -124,7 +132,7 @@ namespace Helpdesk.ActiveDirectory.Tests
         {
             using (var db = new MinoZoDB())
             {
-                const string names = "('tina.tech', 'mike.manager', 'carla.client', '" + CarlaFromMail + "')";
+                const string names = "('tina.tech', 'mike.manager', 'carla.client', 'cora.contractor', '" + CarlaFromMail + "', '" + CoraFromMail + "')";
                 const string users = "(SELECT userId FROM t_user WHERE userName IN " + names + ")";
                 db.Database.ExecuteSqlCommand("DELETE FROM t_issue_progress WHERE issue_id IN (SELECT ID FROM t_issues WHERE identified_by IN " + users + ")");
                 db.Database.ExecuteSqlCommand("DELETE FROM t_issues WHERE identified_by IN " + users);

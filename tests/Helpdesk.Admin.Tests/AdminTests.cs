@@ -124,6 +124,12 @@ namespace Helpdesk.Admin.Tests
             Assert.Equal("13/02/2001", d[1]);
             GridEdit("Holiday", "edit", d[0], "date", d[1].Replace("13/", "14/"));
             Assert.Equal("14/02/2001", Grid("Holiday", "ID desc")[0][1]);
+            // a holiday without its date is refused with a message; a request with no date field at all does no harm
+            HttpResponseMessage undated = admin.Post("Admin/Holiday/Edit", "oper", "add", "id", "_empty", "date", "");
+            Assert.Equal(HttpStatusCode.BadRequest, undated.StatusCode);
+            Assert.Equal(400, (int)admin.Post("Admin/Holiday/Edit", "oper", "edit", "id", d[0]).StatusCode);
+            GridEdit("Holiday", "del", d[0]);
+            Assert.Equal(d[0], Grid("Holiday", "ID desc")[0][0]);
 
             GridEdit("Weekend", "add", "_empty", "weekendDay", "3");
             string[] w = Grid("Weekend", "ID desc")[0];
@@ -160,6 +166,17 @@ namespace Helpdesk.Admin.Tests
                 "priorityId", "1", "urgencyId", "3", "slaPeriodType", "1", "period", "8");
             Assert.Equal(new[] { project, "P " + u, "1", "Hardware", "2", "Printers", "1", "High", "3", "Medium", "1", "Hour", "8" },
                 Row("SLA", "name", "S " + u).Skip(4));
+        }
+
+        [Fact]
+        public void SelectListsShowNamesAsText()
+        {
+            // a notification's name may hold markup
+            Assert.Equal("/Admin/Notification", Where(admin.Post("Admin/Notification/Create/0", "notif.ID", "0", "notif.name", "<b>N</b> " + u,
+                "notif.summary", "S", "notif.detail", "D", "notif.notifType", "email", "notif.publishOnClientSite", "false", "notif.startDate", "2026-12-20")));
+            string notifications = Text(admin.Get("Admin/Escalation/GetNotifications?_=" + Nd()));
+            Assert.Contains("&lt;b&gt;N&lt;/b&gt; " + u, notifications);
+            Assert.DoesNotContain("<b>N</b>", notifications);
         }
 
         [Fact]
@@ -257,6 +274,9 @@ namespace Helpdesk.Admin.Tests
             try
             {
                 var changed = With(With(before, "archPref[1].isArchive", "true", "false"), "archPref[1].archiveDays", "400");
+                using (var anonymous = new Browser())
+                    Assert.StartsWith("/Account/Login", Where(anonymous.Post("Admin/ArchivePreferences/Edit", changed.SelectMany(f => new[] { f.Key, f.Value }).ToArray())));
+                Assert.Equal(Values(before, "archPref[1].archiveDays"), Values(Form(Text(admin.Get("Admin/ArchivePreferences?_=" + Nd()))), "archPref[1].archiveDays"));
                 Assert.Equal("/Admin/ArchivePreferences", Where(Send("Admin/ArchivePreferences/Edit", changed)));
                 var after = Form(Text(admin.Get("Admin/ArchivePreferences?_=" + Nd())));
                 Assert.Equal(new[] { "true", "false" }, Values(after, "archPref[1].isArchive"));
@@ -278,6 +298,12 @@ namespace Helpdesk.Admin.Tests
             Assert.Equal(new[] { "Satisfied" }, Sub("SurveyQuestions/GetOptions", q));
             admin.Post("Admin/SurveyQuestions/Edit/" + q, "questionText", "Q " + u, "selectedOptions", "");
             Assert.Empty(Sub("SurveyQuestions/GetOptions", q));
+            // a form with no option chosen posts no selectedOptions at all
+            admin.Post("Admin/SurveyQuestions/Edit/" + q, "questionText", "Q " + u, "selectedOptions", "1");
+            Assert.Equal(HttpStatusCode.OK, admin.Post("Admin/SurveyQuestions/Edit/" + q, "questionText", "Q " + u).StatusCode);
+            Assert.Empty(Sub("SurveyQuestions/GetOptions", q));
+            Assert.Equal(HttpStatusCode.OK, admin.Post("Admin/SurveyQuestions/Create/0", "questionText", "Q2 " + u).StatusCode);
+            Assert.Empty(Sub("SurveyQuestions/GetOptions", Row("SurveyQuestions", "questionText", "Q2 " + u)[0]));
 
             // the enabled checkbox posts "true,false"
             admin.Post("Admin/Survey/Create/0", "surveyName", "S " + u, "surveyText", "How did we do?", "selectedQuestions", q, "enabled", "true", "enabled", "false");

@@ -124,7 +124,7 @@ namespace Helpdesk.KB.Tests
         [Fact]
         public void ReadingAnArticleCountsTheViewRatesOnceAndServesItsAttachmentAndPdf()
         {
-            int id = Article(tag + " printer jam", 1, 2, true, "<p>Open tray 2</p>");
+            int id = Article(tag + " printer jam", 1, 2, true, "<p>Open tray 2</p><p>The img on the display shows the tray's height.</p>");
             int attachment = AppDatabase.Insert("INSERT INTO t_attachments (knowledge_base_id, attachment, attach_filename, attach_mimetype) " +
                 "VALUES (@p0, @p1, 'note.txt', 'text/plain')", id, NoteBytes);
 
@@ -153,6 +153,21 @@ namespace Helpdesk.KB.Tests
                 HttpResponseMessage pdf = reader.Get("KB/KnowledgeBase/PrintKB/" + id);
                 Assert.Equal("application/pdf", pdf.Content.Headers.ContentType.MediaType);
                 Assert.StartsWith("%PDF", Browser.Text(pdf));
+            }
+
+            // a staff-only article is not there for visitors and clients, whatever is asked of it; staff read it
+            int staff = Article(tag + " admin console", 1, 2, false);
+            int staffNote = AppDatabase.Insert("INSERT INTO t_attachments (knowledge_base_id, attachment, attach_filename, attach_mimetype) " +
+                "VALUES (@p0, @p1, 'note.txt', 'text/plain')", staff, NoteBytes);
+            using (var anonymous = new Web())
+            using (var client = new Web("client"))
+            using (var tech = new Web("tech"))
+            {
+                foreach (Web reader in new[] { anonymous, client })
+                    foreach (string path in new[] { "Details/" + staff, "GetAttachment/" + staffNote, "PrintKB/" + staff, "Details/0" })
+                        Assert.Equal(HttpStatusCode.NotFound, reader.Get("KB/KnowledgeBase/" + path).StatusCode);
+                Assert.Contains(tag + " admin console", tech.Page("KB/KnowledgeBase/Details/" + staff));
+                Assert.Equal(NoteBytes, tech.Get("KB/KnowledgeBase/GetAttachment/" + staffNote).Content.ReadAsByteArrayAsync().Result);
             }
         }
 
@@ -195,8 +210,11 @@ namespace Helpdesk.KB.Tests
                     fields.Concat(new[] { "kb.title", tag + " by a client", "kb.details", "x" }).ToArray())));
                 Assert.Equal(0, Value<int>("SELECT COUNT(*) FROM t_knowledgebase WHERE title = @p0", tag + " by a client"));
 
-                // the editor's media browser
+                // the editor's media browser, for staff only
                 byte[] png = { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3 };
+                using (var anonymous = new Web())
+                    Assert.StartsWith("/Account/Login", Web.Location(anonymous.Multipart("KB/KnowledgeBase/SaveMedia", "FileBrowser", tag + "anonymous.png", png)));
+                Assert.Equal(0, Value<int>("SELECT COUNT(*) FROM t_media WHERE file_name = @p0", tag + "anonymous.png"));
                 Func<string, string> upload = name => Browser.Text(tech.Multipart("KB/KnowledgeBase/SaveMedia?rand=" + Guid.NewGuid(), "FileBrowser", name, png));
                 string saved = upload(tag + ".png"), second = upload(tag + "b.png");
                 string media = Regex.Match(saved, "\"id\":(\\d+)").Groups[1].Value;
@@ -248,8 +266,17 @@ namespace Helpdesk.KB.Tests
                 Assert.Contains(WebApp.MailFiles().Where(f => File.GetLastWriteTime(f) >= start).Select(File.ReadAllText),
                     mail => mail.Contains("To: client@minozo.local") && mail.Contains("Reply To Thread - " + title));
 
-                Assert.Contains("SetAsAnswer?threadId=" + id + "&amp;messageId=" + message, client.Page("Forums/Main/Edit/" + id + "/x"));
-                client.Get("Forums/Main/SetAsAnswer?threadId=" + id + "&messageId=" + message);
+                // the author marks a reply as the answer with the page's form; nobody else does, nor does a link
+                string answer = "Forums/Main/SetAsAnswer?threadId=" + id + "&messageId=" + message;
+                Func<string, string> token = page => Regex.Match(page, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
+                Assert.Equal(HttpStatusCode.NotFound, tech.Post(answer, "__RequestVerificationToken", token(tech.Page("Incidents/Ticket"))).StatusCode);
+                tech.Get(answer);
+                client.Get(answer);
+                Assert.Equal("0/0", Value<string>("SELECT CONCAT(t.is_answered, '/', m.is_answer) FROM t_forum_thread t " +
+                    "JOIN t_forum_message m ON m.thread_id = t.ID WHERE m.ID = @p0", message));
+                string thread = client.Page("Forums/Main/Edit/" + id + "/x");
+                Assert.Contains("action=\"/" + answer.Replace("&", "&amp;") + "\"", thread);
+                Assert.Equal("/Forums/Main/Edit/" + id, Web.Location(client.Post(answer, "__RequestVerificationToken", token(thread))));
                 Assert.Equal("1/1", Value<string>("SELECT CONCAT(t.is_answered, '/', m.is_answer) FROM t_forum_thread t " +
                     "JOIN t_forum_message m ON m.thread_id = t.ID WHERE m.ID = @p0", message));
 
@@ -313,6 +340,8 @@ namespace Helpdesk.KB.Tests
                 foreach (Match m in boxes) post.AddRange(new[] { m.Groups[1].Value, m.Groups[2].Value });
                 foreach (Match m in Regex.Matches(form, "<textarea name=\"([^\"]+)\"")) post.AddRange(new[] { m.Groups[1].Value, tag });
 
+                // the answers are the signed-in client's, whatever user the form names
+                post[post.IndexOf("userSurvey.userId") + 1] = "1";
                 HttpResponseMessage sent = client.Post("Feedback/UserFeedback/Create", post.ToArray());
                 Assert.Equal("/Feedback/UserFeedback/FeedbackComplete", Web.Location(sent));
                 Assert.Contains("Thank you", client.Page(Web.Location(sent)));
@@ -322,6 +351,12 @@ namespace Helpdesk.KB.Tests
                 Assert.Equal(Count(form, "\\]\\.ID\""), Value<int>("SELECT COUNT(*) FROM t_user_feedback_answers WHERE feedback_id = @p0", feedback));
                 Assert.Equal(string.Join(",", boxes.Select(b => b.Groups[2].Value)),
                     Value<string>("SELECT answer FROM t_user_feedback_answers WHERE feedback_id = @p0 AND answer LIKE '%,%'", feedback));
+
+                // with no survey open there is nothing to answer
+                string open = Value<string>("SELECT GROUP_CONCAT(ID) FROM lt_survey WHERE enabled");
+                AppDatabase.Insert("UPDATE lt_survey SET enabled = 0");
+                try { Assert.Contains("No survey is open", client.Page("Feedback/UserFeedback/Create")); }
+                finally { AppDatabase.Insert("UPDATE lt_survey SET enabled = 1 WHERE FIND_IN_SET(ID, @p0)", open); }
             }
         }
     }

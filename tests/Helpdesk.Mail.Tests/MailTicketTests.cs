@@ -46,7 +46,7 @@ namespace Helpdesk.Mail.Tests
             Deliver("client@minozo.local", subject, "<p>Since Monday.</p>", null);
             int id = int.Parse(WaitFor("SELECT ID FROM t_issues WHERE issue_summary = @p0", subject));
 
-            Deliver("tech@minozo.local", "RE: [TICKET:" + id + "] - Incident opened: -" + subject + "-", "New cable fitted.\n--Original Message--\nSince Monday.", null);
+            Deliver("tech@minozo.local", "RE: [External] [TICKET:" + id + "] - Incident opened: -" + subject + "-", "New cable fitted.\n--Original Message--\nSince Monday.", null);
 
             string comment = WaitFor("SELECT comments FROM t_issue_progress WHERE issue_id = @p0", id);
             Assert.StartsWith("Comments added by tech (by email) on ", comment);
@@ -69,9 +69,14 @@ namespace Helpdesk.Mail.Tests
             Assert.Equal(address + " 1 1 client", Scalar("SELECT CONCAT_WS(' ', u.userName, u.clientId, u.activeUser, r.rolename) FROM t_user u " +
                 "JOIN webpages_UsersInRoles ur ON ur.userId = u.userId JOIN webpages_roles r ON r.roleid = ur.roleId WHERE u.email = @p0", address));
             Assert.Equal(Scalar("SELECT userId FROM t_user WHERE email = @p0", address), Scalar("SELECT identified_by FROM t_issues WHERE ID = @p0", id));
-            Assert.Contains(Mails(address), m => m.Contains("New User Registration") && m.Contains("Password : password"));
+            // the account's temporary password is its own, and the registration mail gives it
+            string mail = WebApp.MailFiles().Select(f => MimeMessage.Load(f)).Single(m => m.Subject.StartsWith("New User Registration") && m.To.ToString() == address).HtmlBody;
+            string password = System.Net.WebUtility.HtmlDecode(System.Text.RegularExpressions.Regex.Match(mail, "Password : (.+?)</li>").Groups[1].Value);
             using (var browser = new Browser())
-                Assert.True(Browser.IsRedirect(browser.LogIn(address, "password")));
+            {
+                Assert.False(Browser.IsRedirect(browser.LogIn(address, "password")));
+                Assert.True(Browser.IsRedirect(browser.LogIn(address, password)));
+            }
         }
 
         private static ImapClient Mailbox()

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Web.Script.Serialization;
@@ -137,6 +138,117 @@ namespace Helpdesk.Tickets.Tests
                 Assert.Equal(before, Assigned(3));
                 Assert.Contains(Site.Mails(summary), m => m.Contains("To: client@minozo.local") && m.Contains("[Ticket:" + id + "]") && m.Contains("closed"));
                 Assert.Contains("Looked at it", manager.Text(path + id));
+
+                // a comment on the closed ticket does not close it again in the history
+                form = Site.Form(manager.Text(path + id), "/" + path + id);
+                Site.Set(form, "comments", "Confirmed by phone");
+                Assert.Equal("/" + path + id, Site.Location(manager.PostMultipart(path + id, form)));
+                Assert.Single(Regex.Matches(Db("SELECT history_info FROM t_issues WHERE ID = @p0", id), "Ticket has been closed").Cast<Match>());
+            }
+        }
+
+        [Theory, MemberData(nameof(Types))]
+        public void AClientEditsOnlyOwnTicketsAndOnlyTheFieldsTheFormOffers(string area, string ctl, string type)
+        {
+            string tag = Site.Unique("own"), path = area + "/" + ctl + "/Edit/";
+            using (var client = new Session("client"))
+            using (var manager = new Session("manager"))
+            {
+                int other = Site.Create(manager, area, ctl, tag + " other", f => Site.Set(f, "issue.identifiedBy", "1"));
+                int own = Site.Create(client, area, ctl, tag + " own");
+                string kept = "SELECT CONCAT_WS('|', IFNULL(assigned_to, '-'), rating, created_by) FROM t_issues WHERE ID = @p0", before = Db(kept, own);
+
+                // the form of the client's own ticket posted for another's ticket changes nothing
+                var form = Site.Form(client.Text(path + own), "/" + path + own);
+                Site.Set(form, "issue.issueSummary", tag + " changed");
+                Assert.Contains("not found or you may not see it", Browser.Text(client.PostMultipart(path + other, form)));
+                Assert.Equal(tag + " other", Db("SELECT issue_summary FROM t_issues WHERE ID = @p0", other));
+
+                // fields the form does not offer the client are not taken
+                Site.Set(form, "issue.assignedTo", "3");
+                Site.Set(form, "issue.rating", "99");
+                Site.Set(form, "issue.createdBy", "1");
+                Assert.Equal("/" + path + own, Site.Location(client.PostMultipart(path + own, form)));
+                Assert.Equal(tag + " changed", Db("SELECT issue_summary FROM t_issues WHERE ID = @p0", own));
+                Assert.Equal(before, Db(kept, own));
+            }
+        }
+
+        [Fact]
+        public void AClientGetsNoAttachmentPrintOrRequestorDetailsOfAnothersTicket()
+        {
+            string summary = Site.Unique("others");
+            using (var client = new Session("client"))
+            using (var manager = new Session("manager"))
+            {
+                int id = Site.Create(manager, "Incidents", "Ticket", summary, f => Site.Set(f, "issue.identifiedBy", "1"), "a.txt", Encoding.ASCII.GetBytes(summary));
+                string attachment = Db("SELECT ID FROM t_attachments WHERE issue_id = @p0", id);
+
+                Assert.Equal(HttpStatusCode.NotFound, client.Get("Incidents/Ticket/GetAttachment/" + attachment).StatusCode);
+                Assert.Equal(HttpStatusCode.NotFound, client.Get("Incidents/Ticket/PrintIssue/" + id).StatusCode);
+                Assert.Equal(HttpStatusCode.NotFound, client.Post("Incidents/Ticket/DeleteAttachment", "id", attachment).StatusCode);
+                Assert.Equal("1", Db("SELECT COUNT(*) FROM t_attachments WHERE issue_id = @p0", id));
+                Assert.Equal(HttpStatusCode.NotFound, client.Post("Incidents/Ticket/GetRequestorDetails", "id", "1").StatusCode);
+
+                // nor is what is not there
+                Assert.Equal(HttpStatusCode.NotFound, manager.Post("Incidents/Ticket/DeleteAttachment", "id", "0").StatusCode);
+                Assert.Equal(HttpStatusCode.NotFound, manager.Get("Incidents/Ticket/PrintIssue/0").StatusCode);
+            }
+        }
+
+        [Fact]
+        public void RequestorDetailsOfAClientWithoutDefaultSettingsComeWithoutDefaults()
+        {
+            int client = AppDatabase.Insert("INSERT INTO lt_client (client_name) VALUES (@p0)", Site.Unique("client"));
+            int user = AppDatabase.Insert("INSERT INTO t_user (userName, email, clientId, activeUser) VALUES (@p0, 'new@minozo.local', @p1, 1)", Site.Unique("user"), client);
+            using (var manager = new Session("manager"))
+            {
+                var details = manager.Json("Incidents/Ticket/GetRequestorDetails", "id", user.ToString());
+                Assert.Equal(client, details["clientId"]);
+                Assert.Null(details["priorityDefault"]);
+            }
+        }
+
+        [Fact]
+        public void ADropDownFieldShowsItsStoredChoiceSelected()
+        {
+            string summary = Site.Unique("choice"), lists = "UPDATE t_custom_fields SET list_values = @p0 WHERE column_name = 'cost_centre'";
+            AppDatabase.Insert(lists, "CC100,CC200,CC1000");
+            try
+            {
+                using (var manager = new Session("manager"))
+                {
+                    int id = Site.Create(manager, "ServiceRequests", "Request", summary, f => Site.Set(f, "custom_field.cost_centre", "CC100"));
+                    string page = manager.Text("ServiceRequests/Request/Edit/" + id);
+                    Assert.Equal(new[] { "CC100" }, Regex.Matches(page, "<option selected=\"selected\" value=\"(CC\\d+)\"").Cast<Match>().Select(m => m.Groups[1].Value));
+                }
+            }
+            finally { AppDatabase.Insert(lists, "CC100,CC200"); }
+        }
+
+        [Fact]
+        public void AnUpdateIsCopiedToTheCcListWhenOnlyTheCopyIsSetForAnSmsNotification()
+        {
+            string summary = Site.Unique("sms"), setting = "UPDATE lt_client_settings SET setting_value = @p0 WHERE client_id = 1 AND setting_id = @p1";
+            using (var manager = new Session("manager"))
+            {
+                int id = Site.Create(manager, "Incidents", "Ticket", summary, f => { Site.Set(f, "issue.identifiedBy", "4"); Site.Set(f, "issue.ccEmailList", "cc@minozo.local"); });
+                var form = Site.Form(manager.Text("Incidents/Ticket/Edit/" + id), "/Incidents/Ticket/Edit/" + id);
+                Site.Set(form, "comments", "Parts ordered");
+                AppDatabase.Insert(setting, "false", 16);
+                AppDatabase.Insert(setting, "true", 17);
+                AppDatabase.Insert("UPDATE t_notification SET notif_type = 'SMS' WHERE ID = 3");
+                try
+                {
+                    Assert.Equal("/Incidents/Ticket/Edit/" + id, Site.Location(manager.PostMultipart("Incidents/Ticket/Edit/" + id, form)));
+                }
+                finally
+                {
+                    AppDatabase.Insert(setting, "true", 16);
+                    AppDatabase.Insert(setting, "false", 17);
+                    AppDatabase.Insert("UPDATE t_notification SET notif_type = 'email' WHERE ID = 3");
+                }
+                Assert.Contains(WebApp.MailFiles().Select(System.IO.File.ReadAllText), m => m.Contains("Incident updated: -" + summary + "-") && m.Contains("Cc: cc@minozo.local"));
             }
         }
 
@@ -146,7 +258,8 @@ namespace Helpdesk.Tickets.Tests
             string tag = Site.Unique("bulk");
             using (var manager = new Session("manager"))
             {
-                string[] ids = new[] { "1", "2" }.Select(n => Site.Create(manager, "ServiceRequests", "Request", tag + n, f => Site.Set(f, "issue.identifiedBy", "4")).ToString()).ToArray();
+                string[] ids = new[] { "1", "2" }.Select(n => Site.Create(manager, "ServiceRequests", "Request", tag + n, f => { Site.Set(f, "issue.identifiedBy", "4");
+                    Site.Set(f, "issue.subCategoryId", n == "1" ? "2" : ""); }).ToString()).ToArray();
                 string where = "FROM t_issues WHERE ID IN (@p0, @p1)";
 
                 Assert.Equal("/ServiceRequests/Request", Site.Location(manager.Post("Incidents/Ticket/AssignIssues",
@@ -154,11 +267,19 @@ namespace Helpdesk.Tickets.Tests
                 Assert.Equal("2", Db("SELECT COUNT(*) " + where + " AND assigned_to = 2 AND history_info LIKE '%assigned to tech by manager%'", ids[0], ids[1]));
                 Assert.Equal(2, Site.Mails(tag).Count(m => m.Contains("To: tech@minozo.local") && m.Contains("assigned to you")));
 
-                Assert.Equal("/ServiceRequests/Request", Site.Location(manager.Post("Incidents/Ticket/CloseIssues", "issueIds", ids[0], "issueIds", ids[1],
-                    "actualResDate", DateTime.Now.ToString("yyyy-MM-dd"), "resSummary", "Done", "addToKB", "false", "resolutionCode", "1",
-                    "controllerName", "Request", "areaName", "ServiceRequests")));
-                Assert.Equal("2", Db("SELECT COUNT(*) " + where + " AND resolution_summary = 'Done' AND history_info LIKE '%Ticket has been closed%'" +
-                    " AND status_id = (SELECT ID FROM lt_status WHERE code_desc = 'Closed')", ids[0], ids[1]));
+                var close = Site.Form(manager.Text("ServiceRequests/Request"), "/Incidents/Ticket/CloseIssues");
+                Site.Set(close, "resSummary", "Done");
+                close.AddRange(ids.Select(i => new KeyValuePair<string, string>("issueIds", i)));
+                string closed = "SELECT COUNT(*) " + where + " AND status_id = (SELECT ID FROM lt_status WHERE code_desc = 'Closed')";
+                using (var client = new Session("client"))
+                    client.PostMultipart("Incidents/Ticket/CloseIssues", close);
+                manager.Get("Incidents/Ticket/CloseIssues?" + string.Join("&", close.Select(f => f.Key + "=" + Uri.EscapeDataString(f.Value))));
+                Assert.Equal("0", Db(closed, ids[0], ids[1]));
+
+                Site.Set(close, "addToKB", "true");
+                Assert.Equal("/ServiceRequests/Request", Site.Location(manager.PostMultipart("Incidents/Ticket/CloseIssues", close)));
+                Assert.Equal("2", Db(closed + " AND resolution_summary = 'Done' AND history_info LIKE '%Ticket has been closed%'", ids[0], ids[1]));
+                Assert.Equal("1", Db("SELECT COUNT(*) FROM t_knowledgebase WHERE title LIKE @p0", tag + "%"));
                 Assert.Equal(2, Site.Mails(tag).Count(m => m.Contains("[Ticket:") && m.Contains("closed")));
             }
         }
@@ -169,7 +290,7 @@ namespace Helpdesk.Tickets.Tests
             string summary = Site.Unique("export");
             using (var manager = new Session("manager"))
             {
-                int id = Site.Create(manager, area, ctl, summary, f => Site.Set(f, "issue.requestCost", "850.50"));
+                int id = Site.Create(manager, area, ctl, summary + " 19\" écran", f => Site.Set(f, "issue.requestCost", "850.50"));
                 Func<string, System.Net.Http.HttpResponseMessage> export = kind => Site.Export(manager, type, summary,
                     "ID,Summary,Description,Identified By,Identified Date,Target Resolution Date,Project,Status,Request Cost,Authorized By,Authorized Date", kind);
 
@@ -178,7 +299,7 @@ namespace Helpdesk.Tickets.Tests
                 Assert.StartsWith("%PDF", Encoding.ASCII.GetString(pdf.Content.ReadAsByteArrayAsync().Result, 0, 4));
                 string[] csv = Browser.Text(export("CSV")).Split('\n');
                 Assert.Contains(csv, l => l.StartsWith("\"ID\",\"Summary\",\"Description\""));
-                Assert.Equal(1, csv.Count(l => l.StartsWith("\"" + id + "\",\"" + summary + "\"") && l.Contains("\"850.50\",\"\",\"\",")));
+                Assert.Equal(1, csv.Count(l => l.StartsWith("\"" + id + "\",\"" + summary + " 19\"\" écran\"") && l.Contains("\"850.50\",\"\",\"\",")));
             }
         }
 

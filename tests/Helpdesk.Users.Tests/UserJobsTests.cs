@@ -124,6 +124,27 @@ namespace Helpdesk.Users.Tests
         }
 
         [Fact]
+        public void AManagerGrantsNoAdminRole()
+        {
+            string created = NewName("madm"), edited = NewName("medt");
+            using (Browser manager = As("manager"))
+            {
+                try
+                {
+                    manager.Post("UserMgt/User/Create", "user.userName", created, "password", "Pw-" + created, "user.email", created + "@minozo.local",
+                        "user.clientId", "1", "user.isRequestApprover", "false", "roles", "client", "roles", "admin");
+                    Assert.Equal("client", RolesOf(created));
+
+                    CreateUser(manager, edited, "client");
+                    manager.Post("UserMgt/User/Edit/" + UserId(edited), "user.userName", edited, "user.clientId", "1", "user.isRequestApprover", "false",
+                        "roles", "client", "roles", "admin");
+                    Assert.Equal("client", RolesOf(edited));
+                }
+                finally { DeleteUser(created); DeleteUser(edited); }
+            }
+        }
+
+        [Fact]
         public void DuplicateUserNameAndEmailAreFound()
         {
             using (Browser manager = As("manager"))
@@ -132,6 +153,12 @@ namespace Helpdesk.Users.Tests
                 Assert.Equal("{\"unique\":false}", Text(manager.Post("UserMgt/User/CheckDuplicateUserName", "userName", "tech", "userId", "2")));
                 Assert.Equal("{\"unique\":true}", Text(manager.Post("UserMgt/User/CheckDuplicateEmail", "email", "tech@minozo.local", "userId", "3")));
                 Assert.Equal("{\"unique\":false}", Text(manager.Post("UserMgt/User/CheckDuplicateEmail", "email", NewName("x") + "@minozo.local", "userId", "0")));
+
+                // a user name taken already brings the form back with the reason
+                HttpResponseMessage again = CreateUser(manager, "tech", "client");
+                Assert.Equal(HttpStatusCode.OK, again.StatusCode);
+                Assert.Contains("name=\"user.userName\"", Text(again));
+                Assert.Equal("technician", RolesOf("tech"));
             }
         }
 

@@ -386,7 +386,7 @@ CREATE TABLE IF NOT EXISTS `t_knowledgebase_rating` (
   `ID` INT NOT NULL AUTO_INCREMENT,
   `kb_id` INT NOT NULL,
   `rating` INT NOT NULL,
-  `totalRaters` INT NOT NULL,
+  `total_raters` INT NOT NULL DEFAULT 0,
   PRIMARY KEY (`ID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
 

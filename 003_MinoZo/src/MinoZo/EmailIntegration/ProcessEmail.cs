@@ -89,8 +89,8 @@ namespace Helpdesk.WebUI.EmailIntegration
             using (var message = new MailMessage())
             {
                 AddAddresses(message.To, to);
-                if (message.To.Count == 0) return;
                 AddAddresses(message.CC, cc);
+                if (message.To.Count == 0 && message.CC.Count == 0) return;
                 var smtp = (SmtpSection)ConfigurationManager.GetSection("system.net/mailSettings/smtp");
                 message.From = new MailAddress(smtp.From);
                 message.Subject = subject;

@@ -52,7 +52,7 @@ namespace Helpdesk.Domain.Entities.Admin
     /// is available to accept more tickets. When true, the technician is available.
     /// </summary>
     [DefaultValue(true)]
-    public bool available { get; set; }
+    public bool available { get; set; } = true;
     
     /// <summary>
     /// Gets or sets the unique identifier for a cycle.

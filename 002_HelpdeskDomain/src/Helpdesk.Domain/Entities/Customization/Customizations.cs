@@ -31,7 +31,7 @@ namespace Helpdesk.Domain.Entities.Customization
         public int maxSearchResults { get; set; }
 
         [Column("support_email_id"), MaxLength(500)]
-        [RegularExpression(@"^[a-z0-9_\+-]+(\.[a-z0-9_\+-]+)*@[a-z0-o-]+(\.[a-z0-9-]+)*\.([a-z]{2,4})$", ErrorMessage = "Please enter a valid email address")]
+        [RegularExpression(@"^[a-z0-9_\+-]+(\.[a-z0-9_\+-]+)*@[a-z0-9-]+(\.[a-z0-9-]+)*\.([a-z]{2,4})$", ErrorMessage = "Please enter a valid email address")]
         [Required(ErrorMessage = "Please enter a valid email address")]
         [DisplayName("Your Support Email ID")]
         [DataType(DataType.EmailAddress)]

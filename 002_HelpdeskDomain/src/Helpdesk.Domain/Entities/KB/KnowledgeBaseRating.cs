@@ -38,6 +38,7 @@ namespace Helpdesk.Domain.Entities.KB
         [Required]
         public int rating { get; set; }
 
+        [Column("total_raters")]
         public int totalRaters { get; set; }
     }
 }

@@ -32,6 +32,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
         /// Uploads the active directory users.
         /// </summary>
         /// <returns>ActionResult.</returns>
+        [OutputCache(Location = System.Web.UI.OutputCacheLocation.None, NoStore = true)] // each call imports
         public ActionResult UploadActiveDirectoryUsers()
         {
             if (bool.Parse((ConfigurationManager.AppSettings["UseActiveDirectory"] == "" || ConfigurationManager.AppSettings["UseActiveDirectory"] == null) ? "false" : ConfigurationManager.AppSettings["UseActiveDirectory"]))
@@ -165,6 +166,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
                                                 CalvivelBaseController.log.Error("No userPrincipalName found for user with display name " + (item.Properties.Contains("displayName") ? ((string)item.Properties["displayName"][0]) : " no display name found"));
                                             }
                                         }
+                                        users.Dispose();
                                     }
                                 }
                             }

@@ -32,7 +32,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
             //options are id
 			foreach (Client client in _db.clients.ToList())
 			{
-				clientsList.Append("<option value=" + client.ID + " > " + client.clientName + " </option> ");
+				clientsList.Append("<option value=" + client.ID + " > " + HttpUtility.HtmlEncode(client.clientName) + " </option> ");
 			}
             clientsList.Append("</select>");
 			return clientsList.ToString();
@@ -51,7 +51,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
             //options are id
 			foreach (var p in _db.projects.Where(p => p.clientID == clientId || clientId == null).ToList())
 			{
-				projectList.Append("<option value=" + p.ID + " > " + p.projectName + " </option> ");
+				projectList.Append("<option value=" + p.ID + " > " + HttpUtility.HtmlEncode(p.projectName) + " </option> ");
 			}
 			return projectList.ToString();
 		}
@@ -69,7 +69,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
             //options are id
 			foreach (var priority in _db.priorities.ToList())
 			{
-				priorities.Append("<option value=" + priority.ID + " > " + priority.codeDesc + " </option> ");
+				priorities.Append("<option value=" + priority.ID + " > " + HttpUtility.HtmlEncode(priority.codeDesc) + " </option> ");
 			}
             priorities.Append("</select>");
 			return priorities.ToString();
@@ -88,7 +88,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
 			//options are id
 			foreach (var u in _db.urgency.ToList())
 			{
-				urgency.Append("<option value=" + u.ID + " > " + u.codeDesc + " </option> ");
+				urgency.Append("<option value=" + u.ID + " > " + HttpUtility.HtmlEncode(u.codeDesc) + " </option> ");
 			}
 			urgency.Append("</select>");
 			return urgency.ToString();
@@ -107,7 +107,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
 			//options are id
 			foreach (var n in _db.notification.ToList())
 			{
-				notification.Append("<option value=" + n.ID + " > " + n.name + " </option> ");
+				notification.Append("<option value=" + n.ID + " > " + HttpUtility.HtmlEncode(n.name) + " </option> ");
 			}
 			notification.Append("</select>");
 			return notification.ToString();
@@ -126,7 +126,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
 			//options are id
 			foreach (var cat in _db.categories.Where(c => c.parentID == null).ToList())
 			{
-				categories.Append("<option value=" + cat.ID + " > " + cat.codeDesc + " </option> ");
+				categories.Append("<option value=" + cat.ID + " > " + HttpUtility.HtmlEncode(cat.codeDesc) + " </option> ");
 			}
 			categories.Append("</select>");
 			return categories.ToString();
@@ -171,7 +171,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
 			{
 				foreach (var cat in _db.categories.Where(c => c.parentID == categoryId).ToList())
 				{
-					subCategories.Append("<option value=" + cat.ID + " > " + cat.codeDesc + " </option> ");
+					subCategories.Append("<option value=" + cat.ID + " > " + HttpUtility.HtmlEncode(cat.codeDesc) + " </option> ");
 				}
 			}
 			return subCategories.ToString();
@@ -188,7 +188,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
 			//options are id
 			foreach (var stat in _db.issueStatus.ToList())
 			{
-				status.Append("<option value=" + stat.ID + " > " + stat.codeDesc + " </option> ");
+				status.Append("<option value=" + stat.ID + " > " + HttpUtility.HtmlEncode(stat.codeDesc) + " </option> ");
 			}
 			status.Append("</select>");
 			return status.ToString();
@@ -202,7 +202,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
 
             foreach (var tech in Roles.GetUsersInRole("Technician").ToList())
             {
-                technicians.Append("<option value=" + tech + " > " + tech + " </option> ");
+                technicians.Append("<option value=\"" + HttpUtility.HtmlAttributeEncode(tech) + "\" > " + HttpUtility.HtmlEncode(tech) + " </option> ");
             }
             technicians.Append("</select>");
             return technicians.ToString();
@@ -222,7 +222,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
 
             foreach (var user in users.ToList())
             {
-                technicians.Append("<option value=" + user.userId + " > " + user.userName + " </option> ");
+                technicians.Append("<option value=" + user.userId + " > " + HttpUtility.HtmlEncode(user.userName) + " </option> ");
             }
 
             technicians.Append("</select>");
@@ -241,7 +241,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
 			//options are id
 			foreach (var surveyOpt in _db.surveyOptionTypes.ToList())
 			{
-				surveyOptions.Append("<option value=" + surveyOpt.ID + " > " + surveyOpt.codeDesc + " </option> ");
+				surveyOptions.Append("<option value=" + surveyOpt.ID + " > " + HttpUtility.HtmlEncode(surveyOpt.codeDesc) + " </option> ");
 			}
 			surveyOptions.Append("</select>");
 			return surveyOptions.ToString();
@@ -258,7 +258,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
 			//options are id
 			foreach (var assign in _db.assignmentType.ToList())
 			{
-				types.Append("<option value=" + assign.ID + " > " + assign.codeDesc + " </option> ");
+				types.Append("<option value=" + assign.ID + " > " + HttpUtility.HtmlEncode(assign.codeDesc) + " </option> ");
 			}
 			types.Append("</select>");
 			return types.ToString();

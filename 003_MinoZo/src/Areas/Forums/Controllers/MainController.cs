@@ -52,6 +52,8 @@ namespace Helpdesk.WebUI.Areas.Forums.Controllers
             MinoZoDB DB = HelpdeskDBContext.Context;
 
             ForumThread thread = DB.forumThread.Find(id);
+            if (thread == null)
+                return HttpNotFound();
             string seoTitle = thread.title.ToSeoUrl();
             string cleanTitle = (title ?? "").ToLower();
             if (seoTitle.Length > 70)
@@ -114,6 +116,8 @@ namespace Helpdesk.WebUI.Areas.Forums.Controllers
             MinoZoDB DB = HelpdeskDBContext.Context;
 
             ForumThread thread = DB.forumThread.Find(id);
+            if (thread == null)
+                return HttpNotFound();
             string seoTitle = thread.title.ToSeoUrl();
             string cleanTitle = (title ?? "").ToLower();
             if (seoTitle.Length > 70)
@@ -181,14 +185,18 @@ namespace Helpdesk.WebUI.Areas.Forums.Controllers
             return RedirectToAction("Edit", new { id = thread.ID });
         }
 
-        [HttpGet]
+        [HttpPost]
+        [ValidateAntiForgeryToken]
         [Authorize]
         public ActionResult SetAsAnswer(int threadId, int messageId)
         {
             MinoZoDB DB = HelpdeskDBContext.Context;
 
-            ForumMessage message = DB.forumMessage.FirstOrDefault(m => m.ID == messageId);
+            ForumMessage message = DB.forumMessage.FirstOrDefault(m => m.ID == messageId && m.threadId == threadId);
             ForumThread thread = DB.forumThread.FirstOrDefault(t => t.ID == threadId);
+            // only the thread's author marks one of its replies as the answer
+            if (message == null || thread.authorUser.userName != User.Identity.Name)
+                return HttpNotFound();
             try
             {
                 message.isAnswer = true;

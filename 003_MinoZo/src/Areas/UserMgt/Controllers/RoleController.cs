@@ -76,6 +76,8 @@ namespace Helpdesk.WebUI.Areas.UserMgt.Controllers
                 {
                     //update
                     var role = DB.role.Find(id);
+                    if (role == null)
+                        return HttpNotFound();
                     role.roleName = collection["roleName"];
                 }
 

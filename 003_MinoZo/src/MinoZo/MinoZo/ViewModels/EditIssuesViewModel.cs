@@ -23,7 +23,7 @@ namespace Helpdesk.WebUI.ViewModels {
 
 		public bool selected {
 			get { return selectedValue; }
-			set { selectedValue = !selectedValue; }
+			set { selectedValue = value; }
 		}
 
 		[DisplayName("Priority")]
@@ -81,8 +81,8 @@ namespace Helpdesk.WebUI.ViewModels {
 			if (editIssue.ID != 0)
 			{
 				tempPerson = issueClientUsers.FirstOrDefault(u => u.userId == editIssue.identifiedBy);
-				phoneNumber = tempPerson.phoneNumber;
-				email = tempPerson.email;
+				phoneNumber = tempPerson?.phoneNumber;
+				email = tempPerson?.email;
 
 				attachments = db.attachments.Where(a => a.issueId == editIssue.ID).ToList();
 				relatedIssues = db.relatedIssues.Where(relIss => relIss.parentIssueId == editIssue.ID || relIss.relatedIssueId == editIssue.ID);
@@ -124,7 +124,7 @@ namespace Helpdesk.WebUI.ViewModels {
                 if (item.editor.Contains("DropDownList") && item.lists != null) {
 					List<SelectListItem> li = new List<SelectListItem>(); 
 					foreach(var i in item.lists.Split(',')){ 
-                        li.Add(new SelectListItem() { Text = i, Value = i, Selected = i.Contains(item.data ?? "-1") });
+                        li.Add(new SelectListItem() { Text = i, Value = i, Selected = i == item.data });
                     }
 
 					item.listOfValues = li.AsEnumerable();
@@ -140,11 +140,12 @@ namespace Helpdesk.WebUI.ViewModels {
 				string myfieldname = valPair.Key.Replace("custom_field.", "");
 				string myfieldvalue = valPair.Value;
 
-				CustomFieldData cfData = db.customFieldData.FirstOrDefault(d => d.referencedTableID == id && d.custom_field.columnName.Contains(myfieldname));
+				CustomFieldData cfData = db.customFieldData.FirstOrDefault(d => d.referencedTableID == id && d.custom_field.tableName == tName && d.custom_field.columnName == myfieldname);
 
 				if (cfData == null) {
-					CustomFields cf = db.customFields.FirstOrDefault(f => f.columnName == myfieldname);
+					CustomFields cf = db.customFields.FirstOrDefault(f => f.columnName == myfieldname && f.tableName == tName);
 					cfData = new CustomFieldData() { referencedTableID = id, dataValue = cf.columnEditorType.Contains("Checkbox") && myfieldvalue.Contains("true,false")?"true":myfieldvalue, tableName = tName, customColumnID = cf.ID };
+					db.customFieldData.Add(cfData);
 				} else {
 					cfData.dataValue = myfieldvalue.Contains("true,false") ? "true" : myfieldvalue;
 				}		

@@ -22,6 +22,6 @@ namespace Helpdesk.Domain.Entities.Reports
         [Required]
         public virtual string actualTableName { get; set; }
 
-        public virtual IEnumerable<ReportTableColumns> tableColumns { get; set; }
+        public virtual ICollection<ReportTableColumns> tableColumns { get; set; }
     }
 }

@@ -152,6 +152,8 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
             rhwrdContext = HelpdeskDBContext.Context;
 
             Issue issue = rhwrdContext.issues.Find(id);
+            if (!new IssueService().MaySee(issue, User))
+                return View(new EditIssuesViewModel());
             Issue oIssue = issue.DeepCopy();
             try
             {
@@ -161,7 +163,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
                 else
                     issue.modifiedBy = WebMatrix.WebData.WebSecurity.CurrentUserId;
                 issue.modifiedOn = DateTime.Now;
-                UpdateModel(issue, "issue");
+                UpdateModel(issue, "issue", IssueService.FormFields(User));
                 string comment = collection["comments"];
                 if (!string.IsNullOrEmpty(comment) && comment.Length > 0)
                 {
@@ -199,13 +201,15 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
         }
         
         [HttpPost]
-        public JsonResult DeleteAttachment(int id)
+        public ActionResult DeleteAttachment(int id)
         {
             MinoZoDB rhwrdContext;
             rhwrdContext = HelpdeskDBContext.Context;
             
-
-            rhwrdContext.attachments.Remove(rhwrdContext.attachments.Find(id));
+            Attachment attachment = rhwrdContext.attachments.Find(id);
+            if (attachment == null || !new IssueService().MaySee(attachment.issue, User))
+                return HttpNotFound();
+            rhwrdContext.attachments.Remove(attachment);
             rhwrdContext.SaveChanges();
             return Json(new { id = id, message = string.Format("Attachment deleted") });
         }
@@ -217,15 +221,18 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
         }
 
         [HttpPost]
-        public JsonResult GetRequestorDetails(int id)
+        public ActionResult GetRequestorDetails(int id)
         {
             MinoZoDB rhwrdContext;
             rhwrdContext = HelpdeskDBContext.Context;
             CalvivelUser user = rhwrdContext.user.Find(id);
+            // a client asks only for their own details
+            if (user == null || (User.IsInRole("client") && user.userName != User.Identity.Name))
+                return HttpNotFound();
             List<ClientSettings> clientSettings = rhwrdContext.clientSettings.Where(cs => cs.clientId == user.clientId).ToList();
-            string priorityDefault = clientSettings.FirstOrDefault(cs => cs.setting.codeName == "DEFAULT_PRIORITY").settingValue;
-            string impactDefault = clientSettings.FirstOrDefault(cs => cs.setting.codeName == "DEFAULT_IMPACT").settingValue;
-            string urgencyDefault = clientSettings.FirstOrDefault(cs => cs.setting.codeName == "DEFAULT_URGENCY").settingValue;
+            string priorityDefault = clientSettings.FirstOrDefault(cs => cs.setting.codeName == "DEFAULT_PRIORITY")?.settingValue;
+            string impactDefault = clientSettings.FirstOrDefault(cs => cs.setting.codeName == "DEFAULT_IMPACT")?.settingValue;
+            string urgencyDefault = clientSettings.FirstOrDefault(cs => cs.setting.codeName == "DEFAULT_URGENCY")?.settingValue;
 
             return Json(new {phoneNumber = user.phoneNumber, email = user.email, clientId = user.clientId, projectId = user.projectId, priorityDefault = priorityDefault, impactDefault = impactDefault, urgencyDefault = urgencyDefault});
         }
@@ -235,6 +242,9 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
             return RedirectToAction("Index");
         }
 
+        [HttpPost]
+        [ValidateAntiForgeryToken]
+        [Authorize(Roles = "manager, technician")]
         public ActionResult CloseIssues(string[] issueIds, string actualResDate, string resSummary, string addToKB, int resolutionCode, string controllerName, string areaName)
         {
             try
@@ -310,21 +320,25 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
             return File(ms.ToArray(), Response.ContentType, outputFileName);
         }
 
-        public FileContentResult GetAttachment(int id)
+        public ActionResult GetAttachment(int id)
         {
             MinoZoDB rhwrdContext;
             rhwrdContext = HelpdeskDBContext.Context;
 
             Attachment attachment = rhwrdContext.attachments.Find(id);
+            if (attachment == null || !new IssueService().MaySee(attachment.issue, User))
+                return HttpNotFound();
                         
             return File(attachment.attachment, attachment.attachMimetype, attachment.attachFilename);
         }
 
-        public FileContentResult PrintIssue(int id)
+        public ActionResult PrintIssue(int id)
         {
             MinoZoDB rhwrdContext;
             rhwrdContext = HelpdeskDBContext.Context;
             Issue issue = rhwrdContext.issues.Find(id);
+            if (!new IssueService().MaySee(issue, User))
+                return HttpNotFound();
             MemoryStream ms;
             string outputFileName;
 
@@ -401,11 +415,10 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
 
                 MinoZoDB rhwrdContext;
                 rhwrdContext = HelpdeskDBContext.Context;
+                // one statement, so that no rating given at the same time is lost (MariaDB assigns from left to right)
+                rhwrdContext.Database.ExecuteSqlCommand("UPDATE t_issues SET rating = rating + @score, total_raters = total_raters + 1, average_rating = rating / total_raters WHERE ID = @id",
+                    new MySqlParameter("score", score), new MySqlParameter("id", id));
                 Issue issue = rhwrdContext.issues.Find(id);
-                issue.rating = issue.rating + score;
-                issue.totalRaters = issue.totalRaters + 1;
-                issue.averageRating = Convert.ToDecimal(issue.rating) / Convert.ToDecimal(issue.totalRaters);
-                rhwrdContext.SaveChanges();
 
                 return Json(new { averageRating = issue.averageRating, totalRaters = issue.totalRaters, newRating = true }); 
             }

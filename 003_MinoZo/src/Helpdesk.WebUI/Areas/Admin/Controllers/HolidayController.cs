@@ -69,10 +69,14 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
             
             DateTime? date;
 
-            if (collection["date"] == "")
+            if (string.IsNullOrEmpty(collection["date"]))
                 date = null;
             else
                 date = DateTime.Parse(collection["date"], culture.DateTimeFormat);
+
+            // a holiday is a date
+            if ((oper == "add" || oper == "edit") && !date.HasValue)
+                return new HttpStatusCodeResult(400, "Please enter the date");
 
             if (oper == "add")
             {

@@ -101,7 +101,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
             };
 
             // populate CSI question options
-            string[] sel = selectedOptions.Trim().Split(',');
+            string[] sel = (selectedOptions ?? "").Trim().Split(',');
             foreach (var s in sel)
             {
                 if (s != "")
@@ -156,7 +156,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
             SurveyQuestions SurveyQuestion = context.surveyQuestions.Find(id);
             SurveyQuestion.questionText = questionText;
 
-            string[] sel = selectedOptions.Trim().Split(',');
+            string[] sel = (selectedOptions ?? "").Trim().Split(',');
 
             List<int> currentOptions = new List<int>();
             // UPDATE

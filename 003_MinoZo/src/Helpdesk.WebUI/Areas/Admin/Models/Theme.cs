@@ -23,6 +23,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Models
                     .Append(ele.attributeName)
                     .Append(":")
                     .Append(ele.attributeValue)
+                    .Append(ele.attributeAddlTags)
                     .Append(";}");
             }
             return themeString.ToString();

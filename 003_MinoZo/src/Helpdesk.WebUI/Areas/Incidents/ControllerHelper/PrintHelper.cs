@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq.Expressions;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Web.UI.DataVisualization.Charting;
 using iTextSharp.text.html.simpleparser;
 using Helpdesk.WebUI.Areas.Reports.Models;
@@ -20,6 +21,14 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
         private const string quote = "\"";
         private const string comma = ",";
         string font;
+
+        /// <summary>
+        /// The text of a quoted CSV field: its quotes doubled.
+        /// </summary>
+        private static string csv(object value)
+        {
+            return value == null ? null : value.ToString().Replace(quote, quote + quote);
+        }
 
         public MemoryStream printIssue(Issue issue,string fileName,string logo) {
             Document document = new Document(PageSize.A4, 50, 50, 25, 25);
@@ -101,17 +110,8 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
         
             htmlBody = htmlBody.Replace("[TITLE]", kb.title);
             // find images and resize any taller than 1000
-            for (var i = kb.details.IndexOf("img"); i > -1; i = kb.details.IndexOf("img", i + 1))
-            {
-                var start = kb.details.IndexOf("height", i);
-                if (start < 0) break;
-                var height = kb.details.Substring(start, kb.details.IndexOf("\"", start + 10) - start + 1);
-                var amount = height.Substring(8, height.IndexOf("\"", 10) - 8);
-                if (int.Parse(amount) > 1000)
-                {
-                    kb.details = kb.details.Replace(height, "height=\"600\"");
-                }
-            }
+            kb.details = Regex.Replace(kb.details, "(<img\\b[^>]*\\bheight=\")(\\d{1,9})\"",
+                m => int.Parse(m.Groups[2].Value) > 1000 ? m.Groups[1].Value + "600\"" : m.Value, RegexOptions.IgnoreCase);
             htmlBody = htmlBody.Replace("[DETAILS]", kb.details);
 
             List<IElement> htmlarraylist = HtmlWorker.ParseToList(new StringReader(htmlBody), null);
@@ -324,11 +324,14 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
             StringBuilder result = new StringBuilder();
 
             result.AppendLine(",,," + reportTitle + ",,,");
-            foreach (string colname in colNames)
+            if (addHeader)
             {
-                result.Append(quote).Append(colname).Append(quote).Append(comma);
+                foreach (string colname in colNames)
+                {
+                    result.Append(quote).Append(csv(colname)).Append(quote).Append(comma);
+                }
+                result.Append(Environment.NewLine);
             }
-            result.Append(Environment.NewLine);
             string className = typeof(T).Name;
             switch (className) {
                 case "IssueReportViewModel":
@@ -365,8 +368,8 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
 
             }
 
-            ASCIIEncoding ascii = new ASCIIEncoding();
-            output.Write(ascii.GetBytes(result.ToString()), 0, result.Length);
+            byte[] bytes = Encoding.UTF8.GetBytes(result.ToString());
+            output.Write(bytes, 0, bytes.Length);
 
             return output;
         }
@@ -534,7 +537,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
                         case "Target Resolution Date": table.AddCell(issue.target_resolution_date.Value.ToString()); break;
                         case "Actual Resolution Date": table.AddCell(issue.actual_resolution_date.ToString()); break;
                         case "Assigned To": table.AddCell(issue.assigned_to == null ? string.Empty : issue.assigned_to); break;
-                        case "Assigned Date": table.AddCell(issue.assigned_date.Value.ToString()); break;
+                        case "Assigned Date": table.AddCell(issue.assigned_date == null ? null : issue.assigned_date.Value.ToString()); break;
                         case "Category": table.AddCell(issue.category); break;
                         case "Client": table.AddCell(issue.client_name); break;
                         case "Status": table.AddCell(issue.status); break;
@@ -676,25 +679,25 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
                 {
                     switch (colName)
                     {
-                        case "Id": result.Append(quote).Append(issue.ID.ToString()).Append(quote).Append(comma); break;
-                        case "Issue Summary": result.Append(quote).Append(issue.issue_summary).Append(quote).Append(comma); break;
-                        case "Identified By": result.Append(quote).Append(issue.identified_by).Append(quote).Append(comma); break;
-                        case "Identified On": result.Append(quote).Append(issue.identified_on.Value.ToString()).Append(quote).Append(comma); break;
-                        case "Target Resolution Date": result.Append(quote).Append(issue.target_resolution_date.Value.ToString()).Append(quote).Append(comma); break;
-                        case "Assigned To": result.Append(quote).Append(issue.assigned_to==null ? string.Empty : issue.assigned_to).Append(quote).Append(comma); break;
-                        case "Assigned Date": result.Append(quote).Append(issue.assigned_date == null ? null : issue.assigned_date.Value.ToString()).Append(quote).Append(comma); break;
-                        case "Category": result.Append(quote).Append(issue.category).Append(quote).Append(comma); break;
-                        case "Sub Category": result.Append(quote).Append(issue.sub_category).Append(quote).Append(comma); break;
-                        case "Client": result.Append(quote).Append(issue.client).Append(quote).Append(comma); break;
-                        case "Project": result.Append(quote).Append(issue.project).Append(quote).Append(comma); break;
-                        case "Status": result.Append(quote).Append(issue.status).Append(quote).Append(comma); break;
-                        case "Priority": result.Append(quote).Append(issue.priority).Append(quote).Append(comma); break;
-                        case "Urgency": result.Append(quote).Append(issue.urgency).Append(quote).Append(comma); break;
-                        case "Impact": result.Append(quote).Append(issue.impact).Append(quote).Append(comma); break;
-                        case "Resolution": result.Append(quote).Append(issue.resolution).Append(quote).Append(comma); break;
-                        case "Service Type": result.Append(quote).Append(issue.service_type).Append(quote).Append(comma); break;
-                        case "Actual Resolution Date": result.Append(quote).Append(issue.actual_resolution_date == null ? null : issue.actual_resolution_date.Value.ToString()).Append(quote).Append(comma); break;
-                        case "First Response Date": result.Append(quote).Append(issue.first_response_date == null ? null : issue.first_response_date.Value.ToString()).Append(quote).Append(comma); break;
+                        case "Id": result.Append(quote).Append(csv(issue.ID.ToString())).Append(quote).Append(comma); break;
+                        case "Issue Summary": result.Append(quote).Append(csv(issue.issue_summary)).Append(quote).Append(comma); break;
+                        case "Identified By": result.Append(quote).Append(csv(issue.identified_by)).Append(quote).Append(comma); break;
+                        case "Identified On": result.Append(quote).Append(csv(issue.identified_on.Value.ToString())).Append(quote).Append(comma); break;
+                        case "Target Resolution Date": result.Append(quote).Append(csv(issue.target_resolution_date.Value.ToString())).Append(quote).Append(comma); break;
+                        case "Assigned To": result.Append(quote).Append(csv(issue.assigned_to==null ? string.Empty : issue.assigned_to)).Append(quote).Append(comma); break;
+                        case "Assigned Date": result.Append(quote).Append(csv(issue.assigned_date == null ? null : issue.assigned_date.Value.ToString())).Append(quote).Append(comma); break;
+                        case "Category": result.Append(quote).Append(csv(issue.category)).Append(quote).Append(comma); break;
+                        case "Sub Category": result.Append(quote).Append(csv(issue.sub_category)).Append(quote).Append(comma); break;
+                        case "Client": result.Append(quote).Append(csv(issue.client)).Append(quote).Append(comma); break;
+                        case "Project": result.Append(quote).Append(csv(issue.project)).Append(quote).Append(comma); break;
+                        case "Status": result.Append(quote).Append(csv(issue.status)).Append(quote).Append(comma); break;
+                        case "Priority": result.Append(quote).Append(csv(issue.priority)).Append(quote).Append(comma); break;
+                        case "Urgency": result.Append(quote).Append(csv(issue.urgency)).Append(quote).Append(comma); break;
+                        case "Impact": result.Append(quote).Append(csv(issue.impact)).Append(quote).Append(comma); break;
+                        case "Resolution": result.Append(quote).Append(csv(issue.resolution)).Append(quote).Append(comma); break;
+                        case "Service Type": result.Append(quote).Append(csv(issue.service_type)).Append(quote).Append(comma); break;
+                        case "Actual Resolution Date": result.Append(quote).Append(csv(issue.actual_resolution_date == null ? null : issue.actual_resolution_date.Value.ToString())).Append(quote).Append(comma); break;
+                        case "First Response Date": result.Append(quote).Append(csv(issue.first_response_date == null ? null : issue.first_response_date.Value.ToString())).Append(quote).Append(comma); break;
                         case "Rating": result.Append(issue.rating.ToString()).Append(comma); break;
                     }
                 }
@@ -712,25 +715,25 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
                 {
                     switch (colName)
                     {
-                        case "ID": result.Append(quote).Append(issue.ID.ToString()).Append(quote).Append(comma); break;
-                        case "Summary": result.Append(quote).Append(issue.issueSummary).Append(quote).Append(comma); break;
-                        case "Description": result.Append(quote).Append(issue.issueDesc).Append(quote).Append(comma); break;
-                        case "Identified By": result.Append(quote).Append(issue.identifiedByUser.userName).Append(quote).Append(comma); break;
-                        case "Identified Date": result.Append(quote).Append(issue.identifiedDate.ToString()).Append(quote).Append(comma); break;
-                        case "Target Resolution Date": result.Append(quote).Append(issue.targetResolutionDate.ToString()).Append(quote).Append(comma); break;
-                        case "Assigned To": result.Append(quote).Append(issue.assignedToUser == null ? string.Empty : issue.assignedToUser.userName).Append(quote).Append(comma); break;
-                        case "Assigned Date": result.Append(quote).Append(issue.assignedDate == null ? null : issue.assignedDate.Value.ToString()).Append(quote).Append(comma); break;
-                        case "Category": result.Append(quote).Append(issue.category.codeDesc).Append(quote).Append(comma); break;
-                        case "Sub-Category": result.Append(quote).Append(issue.subCategory?.codeDesc).Append(quote).Append(comma); break;
-                        case "Client": result.Append(quote).Append(issue.client.clientName).Append(quote).Append(comma); break;
-                        case "Project": result.Append(quote).Append(issue.project?.projectName).Append(quote).Append(comma); break;
-                        case "Status": result.Append(quote).Append(issue.status.codeDesc).Append(quote).Append(comma); break;
-                        case "Priority": result.Append(quote).Append(issue.priority.codeDesc).Append(quote).Append(comma); break;
-                        case "Urgency": result.Append(quote).Append(issue.urgency.codeDesc).Append(quote).Append(comma); break;
-                        case "Impact": result.Append(quote).Append(issue.impact.codeDesc).Append(quote).Append(comma); break;
-                        case "Request Cost": result.Append(quote).Append(issue.requestCost == null ? null : issue.requestCost.Value.ToString()).Append(quote).Append(comma); break;
-                        case "Authorized By": result.Append(quote).Append(issue.approvedBy == null ? string.Empty : issue.approvedByUser.userName).Append(quote).Append(comma); break;
-                        case "Authorized Date": result.Append(quote).Append(issue.approvedDate == null ? null : issue.approvedDate.Value.ToString()).Append(quote).Append(comma); break;
+                        case "ID": result.Append(quote).Append(csv(issue.ID.ToString())).Append(quote).Append(comma); break;
+                        case "Summary": result.Append(quote).Append(csv(issue.issueSummary)).Append(quote).Append(comma); break;
+                        case "Description": result.Append(quote).Append(csv(issue.issueDesc)).Append(quote).Append(comma); break;
+                        case "Identified By": result.Append(quote).Append(csv(issue.identifiedByUser.userName)).Append(quote).Append(comma); break;
+                        case "Identified Date": result.Append(quote).Append(csv(issue.identifiedDate.ToString())).Append(quote).Append(comma); break;
+                        case "Target Resolution Date": result.Append(quote).Append(csv(issue.targetResolutionDate.ToString())).Append(quote).Append(comma); break;
+                        case "Assigned To": result.Append(quote).Append(csv(issue.assignedToUser == null ? string.Empty : issue.assignedToUser.userName)).Append(quote).Append(comma); break;
+                        case "Assigned Date": result.Append(quote).Append(csv(issue.assignedDate == null ? null : issue.assignedDate.Value.ToString())).Append(quote).Append(comma); break;
+                        case "Category": result.Append(quote).Append(csv(issue.category.codeDesc)).Append(quote).Append(comma); break;
+                        case "Sub-Category": result.Append(quote).Append(csv(issue.subCategory?.codeDesc)).Append(quote).Append(comma); break;
+                        case "Client": result.Append(quote).Append(csv(issue.client.clientName)).Append(quote).Append(comma); break;
+                        case "Project": result.Append(quote).Append(csv(issue.project?.projectName)).Append(quote).Append(comma); break;
+                        case "Status": result.Append(quote).Append(csv(issue.status.codeDesc)).Append(quote).Append(comma); break;
+                        case "Priority": result.Append(quote).Append(csv(issue.priority.codeDesc)).Append(quote).Append(comma); break;
+                        case "Urgency": result.Append(quote).Append(csv(issue.urgency.codeDesc)).Append(quote).Append(comma); break;
+                        case "Impact": result.Append(quote).Append(csv(issue.impact.codeDesc)).Append(quote).Append(comma); break;
+                        case "Request Cost": result.Append(quote).Append(csv(issue.requestCost == null ? null : issue.requestCost.Value.ToString())).Append(quote).Append(comma); break;
+                        case "Authorized By": result.Append(quote).Append(csv(issue.approvedBy == null ? string.Empty : issue.approvedByUser.userName)).Append(quote).Append(comma); break;
+                        case "Authorized Date": result.Append(quote).Append(csv(issue.approvedDate == null ? null : issue.approvedDate.Value.ToString())).Append(quote).Append(comma); break;
                     }
                 }
                 result.Append(Environment.NewLine);
@@ -747,15 +750,15 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
                 {
                     switch (colName)
                     {
-                        case "ID": result.Append(quote).Append(issue.ID.ToString()).Append(quote).Append(comma); break;
-                        case "Summary": result.Append(quote).Append(issue.issue_summary).Append(quote).Append(comma); break;
-                        case "Target Resolution Date": result.Append(quote).Append(issue.target_resolution_date.ToString()).Append(quote).Append(comma); break;
-                        case "Assigned To": result.Append(quote).Append(issue.assignedTo == null ? string.Empty : issue.assignedTo).Append(quote).Append(comma); break;
-                        case "Assigned Date": result.Append(quote).Append(issue.assigned_date == null ? null : issue.assigned_date.Value.ToString()).Append(quote).Append(comma); break;
-                        case "Client": result.Append(quote).Append(issue.client_name).Append(quote).Append(comma); break;
-                        case "Project": result.Append(quote).Append(issue.project).Append(quote).Append(comma); break;
-                        case "Status": result.Append(quote).Append(issue.status).Append(quote).Append(comma); break;
-                        case "Priority": result.Append(quote).Append(issue.priority).Append(quote).Append(comma); break;
+                        case "ID": result.Append(quote).Append(csv(issue.ID.ToString())).Append(quote).Append(comma); break;
+                        case "Summary": result.Append(quote).Append(csv(issue.issue_summary)).Append(quote).Append(comma); break;
+                        case "Target Resolution Date": result.Append(quote).Append(csv(issue.target_resolution_date.ToString())).Append(quote).Append(comma); break;
+                        case "Assigned To": result.Append(quote).Append(csv(issue.assignedTo == null ? string.Empty : issue.assignedTo)).Append(quote).Append(comma); break;
+                        case "Assigned Date": result.Append(quote).Append(csv(issue.assigned_date == null ? null : issue.assigned_date.Value.ToString())).Append(quote).Append(comma); break;
+                        case "Client": result.Append(quote).Append(csv(issue.client_name)).Append(quote).Append(comma); break;
+                        case "Project": result.Append(quote).Append(csv(issue.project)).Append(quote).Append(comma); break;
+                        case "Status": result.Append(quote).Append(csv(issue.status)).Append(quote).Append(comma); break;
+                        case "Priority": result.Append(quote).Append(csv(issue.priority)).Append(quote).Append(comma); break;
                     }
                 }
                 result.Append(Environment.NewLine);
@@ -771,13 +774,13 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
                 {
                     switch (colName)
                     {
-                        case "Group": case "Project": case "Client": result.Append(quote).Append(issue.grp_name).Append(quote).Append(comma); break;
-                        case "Total Issues": result.Append(quote).Append(issue.total_issues.ToString()).Append(quote).Append(comma); break;
-                        case "Total Open": result.Append(quote).Append(issue.total_open.ToString()).Append(quote).Append(comma); break;
-                        case "Total Overdue": result.Append(quote).Append(issue.total_overdue.ToString()).Append(quote).Append(comma); break;
-                        case "Total Closed": result.Append(quote).Append(issue.total_closed.ToString()).Append(quote).Append(comma); break;
-                        case "Total Held": result.Append(quote).Append(issue.total_held.ToString()).Append(quote).Append(comma); break;
-                        case "Total Unassigned": result.Append(quote).Append(issue.total_unassigned.ToString()).Append(quote).Append(comma); break;
+                        case "Group": case "Project": case "Client": result.Append(quote).Append(csv(issue.grp_name)).Append(quote).Append(comma); break;
+                        case "Total Issues": result.Append(quote).Append(csv(issue.total_issues.ToString())).Append(quote).Append(comma); break;
+                        case "Total Open": result.Append(quote).Append(csv(issue.total_open.ToString())).Append(quote).Append(comma); break;
+                        case "Total Overdue": result.Append(quote).Append(csv(issue.total_overdue.ToString())).Append(quote).Append(comma); break;
+                        case "Total Closed": result.Append(quote).Append(csv(issue.total_closed.ToString())).Append(quote).Append(comma); break;
+                        case "Total Held": result.Append(quote).Append(csv(issue.total_held.ToString())).Append(quote).Append(comma); break;
+                        case "Total Unassigned": result.Append(quote).Append(csv(issue.total_unassigned.ToString())).Append(quote).Append(comma); break;
                     }
                 }
                 result.Append(Environment.NewLine);
@@ -793,9 +796,9 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
                 {
                     switch (colName)
                     {
-                        case "Breakdown": case "Priority Group": case "Project Group": result.Append(quote).Append(issue.breakdown_type).Append(quote).Append(comma); break;
-                        case "Average Type": case "Priority": case "Project": case "Client": case "Assignee": result.Append(quote).Append(issue.average_type).Append(quote).Append(comma); break;
-                        case "Days": case "Average Days": result.Append(quote).Append(issue.average_days).Append(quote).Append(comma); break;
+                        case "Breakdown": case "Priority Group": case "Project Group": result.Append(quote).Append(csv(issue.breakdown_type)).Append(quote).Append(comma); break;
+                        case "Average Type": case "Priority": case "Project": case "Client": case "Assignee": result.Append(quote).Append(csv(issue.average_type)).Append(quote).Append(comma); break;
+                        case "Days": case "Average Days": result.Append(quote).Append(csv(issue.average_days)).Append(quote).Append(comma); break;
                     }
                 }
                 result.Append(Environment.NewLine);
@@ -811,16 +814,16 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
                 {
                     switch (colName)
                     {
-                        case "ID": result.Append(quote).Append(issue.ID.ToString()).Append(quote).Append(comma); break;
-                        case "Summary": result.Append(quote).Append(issue.issue_summary).Append(quote).Append(comma); break;
-                        case "Target Resolution Date": result.Append(quote).Append(issue.target_resolution_date.Value.ToString()).Append(quote).Append(comma); break;
-                        case "Assigned To": result.Append(quote).Append(issue.assigned_to == null ?  string.Empty : issue.assigned_to).Append(quote).Append(comma); break;
-                        case "Assigned Date": result.Append(quote).Append(issue.assigned_date == null ? null : issue.assigned_date.Value.ToString()).Append(quote).Append(comma); break;
-                        case "Client": result.Append(quote).Append(issue.client_name).Append(quote).Append(comma); break;
-                        case "Actual Resolution Date": result.Append(quote).Append(issue.actual_resolution_date).Append(quote).Append(comma); break;
-                        case "Status": result.Append(quote).Append(issue.status).Append(quote).Append(comma); break;
-                        case "Priority": result.Append(quote).Append(issue.priority).Append(quote).Append(comma); break;
-                        case "Category": result.Append(quote).Append(issue.category).Append(quote).Append(comma); break;
+                        case "ID": result.Append(quote).Append(csv(issue.ID.ToString())).Append(quote).Append(comma); break;
+                        case "Summary": result.Append(quote).Append(csv(issue.issue_summary)).Append(quote).Append(comma); break;
+                        case "Target Resolution Date": result.Append(quote).Append(csv(issue.target_resolution_date.Value.ToString())).Append(quote).Append(comma); break;
+                        case "Assigned To": result.Append(quote).Append(csv(issue.assigned_to == null ?  string.Empty : issue.assigned_to)).Append(quote).Append(comma); break;
+                        case "Assigned Date": result.Append(quote).Append(csv(issue.assigned_date == null ? null : issue.assigned_date.Value.ToString())).Append(quote).Append(comma); break;
+                        case "Client": result.Append(quote).Append(csv(issue.client_name)).Append(quote).Append(comma); break;
+                        case "Actual Resolution Date": result.Append(quote).Append(csv(issue.actual_resolution_date)).Append(quote).Append(comma); break;
+                        case "Status": result.Append(quote).Append(csv(issue.status)).Append(quote).Append(comma); break;
+                        case "Priority": result.Append(quote).Append(csv(issue.priority)).Append(quote).Append(comma); break;
+                        case "Category": result.Append(quote).Append(csv(issue.category)).Append(quote).Append(comma); break;
                         case "Identified By": result.Append(quote + issue.identified_by + quote).Append(comma); break;
                         case "Identified On": result.Append(quote + issue.identified_on+ quote).Append(comma); break;
                         case "Escalation Date": result.Append((issue.escalation_date==null ? string.Empty : issue.escalation_date.Value.ToString())).Append(comma); break;
@@ -843,15 +846,15 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
                 {
                     switch (colName)
                     {
-                        case "ID": result.Append(quote).Append(issue.ID.ToString()).Append(quote).Append(comma); break;
-                        case "Summary": result.Append(quote).Append(issue.issue_summary).Append(quote).Append(comma); break;
-                        case "Target Resolution Date": result.Append(quote).Append(issue.target_resolution_date.Value.ToString()).Append(quote).Append(comma); break;
-                        case "Actual Resolution Date": result.Append(quote).Append(issue.actual_resolution_date == null ? string.Empty : issue.actual_resolution_date.Value.ToString()).Append(quote).Append(comma); break;
-                        case "Category": result.Append(quote).Append(issue.category).Append(quote).Append(comma); break;
-                        case "Username": case "Assigned To": result.Append(quote).Append(issue.user_name).Append(quote).Append(comma); break;
-                        case "Status": result.Append(quote).Append(issue.status).Append(quote).Append(comma); break;
-                        case "Priority": result.Append(quote).Append(issue.priority).Append(quote).Append(comma); break;
-                        case "Ticket Type": result.Append(quote).Append(issue.ticket_type).Append(quote).Append(comma); break;
+                        case "ID": result.Append(quote).Append(csv(issue.ID.ToString())).Append(quote).Append(comma); break;
+                        case "Summary": result.Append(quote).Append(csv(issue.issue_summary)).Append(quote).Append(comma); break;
+                        case "Target Resolution Date": result.Append(quote).Append(csv(issue.target_resolution_date.Value.ToString())).Append(quote).Append(comma); break;
+                        case "Actual Resolution Date": result.Append(quote).Append(csv(issue.actual_resolution_date == null ? string.Empty : issue.actual_resolution_date.Value.ToString())).Append(quote).Append(comma); break;
+                        case "Category": result.Append(quote).Append(csv(issue.category)).Append(quote).Append(comma); break;
+                        case "Username": case "Assigned To": result.Append(quote).Append(csv(issue.user_name)).Append(quote).Append(comma); break;
+                        case "Status": result.Append(quote).Append(csv(issue.status)).Append(quote).Append(comma); break;
+                        case "Priority": result.Append(quote).Append(csv(issue.priority)).Append(quote).Append(comma); break;
+                        case "Ticket Type": result.Append(quote).Append(csv(issue.ticket_type)).Append(quote).Append(comma); break;
                     }
                 }
                 result.Append(Environment.NewLine);
@@ -867,11 +870,11 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
                 {
                     switch (colName)
                     {
-                        case "Question": result.Append(quote).Append(issue.question_text).Append(quote).Append(comma); break;
-                        case "Answer": result.Append(quote).Append(issue.answer).Append(quote).Append(comma); break;
-                        case "Number": result.Append(quote).Append(issue.number_ans).Append(quote).Append(comma); break;
-                        case "Percentage %": result.Append(quote).Append(string.Format("{0:N2}",issue.percentage)).Append(quote).Append(comma); break;
-                        case "Total": result.Append(quote).Append(issue.total_count).Append(quote).Append(comma); break;
+                        case "Question": result.Append(quote).Append(csv(issue.question_text)).Append(quote).Append(comma); break;
+                        case "Answer": result.Append(quote).Append(csv(issue.answer)).Append(quote).Append(comma); break;
+                        case "Number": result.Append(quote).Append(csv(issue.number_ans)).Append(quote).Append(comma); break;
+                        case "Percentage %": result.Append(quote).Append(csv(string.Format("{0:N2}",issue.percentage))).Append(quote).Append(comma); break;
+                        case "Total": result.Append(quote).Append(csv(issue.total_count)).Append(quote).Append(comma); break;
                     }
                 }
                 result.Append(Environment.NewLine);
@@ -887,9 +890,9 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
                 {
                     switch (colName)
                     {
-                        case "Average Response Time": result.Append(quote).Append(issue.avg_first_response).Append(quote).Append(comma); break;
+                        case "Average Response Time": result.Append(quote).Append(csv(issue.avg_first_response)).Append(quote).Append(comma); break;
                         case "Assignee":
-                        case "Requestor" : result.Append(quote).Append(issue.user_name).Append(quote).Append(comma); break;
+                        case "Requestor" : result.Append(quote).Append(csv(issue.user_name)).Append(quote).Append(comma); break;
                     }
                 }
                 result.Append(Environment.NewLine);
@@ -905,10 +908,10 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
                 {
                     switch (colName)
                     {
-                        case "Average Rating": result.Append(quote).Append(issue.avg_rating).Append(quote).Append(comma); break;
+                        case "Average Rating": result.Append(quote).Append(csv(issue.avg_rating)).Append(quote).Append(comma); break;
                         case "Assignee":
-                        case "Requestor": result.Append(quote).Append(issue.user_name).Append(quote).Append(comma); break;
-                        case "Category": result.Append(quote).Append(issue.category).Append(quote).Append(comma); break;
+                        case "Requestor": result.Append(quote).Append(csv(issue.user_name)).Append(quote).Append(comma); break;
+                        case "Category": result.Append(quote).Append(csv(issue.category)).Append(quote).Append(comma); break;
                     }
                 }
                 result.Append(Environment.NewLine);
@@ -980,6 +983,11 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
                     doc.Add(new Phrase("\n"));
                     doc.Add(chartIMG);
                 }                
+                // the fonts hold drawing resources
+                chart.Titles[0].Font.Dispose();
+                chart.ChartAreas[0].AxisX.TitleFont.Dispose();
+                chart.ChartAreas[0].AxisY.TitleFont.Dispose();
+                chart.ChartAreas[0].AxisX.LabelStyle.Font.Dispose();
             }
         }
 
@@ -1136,7 +1144,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
                                 x_val = q.user_name,
                                 y_val = (double)q.avg_rating
                             };
-                    xAxis = "Priority";
+                    xAxis = "User";
                     break;
             }
             addChart(query, reportTitle, doc, xAxis, "Average Rating");

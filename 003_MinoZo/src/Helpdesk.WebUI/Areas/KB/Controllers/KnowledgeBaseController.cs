@@ -16,6 +16,7 @@ using System.Data.Entity;
 using Helpdesk.WebUI.Controllers;
 using System.Web.Security;
 using Helpdesk.WebUI.Areas.Admin.Models;
+using MySql.Data.MySqlClient;
 
 namespace Helpdesk.WebUI.Areas.KB.Controllers
 {
@@ -59,6 +60,8 @@ namespace Helpdesk.WebUI.Areas.KB.Controllers
         {
             var db = HelpdeskDBContext.Context;
             KnowledgeBase kb = db.knowledgeBase.Find(id);
+            if (!MaySee(kb))
+                return HttpNotFound();
 
             ViewBag.returnUrl = returnUrl ?? "Index";
             ViewBag.searchText = searchText;
@@ -233,26 +236,33 @@ namespace Helpdesk.WebUI.Areas.KB.Controllers
 
         [HttpPost]
         [Authorize(Roles = "technician, manager")]
-        public JsonResult DeleteAttachment(int id)
+        public ActionResult DeleteAttachment(int id)
         {
             var db = HelpdeskDBContext.Context;
-            db.attachments.Remove(db.attachments.Find(id));
+            var attachment = db.attachments.Find(id);
+            if (attachment == null)
+                return HttpNotFound();
+            db.attachments.Remove(attachment);
             db.SaveChanges();
             return Json(new { id = id, message = string.Format("Attachment deleted") });
         }
 
-        public FileContentResult GetAttachment(int id)
+        public ActionResult GetAttachment(int id)
         {
             var db = HelpdeskDBContext.Context;
             var attachment = db.attachments.Find(id);
+            if (attachment == null || !MaySee(attachment.knowledgeBase))
+                return HttpNotFound();
 
             return File(attachment.attachment, attachment.attachMimetype, attachment.attachFilename);
         }
 
-        public FileContentResult PrintKB(int id)
+        public ActionResult PrintKB(int id)
         {
             var db = HelpdeskDBContext.Context;
             var kb = db.knowledgeBase.Find(id);
+            if (!MaySee(kb))
+                return HttpNotFound();
 
             MemoryStream memoryStream;
             string htmlFile = Server.MapPath("~/HTMLTemplate/PrintKB.htm");
@@ -269,9 +279,8 @@ namespace Helpdesk.WebUI.Areas.KB.Controllers
         public ActionResult UpdateNumberViews(int id)
         {
             var db = HelpdeskDBContext.Context;
-            KnowledgeBase kb = db.knowledgeBase.Find(id);
-            kb.numberOfViews = kb.numberOfViews + 1;
-            db.SaveChanges();
+            // one statement, so that no view counted at the same time is lost
+            db.Database.ExecuteSqlCommand("UPDATE t_knowledgebase SET number_of_views = number_of_views + 1 WHERE ID = @id", new MySqlParameter("id", id));
             return new EmptyResult();
         }
 
@@ -289,6 +298,7 @@ namespace Helpdesk.WebUI.Areas.KB.Controllers
         }
 
         [HttpPost]
+        [Authorize(Roles = "technician, manager")]
         public JsonResult SaveMedia(FormCollection coll, HttpPostedFileWrapper FileBrowser)
         {
             log.Debug("In KnowledgeBase.SaveMedia");
@@ -342,14 +352,20 @@ namespace Helpdesk.WebUI.Areas.KB.Controllers
             Response.Cookies["KBrating" + id].Expires = DateTime.Now.AddYears(1);
 
             var db = HelpdeskDBContext.Context;
+            // one statement, so that no rating given at the same time is lost (MariaDB assigns from left to right)
+            db.Database.ExecuteSqlCommand("UPDATE t_knowledgebase SET rating = rating + @score, total_raters = total_raters + 1, average_rating = rating / total_raters WHERE ID = @id",
+                new MySqlParameter("score", score), new MySqlParameter("id", id));
             KnowledgeBase kb = db.knowledgeBase.Find(id);
 
-            kb.rating = kb.rating + score;
-            kb.totalRaters = kb.totalRaters + 1;
-            kb.averageRating = Convert.ToDecimal(kb.rating) / Convert.ToDecimal(kb.totalRaters);
-            db.SaveChanges();
-
             return Json(new { ratingAvg = kb.averageRating, totalRaters = kb.totalRaters, isAdded = true });
+        }
+
+        /// <summary>
+        /// Whether the article exists and the user may read it: clients and visitors read only the end-user articles, as the lists show them.
+        /// </summary>
+        private bool MaySee(KnowledgeBase kb)
+        {
+            return kb != null && (kb.endUserKB || (User.Identity.IsAuthenticated && !User.IsInRole("client")));
         }
     }
 }

@@ -157,6 +157,8 @@ namespace Helpdesk.WebUI.Areas.ServiceRequests.Controllers
         {
             var context = HelpdeskDBContext.Context;
             var issues = context.issues.Find(id);
+            if (!new IssueService().MaySee(issues, User))
+                return View(new EditIssuesViewModel());
             var preIssue = issues.DeepCopy();
             try
             {
@@ -169,7 +171,7 @@ namespace Helpdesk.WebUI.Areas.ServiceRequests.Controllers
                     issues.modifiedBy = WebSecurity.CurrentUserId;
                 }
                 issues.modifiedOn = DateTime.Now;
-                UpdateModel(issues, "issue");
+                UpdateModel(issues, "issue", IssueService.FormFields(User));
                 string comments = collection["comments"];
                 if (!comments.IsEmpty() && comments.Length > 0)
                 {

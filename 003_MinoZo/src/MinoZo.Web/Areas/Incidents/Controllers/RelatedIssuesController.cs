@@ -63,6 +63,8 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
         [HttpPost]
         public ActionResult LinkIssues(string[] issueIds, string controllerName, string areaName)
         {
+            if (issueIds == null || issueIds.Length == 0)
+                return RedirectToAction("Index", controllerName, new {area = areaName });
             try
             {
                 MinoZoDB context = HelpdeskDBContext.Context;

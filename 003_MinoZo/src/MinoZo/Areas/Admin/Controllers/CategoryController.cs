@@ -73,9 +73,10 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
             int? parentId;
             parentId = null;
             
-            if (collection["parentId"] != "" && collection["parentId"] != "Select")            
+            int parsedParentId;
+            if (int.TryParse(collection["parentId"], out parsedParentId))            
                 {
-                    parentId = int.Parse(collection["parentId"]);
+                    parentId = parsedParentId;
                 }
             if (op == "add")
                 {

@@ -194,6 +194,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
         }        
         
         [HttpPost]
+        [OutputCache(Location = System.Web.UI.OutputCacheLocation.None, NoStore = true)] // the target date counts from now
         public JsonResult GetSLA (int clientId, int priorityId, int? projectId, int? urgencyId, int? categoryId, int? subCategoryId)
         {
             MinoZoDB context = HelpdeskDBContext.Context;

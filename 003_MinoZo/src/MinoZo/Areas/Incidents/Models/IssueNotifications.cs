@@ -137,7 +137,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
                 var notification = db.notification.Find(notificationID);
 
                 //change to mobile number if notif type is SMS
-                if (notification.notifType == "SMS")
+                if (notification.notifType == "SMS" && reqTechUser != null)
                 {
                     reqTechEmail = reqTechUser.emailSMSGateway;
                 }
@@ -175,7 +175,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
             if (techEmail != null)
             {
                 GetCurrClientSettings(db, issue.clientId);
-                string assignedTechNotif = currClientSettings.FirstOrDefault(cs => cs.setting.codeName == "NOTIF_ASSIGN_TECH").settingValue;
+                string assignedTechNotif = currClientSettings.FirstOrDefault(cs => cs.setting.codeName == "NOTIF_ASSIGN_TECH")?.settingValue;
 
                 int assignedTechNotifId = int.Parse(assignedTechNotif ?? "0");
 

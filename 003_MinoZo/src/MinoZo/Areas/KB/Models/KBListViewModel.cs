@@ -29,7 +29,7 @@ namespace Helpdesk.WebUI.Areas.KB.Models
                 d = d.Where(k => k.subCategoryId == subCatId);
 
             if (d.Count() <= 0)
-                pageTitle = zu.categories.FirstOrDefault(c => c.ID == (subCatId == 0 ? id : subCatId)).codeDesc;
+                pageTitle = zu.categories.FirstOrDefault(c => c.ID == (subCatId == 0 ? id : subCatId))?.codeDesc;
             else if (subCatId > 0)
                 pageTitle = d.FirstOrDefault().subCategory.codeDesc;
             else
@@ -95,9 +95,9 @@ namespace Helpdesk.WebUI.Areas.KB.Models
             searchResults = pageHelper.GetPagedEntityLists(d, page);
 
             if (categoryId > 0)
-                catText = zu.categories.Find(categoryId).codeDesc;
+                catText = zu.categories.Find(categoryId)?.codeDesc;
             if (subCategoryId > 0)
-                subCatText = zu.categories.Find(subCategoryId).codeDesc;
+                subCatText = zu.categories.Find(subCategoryId)?.codeDesc;
 
             searchStr = str;
             category = categoryId;

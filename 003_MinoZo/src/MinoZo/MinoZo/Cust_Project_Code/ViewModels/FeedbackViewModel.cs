@@ -25,6 +25,9 @@ namespace Helpdesk.WebUI.ViewModels
             userSurvey.surveyQuestions = new List<UserSurveyQuestion>();
 
             var calvivelUser = context.user.FirstOrDefault(u => u.userName == userName);
+            // no survey is open, or the user is unknown: nothing to answer
+            if (userSurvey.survey == null || calvivelUser == null)
+                return;
 
             userSurvey.userId = calvivelUser.userId;
             userSurvey.clientId = calvivelUser.clientId;

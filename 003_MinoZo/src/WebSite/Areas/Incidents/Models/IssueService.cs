@@ -26,6 +26,7 @@ using log4net;
 using Helpdesk.WebUI;
 using Helpdesk.WebUI.Helpers;
 using System.Data.SqlClient;
+using System.Security.Principal;
 
 namespace Helpdesk.WebUI.Areas.Incidents.Models
 {
@@ -108,6 +109,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
             var user = db.user.FirstOrDefault(u => u.email == email && u.activeUser == true);
             if (user == null)
             {
+                string password = Membership.GeneratePassword(10, 1);
                 var UseActiveDirectory = Boolean.Parse(ConfigurationManager.AppSettings["UseActiveDirectory"] == "" || ConfigurationManager.AppSettings["UseActiveDirectory"] == null ? "false" : ConfigurationManager.AppSettings["UseActiveDirectory"]);
                 if (UseActiveDirectory)
                 {
@@ -116,7 +118,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
                     var username = found.Properties["distinguishedName"][0] as string;
                     var fullname = found.Properties["givenName"][0] as string;
                     MembershipCreateStatus createStatus;
-                    var member = CalvivelSecurity.CreateAccount(username, "password", email, fullname, null, string.Empty, null, 1, 1, false, new string[] { "client" }, out createStatus);
+                    var member = CalvivelSecurity.CreateAccount(username, password, email, fullname, null, string.Empty, null, 1, 1, false, new string[] { "client" }, out createStatus);
                     if (createStatus == MembershipCreateStatus.Success)
                     {
                         log.Debug("In IssueService.CreateIssues. User found in AD and creating in the local database with username " + username);
@@ -131,7 +133,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
                 else
                 {
                     log.Debug("In IssueService.CreateIssues. User not found and not using AD. So creating user in the local database");
-                    WebSecurity.CreateUserAndAccount(email, "password", new { userName = email, email, clientId = 1, userType = 1, activeUser = true }, false);
+                    WebSecurity.CreateUserAndAccount(email, password, new { userName = email, email, clientId = 1, userType = 1, activeUser = true }, false);
                     Roles.AddUserToRole(email, "client");
                     log.Debug("In IssueService.CreateIssues. User created and assigned role 'client'");
                 }
@@ -140,7 +142,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
                           .AppendLine("<p>Thank you for contacting us.</p><p>Please note, a new user has been created on the " + CustomizationLoader.Customization.supportTeamName + " for you. You can login to the system at the link below to follow progress of your support query, add new support tickets or update existing ticket details. </p> ")
                           .AppendLine(supportUrl)
                           .AppendLine("<p>Details of your username and password are below:</p>")
-                          .Append("<ul><li>Username : ").AppendLine(email).AppendLine("</li><li>Password : password</li></ul>")
+                          .Append("<ul><li>Username : ").AppendLine(email).Append("</li><li>Password : ").Append(HttpUtility.HtmlEncode(password)).AppendLine("</li></ul>")
                           .AppendLine("<p>P.S: Your password above is a temporary one. When you login to the system for the first time, the system will prompt you to change your password. We suggest changing it to something more secure and to include letters, numbers and special characters.</p>").ToString());
                 sendEmail.SendEmail(email, "New User Registration on " + CustomizationLoader.Customization.supportTeamName, newUserMsg, null);
                 log.Debug("In IssueService.CreateIssues. Sending email about new user creation and logon details to " + email);
@@ -154,7 +156,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
             if (subject.IndexOf("[Ticket",StringComparison.OrdinalIgnoreCase) >= 0)
             {
                 int pos = subject.IndexOf("[Ticket", StringComparison.OrdinalIgnoreCase) + 8;
-                int len = subject.IndexOf("]") - pos;
+                int len = subject.IndexOf("]", pos) - pos;
                 int ticketNo = int.Parse(subject.Substring(pos, len));
                 log.Debug("In IssueService.CreateIssues. Existing ticket, so adding as a progress information. Ticket ID = " + ticketNo);
                 issueTicket = db.issues.Find(ticketNo);
@@ -249,7 +251,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
 
         private SearchResult FindAccountByEmail(string email)
         {
-            string filter = string.Format("(proxyaddresses=SMTP:{0})", email);
+            string filter = string.Format("(proxyaddresses=SMTP:{0})", email.Replace("\\", "\\5c").Replace("*", "\\2a").Replace("(", "\\28").Replace(")", "\\29").Replace("\0", "\\00"));
 
             using (DirectoryEntry root = new DirectoryEntry(ConfigurationManager.ConnectionStrings["ADConnectionString"].ToString()))
             {
@@ -268,7 +270,9 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
                             searcher.PropertiesToLoad.Add("givenName");
                             searcher.Filter = filter;
 
-                            return searcher.FindOne();
+                            SearchResult found = searcher.FindOne();
+                            if (found != null)
+                                return found;
                         }
                     }
                 }
@@ -331,7 +335,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
                 updateHistory.Append(" \n Resolution Summary has been updated for the ticket").Append(delimiter);
                 changesMade = true;
             }
-            if (issue.status.codeDesc.ToLower().Contains("closed"))
+            if (issue.statusId != oldIssue.statusId && issue.status.codeDesc.ToLower().Contains("closed"))
             {
                 string statusDesc = " \n Ticket has been closed ";
                 updateHistory.Append(statusDesc).Append(delimiter);
@@ -678,6 +682,32 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
                 throw;
             }
         }
+
+        /// <summary>
+        /// Whether the user may see the ticket, as the Edit pages filter tickets: a client only the tickets identified by them,
+        /// a technician who is no manager only their own, unassigned ones or those assigned to them, unless all tickets are shown to technicians.
+        /// </summary>
+        public bool MaySee(Issue issue, IPrincipal user)
+        {
+            if (issue == null)
+                return false;
+            int userId = HelpdeskDBContext.Context.user.First(u => u.userName == user.Identity.Name).userId;
+            if (user.IsInRole("client"))
+                return issue.identifiedBy == userId;
+            if (user.IsInRole("technician") && !user.IsInRole("manager") && !CustomizationLoader.Customization.displayAllTicketsToTech)
+                return issue.identifiedBy == userId || issue.assignedTo == null || issue.assignedTo == userId;
+            return true;
+        }
+
+        /// <summary>
+        /// The issue fields that the ticket form posts; only technicians and managers assign the ticket.
+        /// </summary>
+        public static string[] FormFields(IPrincipal user)
+        {
+            string fields = "issueSummary,issueDesc,identifiedBy,identifiedDate,targetResolutionDate,clientId,relatedProject,statusId,priorityId,impactId,urgencyId,"
+                + "serviceTypeId,categoryId,subCategoryId,ccEmailList,requestCost,approvedBy,approvedDate,resolutionCodeId,resolutionSummary,actualResolutionDate";
+            return (user.IsInRole("technician") || user.IsInRole("manager") ? fields + ",assignedTo" : fields).Split(',');
+        }
         #endregion
 
        #region Helper Methods
@@ -720,7 +750,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
                 string myfieldname = kv.Key.Replace("custom_field.", "");
                 string myvalue = kv.Value;
      
-                var customFieldCol = db.customFieldData.Include("custom_field").FirstOrDefault(d => d.referencedTableID == id && d.custom_field.columnName.Contains(myfieldname));
+                var customFieldCol = db.customFieldData.Include("custom_field").FirstOrDefault(d => d.referencedTableID == id && d.custom_field.tableName == tName && d.custom_field.columnName == myfieldname);
 
                 if (customFieldCol == null)
                 {
@@ -761,6 +791,9 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
         
         private void addIssueToKB(MinoZoDB db, Issue issue)
         {
+            // a knowledge base article needs a sub-category
+            if (!issue.subCategoryId.HasValue)
+                return;
             StringBuilder kbDetails = new StringBuilder();
             kbDetails.Append("<p><b>Description : </b>").Append(issue.issueDesc).Append(Environment.NewLine).Append("</p><p><b>Progress Details:</b><br/>");
             foreach (var progress in issue.progress.OrderBy(p => p.commentedOn))

@@ -11,6 +11,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
     /// Class ArchivePreferencesController.
     /// </summary>
     [OutputCache(Duration = 10, VaryByParam = "*", VaryByHeader = "Cookie")]
+    [Authorize(Roles = "admin")]
     public class ArchivePreferencesController : Controller
     {
         //

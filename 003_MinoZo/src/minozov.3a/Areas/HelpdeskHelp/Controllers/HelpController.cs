@@ -17,7 +17,7 @@ namespace Helpdesk.WebUI.Areas.HelpdeskHelp.Controllers
         public JsonResult GetHelp(string helpcode)
         {
             MinoZoDB hdb = HelpdeskDBContext.Context;
-            string result = hdb.help.Where(h => h.helpCode.Contains(helpcode)).Select(h => h.helpText).First();
+            string result = hdb.help.Where(h => h.helpCode == helpcode).Select(h => h.helpText).FirstOrDefault();
 
             return Json(result);
         }

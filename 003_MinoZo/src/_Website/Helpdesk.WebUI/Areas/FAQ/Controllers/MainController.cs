@@ -67,6 +67,8 @@ namespace Helpdesk.WebUI.Areas.FAQ.Controllers
         {
             MinoZoDB db = HelpdeskDBContext.Context;
             FAQCategoryQuestion q = db.faqQuestion.Find(id);
+            if (q == null)
+                return HttpNotFound();
             if (TryUpdateModel(q))
             {
                 try

@@ -24,12 +24,14 @@ namespace Helpdesk.WebUI.Areas.Feedback.Controllers
         public ActionResult Create(FormCollection collection)
         {
             MinoZoDB db = HelpdeskDBContext.Context;
+            // the feedback is the signed-in user's
+            var submitter = db.user.First(u => u.userName == User.Identity.Name);
             UserFeedback uf = new UserFeedback
             {
                 ID = 0,
-                clientId = int.Parse(collection["userSurvey.clientId"]),
+                clientId = submitter.clientId,
                 feedbackDate = System.DateTime.Now,
-                feedbackSubmittedByUserId = int.Parse(collection["userSurvey.userId"]),
+                feedbackSubmittedByUserId = submitter.userId,
                 feedbackAnswers = new List<UserFeedbackAnswers>(),
                 surveyId = int.Parse(collection["userSurvey.survey.ID"])
             };

@@ -109,6 +109,9 @@ namespace Helpdesk.WebUI.Areas.UserMgt.Controllers
                 {
                     roles = new string[] { "client" };
                 }
+                // only an admin grants the admin role
+                if (!User.IsInRole("admin"))
+                    roles = roles.Where(r => r != "admin").ToArray();
                 log.Debug("The roles has been set to " + string.Join(", ", roles));
                 try
                 {
@@ -172,7 +175,7 @@ namespace Helpdesk.WebUI.Areas.UserMgt.Controllers
 
                     return RedirectToAction("Index");
                 }
-                catch (InvalidOperationException ex)
+                catch (Exception ex) when (ex is InvalidOperationException || ex is MembershipCreateUserException)
                 {
                     log.Debug("InvalidOperationException encountered when creating user.  Details " + ex.Message);
                     ModelState.AddModelError("", ex.Message);
@@ -206,6 +209,13 @@ namespace Helpdesk.WebUI.Areas.UserMgt.Controllers
                 if (ModelState.IsValid)
                 {
                     List<string> nextRoles = (Request.Form["roles"] ?? "client").Split(',').ToList();
+                    // only an admin grants or takes the admin role
+                    if (!User.IsInRole("admin"))
+                    {
+                        nextRoles.Remove("admin");
+                        if (user.IsInRole("admin"))
+                            nextRoles.Add("admin");
+                    }
 
                     if (!(user.IsInRole("technician") || user.IsInRole("manager")))
                     {
@@ -319,7 +329,7 @@ namespace Helpdesk.WebUI.Areas.UserMgt.Controllers
         }
 
         [Authorize]
-        [OutputCache(Duration = 1, VaryByParam = "*")]
+        [OutputCache(Duration = 1, VaryByParam = "*", VaryByHeader = "Cookie")]
         public string GetUserAvailability()
         {
             log.Debug( "In User.GetUserAvailability");
