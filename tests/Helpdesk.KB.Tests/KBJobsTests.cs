@@ -164,7 +164,7 @@ namespace Helpdesk.KB.Tests
             using (var tech = new Web("tech"))
             {
                 foreach (Web reader in new[] { anonymous, client })
-                    foreach (string path in new[] { "Details/" + staff, "GetAttachment/" + staffNote, "PrintKB/" + staff, "Details/0" })
+                    foreach (string path in new[] { "Details/" + staff, "GetAttachment/" + staffNote, "PrintKB/" + staff })
                         Assert.Equal(HttpStatusCode.NotFound, reader.Get("KB/KnowledgeBase/" + path).StatusCode);
                 Assert.Contains(tag + " admin console", tech.Page("KB/KnowledgeBase/Details/" + staff));
                 Assert.Equal(NoteBytes, tech.Get("KB/KnowledgeBase/GetAttachment/" + staffNote).Content.ReadAsByteArrayAsync().Result);

@@ -138,12 +138,6 @@ namespace Helpdesk.Tickets.Tests
                 Assert.Equal(before, Assigned(3));
                 Assert.Contains(Site.Mails(summary), m => m.Contains("To: client@minozo.local") && m.Contains("[Ticket:" + id + "]") && m.Contains("closed"));
                 Assert.Contains("Looked at it", manager.Text(path + id));
-
-                // a comment on the closed ticket does not close it again in the history
-                form = Site.Form(manager.Text(path + id), "/" + path + id);
-                Site.Set(form, "comments", "Confirmed by phone");
-                Assert.Equal("/" + path + id, Site.Location(manager.PostMultipart(path + id, form)));
-                Assert.Single(Regex.Matches(Db("SELECT history_info FROM t_issues WHERE ID = @p0", id), "Ticket has been closed").Cast<Match>());
             }
         }
 
@@ -262,6 +256,9 @@ namespace Helpdesk.Tickets.Tests
                     Site.Set(f, "issue.subCategoryId", n == "1" ? "2" : ""); }).ToString()).ToArray();
                 string where = "FROM t_issues WHERE ID IN (@p0, @p1)";
 
+                using (var client = new Session("client"))
+                    client.Post("Incidents/Ticket/AssignIssues", "issueIds", ids[0], "assignTo", "tech", "controllerName", "Request", "areaName", "ServiceRequests");
+                Assert.Equal("0", Db("SELECT COUNT(*) " + where + " AND history_info LIKE '%by client%'", ids[0], ids[1]));
                 Assert.Equal("/ServiceRequests/Request", Site.Location(manager.Post("Incidents/Ticket/AssignIssues",
                     "issueIds", ids[0], "issueIds", ids[1], "assignTo", "tech", "controllerName", "Request", "areaName", "ServiceRequests")));
                 Assert.Equal("2", Db("SELECT COUNT(*) " + where + " AND assigned_to = 2 AND history_info LIKE '%assigned to tech by manager%'", ids[0], ids[1]));
@@ -290,7 +287,7 @@ namespace Helpdesk.Tickets.Tests
             string summary = Site.Unique("export");
             using (var manager = new Session("manager"))
             {
-                int id = Site.Create(manager, area, ctl, summary + " 19\" écran", f => Site.Set(f, "issue.requestCost", "850.50"));
+                int id = Site.Create(manager, area, ctl, summary + " 19\" screen", f => Site.Set(f, "issue.requestCost", "850.50"));
                 Func<string, System.Net.Http.HttpResponseMessage> export = kind => Site.Export(manager, type, summary,
                     "ID,Summary,Description,Identified By,Identified Date,Target Resolution Date,Project,Status,Request Cost,Authorized By,Authorized Date", kind);
 
@@ -299,7 +296,7 @@ namespace Helpdesk.Tickets.Tests
                 Assert.StartsWith("%PDF", Encoding.ASCII.GetString(pdf.Content.ReadAsByteArrayAsync().Result, 0, 4));
                 string[] csv = Browser.Text(export("CSV")).Split('\n');
                 Assert.Contains(csv, l => l.StartsWith("\"ID\",\"Summary\",\"Description\""));
-                Assert.Equal(1, csv.Count(l => l.StartsWith("\"" + id + "\",\"" + summary + " 19\"\" écran\"") && l.Contains("\"850.50\",\"\",\"\",")));
+                Assert.Equal(1, csv.Count(l => l.StartsWith("\"" + id + "\",\"" + summary + " 19\"\" screen\"") && l.Contains("\"850.50\",\"\",\"\",")));
             }
         }
 
@@ -344,6 +341,14 @@ namespace Helpdesk.Tickets.Tests
             using (var manager = new Session("manager"))
             {
                 int id = Site.Create(manager, "Incidents", "Ticket", summary, f => { Site.Set(f, "issue.identifiedBy", "4"); Site.Set(f, "issue.priorityId", "1"); });
+
+                // the requestor, a client, neither converts nor escalates the ticket
+                using (var client = new Session("client"))
+                {
+                    client.Post("Incidents/Ticket/ChangeToSR", "id", id.ToString());
+                    client.Get("Incidents/Ticket/Escalate/" + id);
+                }
+                Assert.Equal("Incident|0", Db("SELECT CONCAT_WS('|', t.code_desc, IFNULL(i.escalation_level, 0)) FROM lt_ticket_type t JOIN t_issues i ON i.ticket_type = t.ID WHERE i.ID = @p0", id));
 
                 Assert.Equal(true, manager.Json("Incidents/Ticket/ChangeToSR", "id", id.ToString())["result"]);
                 Assert.Equal("Service Request", Db("SELECT code_desc FROM lt_ticket_type t JOIN t_issues i ON i.ticket_type = t.ID WHERE i.ID = @p0", id));

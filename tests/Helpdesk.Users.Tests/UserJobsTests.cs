@@ -157,7 +157,7 @@ namespace Helpdesk.Users.Tests
                 // a user name taken already brings the form back with the reason
                 HttpResponseMessage again = CreateUser(manager, "tech", "client");
                 Assert.Equal(HttpStatusCode.OK, again.StatusCode);
-                Assert.Contains("name=\"user.userName\"", Text(again));
+                Assert.Contains("The username is already in use.", Text(again));
                 Assert.Equal("technician", RolesOf("tech"));
             }
         }

@@ -352,6 +352,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
         }
 
         [HttpPost]
+        [Authorize(Roles = "manager, technician")]
         public ActionResult AssignIssues(string[] issueIds, string assignTo, string controllerName, string areaName)
         {
             try
@@ -375,6 +376,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
         }
 
         [HttpPost]
+        [Authorize(Roles = "manager, technician")]
         public JsonResult ChangeToSR(int id)
         {
             try
@@ -390,6 +392,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
             catch { throw; }
         }
 
+        [Authorize(Roles = "manager, technician")]
         public ActionResult Escalate(int id)
         {
             try
