@@ -17,7 +17,7 @@ namespace ZaltaVex.Licensing.Nlm.v5
             base.LoadPanel(context);
 
             NetworkLicenseClientLimit limit = Limit as NetworkLicenseClientLimit;
-            NetworkLicenseClientMonitor monitor = limit.GetMonitor(context) as NetworkLicenseClientMonitor;
+            NetworkLicenseClientMonitor monitor = limit.GetMonitor(context);
 
             _note.Text = SR.GetString("UI_NlmBootedNote", this.SuperForm.Context.SupportInfo.Product);
             _message.Text = monitor.LostLicenseReason.Reason;

@@ -22,7 +22,7 @@ namespace ZaltaVex.Licensing.Nlm.v5
             base.LoadPanel(context);
 
             NetworkLicenseClientLimit limit = Limit as NetworkLicenseClientLimit;
-            NetworkLicenseClientMonitor monitor = limit.GetMonitor(null) as NetworkLicenseClientMonitor;
+            NetworkLicenseClientMonitor monitor = limit.GetMonitor(null);
 
             if (monitor == null) return;
 
@@ -74,7 +74,7 @@ namespace ZaltaVex.Licensing.Nlm.v5
                 _portText.Text = limit.ResolvedPort.ToString();
             }
 
-            NetworkLicenseClientMonitor monitor = limit.GetMonitor(null) as NetworkLicenseClientMonitor;
+            NetworkLicenseClientMonitor monitor = limit.GetMonitor(null);
             if (monitor == null) return;
 
             monitor.Discoverer.Discover();
@@ -103,7 +103,7 @@ namespace ZaltaVex.Licensing.Nlm.v5
         protected virtual void HandleConnect()
         {
             NetworkLicenseClientLimit limit = Limit as NetworkLicenseClientLimit;
-            NetworkLicenseClientMonitor monitor = limit.GetMonitor(this.SuperForm.Context) as NetworkLicenseClientMonitor;
+            NetworkLicenseClientMonitor monitor = limit.GetMonitor(this.SuperForm.Context);
 
             string server = _serverAddress.Text.Trim();
             string port = _portText.Text.Trim();
@@ -150,7 +150,7 @@ namespace ZaltaVex.Licensing.Nlm.v5
         {
             _search.Enabled = false;
             NetworkLicenseClientLimit limit = Limit as NetworkLicenseClientLimit;
-            NetworkLicenseClientMonitor monitor = limit.GetMonitor(this.SuperForm.Context) as NetworkLicenseClientMonitor;
+            NetworkLicenseClientMonitor monitor = limit.GetMonitor(this.SuperForm.Context);
 
             monitor.Discoverer.Discover();
 
@@ -188,7 +188,7 @@ namespace ZaltaVex.Licensing.Nlm.v5
             }
 
             NetworkLicenseClientLimit limit = Limit as NetworkLicenseClientLimit;
-            NetworkLicenseClientMonitor monitor = limit.GetMonitor(null) as NetworkLicenseClientMonitor;
+            NetworkLicenseClientMonitor monitor = limit.GetMonitor(null);
             if (monitor == null) return;
 
             lock (this)

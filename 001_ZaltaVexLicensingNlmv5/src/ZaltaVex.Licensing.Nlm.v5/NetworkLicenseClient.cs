@@ -564,7 +564,7 @@ namespace ZaltaVex.Licensing.Nlm.v5
 
             finally
             {
-                ((IDisposable)key).Dispose();
+                key.Dispose();
             }
         }
 
