@@ -11,8 +11,8 @@ namespace ZaltaVex.Licensing.Nlm.v5 {
 		private ZaltaVex.Licensing.v5.UseLimit _licensedMachines;
 		private TimeSpan _maximumCheckoutLength;
 		private NetworkLicenseTrackingMethod _trackingMethod;
-		private TimeSpan _disconnectedTimeout = TimeSpan.FromMinutes(15);
-		private int _defaultPort = 80;
+		private TimeSpan _disconnectedTimeout = NetworkLicenseClient.DefaultDeadConnection;
+		private int _defaultPort = NetworkLicenseClient.DefaultPort;
 
 		/// <summary>
 		/// Gets or sets whether forced checkins are allowed.
@@ -269,7 +269,7 @@ namespace ZaltaVex.Licensing.Nlm.v5 {
 				writer.WriteAttributeString("maximumCheckoutLength", this._maximumCheckoutLength.ToString());
 			}
 
-			if (this._defaultPort != 0 && this._defaultPort != 80) {
+			if (this._defaultPort != 0 && this._defaultPort != NetworkLicenseClient.DefaultPort) {
 				writer.WriteAttributeString("defaultPort", this._defaultPort.ToString());
 			}
 			
@@ -304,13 +304,13 @@ namespace ZaltaVex.Licensing.Nlm.v5 {
 			this._graceMachines = (att != null) ? Int32.Parse(att) : 0;
 
 			att = reader.GetAttribute("disconnectedTimeout");
-			this._disconnectedTimeout = (att != null) ? TimeSpan.Parse(att) : TimeSpan.FromMinutes(15);
+			this._disconnectedTimeout = (att != null) ? TimeSpan.Parse(att) : NetworkLicenseClient.DefaultDeadConnection;
 
 			att = reader.GetAttribute("maximumCheckoutLength");
 			this._maximumCheckoutLength = (att != null) ? TimeSpan.Parse(att) : TimeSpan.Zero;
 
 			att = reader.GetAttribute("defaultPort");
-			this._defaultPort = (att != null) ? Int32.Parse(att) : 80;
+			this._defaultPort = (att != null) ? Int32.Parse(att) : NetworkLicenseClient.DefaultPort;
 			
 			att = reader.GetAttribute("trackingMethod");
 			this._trackingMethod = (NetworkLicenseTrackingMethod)((att != null) ? Int32.Parse(att) : 0);

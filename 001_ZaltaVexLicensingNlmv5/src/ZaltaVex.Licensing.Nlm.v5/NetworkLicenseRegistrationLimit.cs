@@ -6,7 +6,7 @@ using ZaltaVex.Licensing.v5;
 namespace ZaltaVex.Licensing.Nlm.v5 {
 	[Serializable, Browsable(false), EditorBrowsable(EditorBrowsableState.Never)]
 	public sealed class NetworkLicenseRegistrationLimit : SuperFormLimit {
-		int _defaultPort = 80;
+		int _defaultPort = NetworkLicenseClient.DefaultPort;
 		bool _shouldAutoRegister = true;
 
 		public int DefaultPort {
@@ -29,7 +29,7 @@ namespace ZaltaVex.Licensing.Nlm.v5 {
 		public int ResolvedPort {
 			get {
 				int port = this.DefaultPort;
-				if (port <= 0) { port = 80; }
+				if (port <= 0) { port = NetworkLicenseClient.DefaultPort; }
 				return port;
 			}
 		}
@@ -59,7 +59,7 @@ namespace ZaltaVex.Licensing.Nlm.v5 {
 		protected override Boolean WriteToXml(XmlWriter writer, LicenseSaveType signing) {
 			if (writer == null) { throw new ArgumentNullException("writer"); }
 
-			if (this._defaultPort != 0 && this._defaultPort != 80) { writer.WriteAttributeString("defaultPort", this._defaultPort.ToString()); }
+			if (this._defaultPort != 0 && this._defaultPort != NetworkLicenseClient.DefaultPort) { writer.WriteAttributeString("defaultPort", this._defaultPort.ToString()); }
 			if (!this._shouldAutoRegister) { writer.WriteAttributeString("autoRegister", "false"); }
 
 			return true;
@@ -71,7 +71,7 @@ namespace ZaltaVex.Licensing.Nlm.v5 {
 			this._shouldAutoRegister = reader.GetAttribute("autoRegister") != "false";
 			String v = reader.GetAttribute("defaultPort");
 			if (v == null) {
-				this._defaultPort = 80;
+				this._defaultPort = NetworkLicenseClient.DefaultPort;
 			} else {
 				this._defaultPort = Int32.Parse(v);
 			}
