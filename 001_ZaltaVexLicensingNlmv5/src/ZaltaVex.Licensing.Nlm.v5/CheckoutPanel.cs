@@ -5,7 +5,7 @@ using ZaltaVex.Licensing.v5;
 namespace ZaltaVex.Licensing.Nlm.v5 {
 	public class CheckoutPanel : SplitPanel {
 		ShadowLabel _note;
-		SkinnedPanel _connectionListGroup;
+		SkinnedPanel _checkoutGroup;
 		ShadowLabel _title;
 		DateTimePicker _checkinPicker;
 		TextBox _reasonText;
@@ -19,13 +19,13 @@ namespace ZaltaVex.Licensing.Nlm.v5 {
 		private void InitializeComponent() {
 			this._title = new ZaltaVex.Licensing.v5.ShadowLabel();
 			this._note = new ZaltaVex.Licensing.v5.ShadowLabel();
-			this._connectionListGroup = new ZaltaVex.Licensing.v5.SkinnedPanel();
+			this._checkoutGroup = new ZaltaVex.Licensing.v5.SkinnedPanel();
 			this._checkinPicker = new System.Windows.Forms.DateTimePicker();
 			this._reasonText = new System.Windows.Forms.TextBox();
 			this._reasonLabel = new ZaltaVex.Licensing.v5.ThemeLabel();
 			this._checkinLabel = new ZaltaVex.Licensing.v5.ThemeLabel();
 			this.BodyPanel.SuspendLayout();
-			this._connectionListGroup.SuspendLayout();
+			this._checkoutGroup.SuspendLayout();
 			this.SuspendLayout();
 			// 
 			// SidePanel
@@ -35,7 +35,7 @@ namespace ZaltaVex.Licensing.Nlm.v5 {
 			// 
 			// BodyPanel
 			// 
-			this.BodyPanel.Controls.Add(this._connectionListGroup);
+			this.BodyPanel.Controls.Add(this._checkoutGroup);
 			this.BodyPanel.Controls.Add(this._note);
 			this.BodyPanel.Controls.Add(this._title);
 			this.BodyPanel.Location = new System.Drawing.Point(170, 0);
@@ -60,18 +60,18 @@ namespace ZaltaVex.Licensing.Nlm.v5 {
 			this._note.TabIndex = 1;
 			this._note.Text = "#UI_NlmCheckoutNote";
 			// 
-			// _connectionListGroup
+			// _checkoutGroup
 			// 
-			this._connectionListGroup.BackgroundImageLayout = System.Windows.Forms.ImageLayout.None;
-			this._connectionListGroup.Controls.Add(this._checkinPicker);
-			this._connectionListGroup.Controls.Add(this._reasonText);
-			this._connectionListGroup.Controls.Add(this._reasonLabel);
-			this._connectionListGroup.Controls.Add(this._checkinLabel);
-			this._connectionListGroup.Location = new System.Drawing.Point(13, 150);
-			this._connectionListGroup.Name = "_connectionListGroup";
-			this._connectionListGroup.PaintFakeBackground = true;
-			this._connectionListGroup.Size = new System.Drawing.Size(488, 219);
-			this._connectionListGroup.TabIndex = 2;
+			this._checkoutGroup.BackgroundImageLayout = System.Windows.Forms.ImageLayout.None;
+			this._checkoutGroup.Controls.Add(this._checkinPicker);
+			this._checkoutGroup.Controls.Add(this._reasonText);
+			this._checkoutGroup.Controls.Add(this._reasonLabel);
+			this._checkoutGroup.Controls.Add(this._checkinLabel);
+			this._checkoutGroup.Location = new System.Drawing.Point(13, 150);
+			this._checkoutGroup.Name = "_checkoutGroup";
+			this._checkoutGroup.PaintFakeBackground = true;
+			this._checkoutGroup.Size = new System.Drawing.Size(488, 219);
+			this._checkoutGroup.TabIndex = 2;
 			// 
 			// _checkinPicker
 			// 
@@ -113,8 +113,8 @@ namespace ZaltaVex.Licensing.Nlm.v5 {
 			this.AutoScaleDimensions = new System.Drawing.SizeF(96F, 96F);
 			this.Name = "CheckoutPanel";
 			this.BodyPanel.ResumeLayout(false);
-			this._connectionListGroup.ResumeLayout(false);
-			this._connectionListGroup.PerformLayout();
+			this._checkoutGroup.ResumeLayout(false);
+			this._checkoutGroup.PerformLayout();
 			this.ResumeLayout(false);
 
 		}
