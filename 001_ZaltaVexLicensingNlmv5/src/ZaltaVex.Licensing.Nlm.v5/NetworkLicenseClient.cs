@@ -231,8 +231,8 @@ namespace ZaltaVex.Licensing.Nlm.v5
         {
             get
             {
-                TimeoutWrapper tow = this._deadConnectionTimeoutWrapper;
-                return (tow == null) ? this.DeadConnectionTimeout : tow.RemainingTimeSpan;
+                TimeoutWrapper wrapper = this._deadConnectionTimeoutWrapper;
+                return (wrapper == null) ? this.DeadConnectionTimeout : wrapper.RemainingTimeSpan;
             }
         }
 
@@ -727,10 +727,10 @@ namespace ZaltaVex.Licensing.Nlm.v5
 
         void LoseLicense(string errorId, string reason)
         {
-            bool lic = this.HasLicense;
+            bool hadLicense = this.HasLicense;
             this.HasLicense = false;
 
-            if (lic)
+            if (hadLicense)
             {
                 this.OnLostLicense(new NetworkLicenseClientEventArgs(errorId, reason));
             }

@@ -328,9 +328,9 @@ namespace ZaltaVex.Licensing.Nlm.v5 {
 		/// <param name="machines">The machines.</param>
 		/// <param name="name">The name.</param>
 		/// <param name="pBuffer">The memory buffer.</param>
-		/// <param name="off">The offset.</param>
-		private static void AddMachineEntry(Dictionary<string, NetworkMachine> machines, string name, IntPtr pBuffer, int off) {
-			int flags = Marshal.ReadInt32(pBuffer, off + IntPtr.Size + 4 + 4);
+		/// <param name="offset">The offset.</param>
+		private static void AddMachineEntry(Dictionary<string, NetworkMachine> machines, string name, IntPtr pBuffer, int offset) {
+			int flags = Marshal.ReadInt32(pBuffer, offset + IntPtr.Size + 4 + 4);
 
 			// Don't worry about server's we can't talk to
 			if ((flags & 0x00001000) != 0x00001000) // != SV_TYPE_NT

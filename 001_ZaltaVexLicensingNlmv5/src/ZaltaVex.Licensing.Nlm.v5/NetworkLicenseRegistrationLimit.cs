@@ -69,11 +69,11 @@ namespace ZaltaVex.Licensing.Nlm.v5 {
 			if (reader == null) { throw new ArgumentNullException("reader"); }
 
 			this._shouldAutoRegister = reader.GetAttribute("autoRegister") != "false";
-			String v = reader.GetAttribute("defaultPort");
-			if (v == null) {
+			String port = reader.GetAttribute("defaultPort");
+			if (port == null) {
 				this._defaultPort = NetworkLicenseClient.DefaultPort;
 			} else {
-				this._defaultPort = Int32.Parse(v);
+				this._defaultPort = Int32.Parse(port);
 			}
 
 			return base.ReadChildLimits(reader);
