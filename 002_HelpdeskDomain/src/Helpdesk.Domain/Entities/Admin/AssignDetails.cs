@@ -58,7 +58,7 @@ namespace Helpdesk.Domain.Entities.Admin
     /// Gets or sets the unique identifier for a cycle.
     /// </summary>
     [Column("curr_cycle_id")]
-    public Guid currrentCycleID { get; set; }
+    public Guid currentCycleID { get; set; }
 
     /// <summary>
     /// Gets or sets the number of tickets the technician has in the current cycle.
