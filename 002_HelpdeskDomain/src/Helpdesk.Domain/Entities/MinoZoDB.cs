@@ -108,7 +108,7 @@ namespace Helpdesk.Domain.Entities
 
         public DbSet<SurveySurveyQuestions> surveySurveyQuestions { get; set; }
 
-        public DbSet<SurveyQuestionOptions> surveySurveyOptions { get; set; }
+        public DbSet<SurveyQuestionOptions> surveyQuestionOptions { get; set; }
 
         public DbSet<UserFeedback> userFeedback { get; set; }
 

@@ -167,7 +167,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
                     // update or save a CSI question option
                     int currId = int.Parse(q);
                     currentOptions.Add(currId);
-                    var op = context.surveySurveyOptions
+                    var op = context.surveyQuestionOptions
                                 .FirstOrDefault(s => s.surveyOptionsId == currId && s.surveyQuestionId == id);
 
                     // CSI question option does not exist yet
@@ -193,9 +193,9 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
             {
                 if (removeId > 0)
                 {
-                    var removeOption = context.surveySurveyOptions
+                    var removeOption = context.surveyQuestionOptions
                                 .FirstOrDefault(s => s.surveyQuestionId == id && s.surveyOptionsId == removeId);
-                    context.surveySurveyOptions.Remove(removeOption);
+                    context.surveyQuestionOptions.Remove(removeOption);
                 }
             }
             // save new data
