@@ -15,7 +15,7 @@ namespace Helpdesk.Domain.Entities.Reports
         public virtual int ID { get; set; }
 
         [Column("group_id")]
-        [ForeignKey("groupName")]
+        [ForeignKey("reportGroup")]
         public virtual int groupId { get; set; }
 
         [Column("report_name")]
@@ -63,7 +63,7 @@ namespace Helpdesk.Domain.Entities.Reports
 
         
 
-        public virtual ReportGroup groupName { get; set; }
+        public virtual ReportGroup reportGroup { get; set; }
         public virtual CalvivelUser user { get; set; }
 
     }
