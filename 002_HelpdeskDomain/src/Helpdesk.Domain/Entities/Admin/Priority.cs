@@ -61,9 +61,7 @@ namespace Helpdesk.Domain.Entities.Admin
         /// <returns>Returns a copy of the Priority object.</returns>
         public Priority DeepCopy()
         {
-            Priority p = new Priority() { ID = this.ID, codeDesc = this.codeDesc };
-
-            return p;
+            return new Priority() { ID = this.ID, codeDesc = this.codeDesc };
         }
 
     }

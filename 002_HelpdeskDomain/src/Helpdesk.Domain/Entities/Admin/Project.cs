@@ -70,7 +70,7 @@ namespace Helpdesk.Domain.Entities.Admin
 		
 		public Project DeepCopy()
         {
-            Project p = new Project() { 
+            return new Project() { 
                                         ID = this.ID, 
                                         clientID = this.clientID,
                                         projectCode = this.projectCode,
@@ -79,8 +79,6 @@ namespace Helpdesk.Domain.Entities.Admin
                                         startDate = this.startDate,
                                         projectName = this.projectName
                                       };
-
-            return p;
         }
     }
 

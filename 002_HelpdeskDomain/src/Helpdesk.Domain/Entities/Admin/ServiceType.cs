@@ -60,9 +60,7 @@ namespace Helpdesk.Domain.Entities.Admin
         /// <returns>Returns a copy of the service type object</returns>
         public ServiceType DeepCopy()
         {
-            ServiceType s = new ServiceType() { ID = this.ID, codeDesc = this.codeDesc };
-
-            return s;
+            return new ServiceType() { ID = this.ID, codeDesc = this.codeDesc };
         }
 
     }

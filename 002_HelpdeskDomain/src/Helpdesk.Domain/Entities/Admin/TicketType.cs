@@ -25,13 +25,11 @@ namespace Helpdesk.Domain.Entities.Admin
 
         public TicketType DeepCopy()
         {
-            TicketType travelcopy = new TicketType
+            return new TicketType
             {
                 ID = this.ID,
                 codeDesc=this.codeDesc
             };
-
-            return travelcopy;
         }
     }
 }

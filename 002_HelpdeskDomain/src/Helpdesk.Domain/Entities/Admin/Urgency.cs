@@ -55,9 +55,7 @@ namespace Helpdesk.Domain.Entities.Admin
         /// <returns>Returns a copy the invoking urgency object instance</returns>
         public Urgency DeepCopy()
         {
-            Urgency u = new Urgency() { ID = this.ID, codeDesc = this.codeDesc };
-
-            return u;
+            return new Urgency() { ID = this.ID, codeDesc = this.codeDesc };
         }
     }
 
