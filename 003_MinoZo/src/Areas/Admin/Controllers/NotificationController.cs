@@ -21,8 +21,8 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
        [HttpPost]
        public JsonResult GetData(string sidx, string sord, int page, int rows, bool _search, string filters)
        {
-           MinoZoDB rheacon = HelpdeskDBContext.Context;
-           IQueryable<Notification> noteN = rheacon.notification.AsQueryable<Notification>();
+           MinoZoDB context = HelpdeskDBContext.Context;
+           IQueryable<Notification> noteN = context.notification.AsQueryable<Notification>();
            noteN = LinqExtensions.SetWhereAndOrder(noteN, filters, _search, sidx, sord);
            int pageIndex = Convert.ToInt32(page) - 1;
            int totalRecord = noteN.Count();

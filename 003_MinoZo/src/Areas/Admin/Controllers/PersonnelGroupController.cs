@@ -20,8 +20,8 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
         [HttpPost]
         public JsonResult GetData(string sidx, string sord, int page, int rows, bool _search, string filters)
         {
-            MinoZoDB rheacon = HelpdeskDBContext.Context;
-            IQueryable<PersonnelGroup> pgrpN = rheacon.personnelGroup.AsQueryable<PersonnelGroup>();
+            MinoZoDB context = HelpdeskDBContext.Context;
+            IQueryable<PersonnelGroup> pgrpN = context.personnelGroup.AsQueryable<PersonnelGroup>();
             pgrpN = LinqExtensions.SetWhereAndOrder(pgrpN, filters, _search, sidx, sord);
             int pageIndex = Convert.ToInt32(page) - 1;
             int totalRecord = pgrpN.Count();

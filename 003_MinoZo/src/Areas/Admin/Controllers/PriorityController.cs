@@ -21,8 +21,8 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
         [HttpPost]
         public JsonResult GetData(string sidx, string sord, int page, int rows, bool _search, string filters)
         {
-            MinoZoDB rheacon = HelpdeskDBContext.Context;
-            IQueryable<Priority> priorities = rheacon.priorities.AsQueryable<Priority>();
+            MinoZoDB context = HelpdeskDBContext.Context;
+            IQueryable<Priority> priorities = context.priorities.AsQueryable<Priority>();
             priorities = LinqExtensions.SetWhereAndOrder(priorities, filters, _search, sidx, sord);
             int pageIndex = Convert.ToInt32(page) - 1;
             int totalRecord = priorities.Count();

@@ -22,8 +22,8 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
         [HttpPost]
         public JsonResult GetData(string sidx, string sord, int page, int rows, bool _search, string filters)
         {
-            MinoZoDB rheacon = HelpdeskDBContext.Context;
-            IQueryable<Project> projectsN = rheacon.projects.AsQueryable<Project>();
+            MinoZoDB context = HelpdeskDBContext.Context;
+            IQueryable<Project> projectsN = context.projects.AsQueryable<Project>();
             projectsN = LinqExtensions.SetWhereAndOrder(projectsN, filters, _search, sidx, sord);
             int pageIndex = Convert.ToInt32(page) - 1;
             int totalRecord = projectsN.Count();

@@ -20,8 +20,8 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
         [HttpPost]
         public JsonResult GetData(string sidx, string sord, int page, int rows, bool _search, string filters)
         {
-            MinoZoDB rheacon = HelpdeskDBContext.Context;
-            IQueryable<ResolutionCodes> resolutionCodes = rheacon.resolutionCodes.AsQueryable<ResolutionCodes>();
+            MinoZoDB context = HelpdeskDBContext.Context;
+            IQueryable<ResolutionCodes> resolutionCodes = context.resolutionCodes.AsQueryable<ResolutionCodes>();
             resolutionCodes = LinqExtensions.SetWhereAndOrder(resolutionCodes, filters, _search, sidx, sord);
             int pageIndex = Convert.ToInt32(page) - 1;
             int totalRecord = resolutionCodes.Count();

@@ -20,8 +20,8 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
         [HttpPost]
         public JsonResult GetData(string sidx, string sord, int page, int rows, bool _search, string filters)
         {
-            MinoZoDB rheacon = HelpdeskDBContext.Context;
-            IQueryable<ServiceType> serviceTypes = rheacon.serviceTypes.AsQueryable<ServiceType>();
+            MinoZoDB context = HelpdeskDBContext.Context;
+            IQueryable<ServiceType> serviceTypes = context.serviceTypes.AsQueryable<ServiceType>();
             serviceTypes = LinqExtensions.SetWhereAndOrder(serviceTypes, filters, _search, sidx, sord);
             int pageIndex = Convert.ToInt32(page) - 1;
             int totalRecord = serviceTypes.Count();
