@@ -22,19 +22,19 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
        public JsonResult GetData(string sidx, string sord, int page, int rows, bool _search, string filters)
        {
            MinoZoDB context = HelpdeskDBContext.Context;
-           IQueryable<Notification> noteN = context.notification.AsQueryable<Notification>();
-           noteN = LinqExtensions.SetWhereAndOrder(noteN, filters, _search, sidx, sord);
+           IQueryable<Notification> notifications = context.notification.AsQueryable<Notification>();
+           notifications = LinqExtensions.SetWhereAndOrder(notifications, filters, _search, sidx, sord);
            int pageIndex = Convert.ToInt32(page) - 1;
-           int totalRecord = noteN.Count();
+           int totalRecord = notifications.Count();
            var total = (int)Math.Ceiling((float)totalRecord / (float)rows);
 
-           noteN = noteN.Skip(pageIndex * rows).Take(rows);
+           notifications = notifications.Skip(pageIndex * rows).Take(rows);
           
            var jsonData = new
            {
                total, page, records = totalRecord,
                rows = (
-                   from n in noteN.ToList()
+                   from n in notifications.ToList()
                    select new
                    {
                        id = n.ID,

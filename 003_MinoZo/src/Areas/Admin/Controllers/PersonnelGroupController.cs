@@ -21,19 +21,19 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
         public JsonResult GetData(string sidx, string sord, int page, int rows, bool _search, string filters)
         {
             MinoZoDB context = HelpdeskDBContext.Context;
-            IQueryable<PersonnelGroup> pgrpN = context.personnelGroup.AsQueryable<PersonnelGroup>();
-            pgrpN = LinqExtensions.SetWhereAndOrder(pgrpN, filters, _search, sidx, sord);
+            IQueryable<PersonnelGroup> personnelGroups = context.personnelGroup.AsQueryable<PersonnelGroup>();
+            personnelGroups = LinqExtensions.SetWhereAndOrder(personnelGroups, filters, _search, sidx, sord);
             int pageIndex = Convert.ToInt32(page) - 1;
-            int totalRecord = pgrpN.Count();
+            int totalRecord = personnelGroups.Count();
             var total = (int)Math.Ceiling((float)totalRecord / (float)rows);
 
-            pgrpN = pgrpN.Skip(pageIndex * rows).Take(rows);
+            personnelGroups = personnelGroups.Skip(pageIndex * rows).Take(rows);
 
             var jsonData = new
             {
                 total, page, records = totalRecord,
                 rows = (
-                    from g in pgrpN.ToList()
+                    from g in personnelGroups.ToList()
                     select new
                     {
                         id = g.ID,

@@ -23,19 +23,19 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
         public JsonResult GetData(string sidx, string sord, int page, int rows, bool _search, string filters)
         {
             MinoZoDB context = HelpdeskDBContext.Context;
-            IQueryable<Project> projectsN = context.projects.AsQueryable<Project>();
-            projectsN = LinqExtensions.SetWhereAndOrder(projectsN, filters, _search, sidx, sord);
+            IQueryable<Project> projects = context.projects.AsQueryable<Project>();
+            projects = LinqExtensions.SetWhereAndOrder(projects, filters, _search, sidx, sord);
             int pageIndex = Convert.ToInt32(page) - 1;
-            int totalRecord = projectsN.Count();
+            int totalRecord = projects.Count();
             var total = (int)Math.Ceiling((float)totalRecord / (float)rows);
 
-            projectsN = projectsN.Skip(pageIndex * rows).Take(rows);
+            projects = projects.Skip(pageIndex * rows).Take(rows);
 
             var jsonData = new
             {
                 total, page, records = totalRecord,
                 rows = (
-                    from p in projectsN.ToList()
+                    from p in projects.ToList()
                     select new
                     {
                         id = p.ID,
