@@ -67,13 +67,13 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
 
             if (oper == "add")
             {
-                WorkingHours newwHours = new WorkingHours
+                WorkingHours newHours = new WorkingHours
                 {
                     startTime = TimeSpan.Parse( collection["startTime"]),
                     endTime = TimeSpan.Parse(collection["endTime"]),
                     ID = 0
                 };
-                db.workingHours.Add(newwHours);
+                db.workingHours.Add(newHours);
             }
             else if (oper == "edit")
             {

@@ -29,21 +29,21 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
              )
         {
             var db = HelpdeskDBContext.Context;
-            IQueryable<Impact> issues = db.impact.AsQueryable();
+            IQueryable<Impact> impacts = db.impact.AsQueryable();
 
-            issues = issues.SetWhereAndOrder(filters, _search, sidx, sord);
+            impacts = impacts.SetWhereAndOrder(filters, _search, sidx, sord);
 
             int pageIndex = Convert.ToInt32(page) - 1;
-            int totalRecords = issues.Count();
+            int totalRecords = impacts.Count();
             int totalpages = (int)Math.Ceiling((float)totalRecords / (float)rows);
-            issues = issues.Skip(pageIndex * rows).Take(rows);
+            impacts = impacts.Skip(pageIndex * rows).Take(rows);
 
             var JsonData = new
             {
                 total = totalpages,
                 page = page,
                 records = totalRecords,
-                rows = issues.ToList().Select(i =>
+                rows = impacts.ToList().Select(i =>
                     new
                     {
                         id = i.ID,

@@ -52,17 +52,17 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
 
             if (operation == "add")
             {                
-                ServiceType sserviceType = new ServiceType
+                ServiceType serviceType = new ServiceType
                 {
                     codeDesc = collection["codeDesc"],
                     ID = 0
                 };
-                _dbContext.serviceTypes.Add(sserviceType);
+                _dbContext.serviceTypes.Add(serviceType);
             }
             else if (operation == "edit")
             {
-                ServiceType sserviceType = _dbContext.serviceTypes.Find(id);
-                sserviceType.codeDesc = collection["codeDesc"];
+                ServiceType serviceType = _dbContext.serviceTypes.Find(id);
+                serviceType.codeDesc = collection["codeDesc"];
             }
             _dbContext.SaveChanges();
             return RedirectToAction("Index");            
