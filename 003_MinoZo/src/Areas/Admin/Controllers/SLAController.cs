@@ -31,16 +31,16 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
               
             query = query.SetWhereAndOrder (filters, _search, sidx, sord);
                
-            int _currentPage = Convert.ToInt32 (page) - 1;
-            int first = query.Count ();
-            int total = (int)Math.Ceiling ((float)first / (float)rows);
+            int pageIndex = Convert.ToInt32 (page) - 1;
+            int count = query.Count ();
+            int total = (int)Math.Ceiling ((float)count / (float)rows);
 
-            query = query.Skip (_currentPage * rows).Take (rows);          
+            query = query.Skip (pageIndex * rows).Take (rows);          
 
             var data = new {
                 total = total,
                 page = page,
-                records = first,
+                records = count,
                 rows = (from s in query.ToList ()
                         select new {
                             id = s.ID,
