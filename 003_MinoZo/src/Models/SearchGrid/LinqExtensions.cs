@@ -58,7 +58,7 @@ namespace Helpdesk.WebUI.Models.SearchGrid
                 DateTime? nDate = null;
                 if (isAValidDate)
                 {
-                    nDate = (DateTime?)d;
+                    nDate = d;
                 }
                 constant = Expression.Constant(nDate, typeof(DateTime?));
             }

@@ -107,7 +107,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
                 if (s != "")
                 {
                     SurveyQuestionOptions q = new SurveyQuestionOptions();
-                    q.surveyOption = (SurveyOptions)context.surveyOptions.Find(int.Parse(s));
+                    q.surveyOption = context.surveyOptions.Find(int.Parse(s));
                     q.surveyQuestion = newSurveyQuestion;
                     if (newSurveyQuestion.surveyQuestionOptions == null)
                     {
@@ -174,7 +174,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
                     if (op == null)
                     {
                         op = new SurveyQuestionOptions();
-                        op.surveyOption = (SurveyOptions)context.surveyOptions.Find(currId);
+                        op.surveyOption = context.surveyOptions.Find(currId);
                         op.surveyQuestion = SurveyQuestion;
                         if (SurveyQuestion.surveyQuestionOptions == null)
                         {

@@ -42,7 +42,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Models
             assignmentType = new SelectList(db.assignmentType, "ID", "codeDesc", autoAssign.assignmentTypeId);
 
             //Get Assigned Technicians / Managers            
-            MySqlParameter assignId = new MySqlParameter("assign_id", (int)autoAssign.ID);
+            MySqlParameter assignId = new MySqlParameter("assign_id", autoAssign.ID);
             assignTech = db.Database.SqlQuery<AssignedTech>("CALL GetTechniciansManagersAndRoles(@assign_id)", assignId)
                     .ToList();
 
