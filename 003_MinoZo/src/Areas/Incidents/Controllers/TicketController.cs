@@ -28,18 +28,18 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
         public ActionResult Index()
         {
 
-            MinoZoDB rhwrdContext;
-            rhwrdContext = HelpdeskDBContext.Context;
-            ViewBag.resolutionCodes = new SelectList(rhwrdContext.resolutionCodes, "ID", "codeDesc");
+            MinoZoDB context;
+            context = HelpdeskDBContext.Context;
+            ViewBag.resolutionCodes = new SelectList(context.resolutionCodes, "ID", "codeDesc");
             return View();
         }
 
         public ActionResult IndexView(string filters)
         {
             ViewBag.filters = filters;
-            MinoZoDB rhwrdContext;
-            rhwrdContext = HelpdeskDBContext.Context;
-            ViewBag.resolutionCodes = new SelectList(rhwrdContext.resolutionCodes, "ID", "codeDesc");
+            MinoZoDB context;
+            context = HelpdeskDBContext.Context;
+            ViewBag.resolutionCodes = new SelectList(context.resolutionCodes, "ID", "codeDesc");
             return View("Index");
         }
 
@@ -59,8 +59,8 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
 
         public ActionResult Create()
         {
-            MinoZoDB rhwrdContext;
-            rhwrdContext = HelpdeskDBContext.Context;
+            MinoZoDB context;
+            context = HelpdeskDBContext.Context;
 
             Issue issue = new Issue();
             issue.identifiedDate = DateTime.Now;
@@ -68,24 +68,24 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
 
             bool useAD = bool.Parse(ConfigurationManager.AppSettings["UseActiveDirectory"] == "" || ConfigurationManager.AppSettings["UseActiveDirectory"] == null ? "false" : ConfigurationManager.AppSettings["UseActiveDirectory"]);
             if (useAD)
-                ViewBag.currentUser = rhwrdContext.user.FirstOrDefault(u => u.userName == User.Identity.Name).userId;
+                ViewBag.currentUser = context.user.FirstOrDefault(u => u.userName == User.Identity.Name).userId;
             else
                 ViewBag.currentUser = WebMatrix.WebData.WebSecurity.CurrentUserId;
 
-            ViewBag.templates = new SelectList(rhwrdContext.templates.Where(t => t.ticketType.codeDesc == "Incident").ToList(), "ID", "templateName");
-            return View(new EditIssuesViewModel(issue, rhwrdContext, "Incident"));
+            ViewBag.templates = new SelectList(context.templates.Where(t => t.ticketType.codeDesc == "Incident").ToList(), "ID", "templateName");
+            return View(new EditIssuesViewModel(issue, context, "Incident"));
         }
 
         [HttpPost]
         public ActionResult Create(Issue issue, FormCollection coll)
         {
-            MinoZoDB rhwrdContext;
-            rhwrdContext = HelpdeskDBContext.Context;
+            MinoZoDB context;
+            context = HelpdeskDBContext.Context;
 
             int userId = 0;
             bool useAD = bool.Parse(ConfigurationManager.AppSettings["UseActiveDirectory"] == "" || ConfigurationManager.AppSettings["UseActiveDirectory"] == null ? "false" : ConfigurationManager.AppSettings["UseActiveDirectory"]);
             if (useAD)
-                userId = rhwrdContext.user.FirstOrDefault(u => u.userName == User.Identity.Name).userId;
+                userId = context.user.FirstOrDefault(u => u.userName == User.Identity.Name).userId;
             else
                 userId = WebMatrix.WebData.WebSecurity.CurrentUserId;  
 
@@ -102,17 +102,17 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
                     ModelState.AddModelError("Error", e.ToString()); 
                 }           
             }
-            ViewBag.templates = new SelectList(rhwrdContext.templates.Where(t => t.ticketType.codeDesc == "Incident").ToList(), "ID", "templateName");
+            ViewBag.templates = new SelectList(context.templates.Where(t => t.ticketType.codeDesc == "Incident").ToList(), "ID", "templateName");
             ViewBag.currentUser = userId;
-            return View(new EditIssuesViewModel(issue, rhwrdContext, "Incident")); 
+            return View(new EditIssuesViewModel(issue, context, "Incident")); 
         }
 
         public ActionResult Edit(int id)
         {
-            MinoZoDB rhwrdContext;
-            rhwrdContext = HelpdeskDBContext.Context;
+            MinoZoDB context;
+            context = HelpdeskDBContext.Context;
 
-            IQueryable<Issue> issuesQuery = from i in rhwrdContext.issues.Include("priority").Include("impact")
+            IQueryable<Issue> issuesQuery = from i in context.issues.Include("priority").Include("impact")
                                             .Include("serviceType").Include("urgency").Include("status").Include("category")
                                             .Include("subCategory").Include("client").Include("project")
                                             where i.ID == id &&
@@ -122,7 +122,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
             bool useAD = bool.Parse(ConfigurationManager.AppSettings["UseActiveDirectory"] == "" || ConfigurationManager.AppSettings["UseActiveDirectory"] == null ? "false" : ConfigurationManager.AppSettings["UseActiveDirectory"]);
             int currentUserId = 0;
             if(useAD)
-                currentUserId = rhwrdContext.user.FirstOrDefault(u => u.userName == User.Identity.Name).userId;
+                currentUserId = context.user.FirstOrDefault(u => u.userName == User.Identity.Name).userId;
             else
                 currentUserId = WebMatrix.WebData.WebSecurity.CurrentUserId;  
 
@@ -138,7 +138,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
             ViewBag.currentUser = currentUserId;
             if (issue != null)
             {
-                return View(new EditIssuesViewModel(issue, rhwrdContext, "Incident"));
+                return View(new EditIssuesViewModel(issue, context, "Incident"));
             }
 
             return View(new EditIssuesViewModel()); 
@@ -148,10 +148,10 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
         [HttpPost]
         public ActionResult Edit(int id, FormCollection collection)
         {
-            MinoZoDB rhwrdContext;
-            rhwrdContext = HelpdeskDBContext.Context;
+            MinoZoDB context;
+            context = HelpdeskDBContext.Context;
 
-            Issue issue = rhwrdContext.issues.Find(id);
+            Issue issue = context.issues.Find(id);
             if (!new IssueService().MaySee(issue, User))
                 return View(new EditIssuesViewModel());
             Issue oIssue = issue.DeepCopy();
@@ -159,7 +159,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
             {
                 bool useAD = bool.Parse(ConfigurationManager.AppSettings["UseActiveDirectory"] == "" || ConfigurationManager.AppSettings["UseActiveDirectory"] == null ? "false" : ConfigurationManager.AppSettings["UseActiveDirectory"]);
                 if (useAD)
-                    issue.modifiedBy = rhwrdContext.user.FirstOrDefault(u => u.userName == User.Identity.Name).userId;
+                    issue.modifiedBy = context.user.FirstOrDefault(u => u.userName == User.Identity.Name).userId;
                 else
                     issue.modifiedBy = WebMatrix.WebData.WebSecurity.CurrentUserId;
                 issue.modifiedOn = DateTime.Now;
@@ -187,8 +187,8 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
 
                 string url = string.Format("{0}://{1}{2}", Request.Url.Scheme, Request.Url.Authority, Url.Content("~"));
                 IssueService iservice = new IssueService();
-                iservice.UpdateIssue(issue, oIssue, rhwrdContext, collection, url, "Incident", Request, User.Identity.Name, issue.modifiedBy.Value);
-                rhwrdContext.SaveChanges();
+                iservice.UpdateIssue(issue, oIssue, context, collection, url, "Incident", Request, User.Identity.Name, issue.modifiedBy.Value);
+                context.SaveChanges();
                 return RedirectToAction("Edit", "Ticket", new { id = id });
             }
             catch (Exception e)
@@ -197,20 +197,20 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
                 ModelState.AddModelError("Error", e.ToString()); 
             }
 
-            return View(new EditIssuesViewModel(issue, rhwrdContext, "Incident", collection));
+            return View(new EditIssuesViewModel(issue, context, "Incident", collection));
         }
         
         [HttpPost]
         public ActionResult DeleteAttachment(int id)
         {
-            MinoZoDB rhwrdContext;
-            rhwrdContext = HelpdeskDBContext.Context;
+            MinoZoDB context;
+            context = HelpdeskDBContext.Context;
             
-            Attachment attachment = rhwrdContext.attachments.Find(id);
+            Attachment attachment = context.attachments.Find(id);
             if (attachment == null || !new IssueService().MaySee(attachment.issue, User))
                 return HttpNotFound();
-            rhwrdContext.attachments.Remove(attachment);
-            rhwrdContext.SaveChanges();
+            context.attachments.Remove(attachment);
+            context.SaveChanges();
             return Json(new { id = id, message = string.Format("Attachment deleted") });
         }
 
@@ -223,13 +223,13 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
         [HttpPost]
         public ActionResult GetRequestorDetails(int id)
         {
-            MinoZoDB rhwrdContext;
-            rhwrdContext = HelpdeskDBContext.Context;
-            CalvivelUser user = rhwrdContext.user.Find(id);
+            MinoZoDB context;
+            context = HelpdeskDBContext.Context;
+            CalvivelUser user = context.user.Find(id);
             // a client asks only for their own details
             if (user == null || (User.IsInRole("client") && user.userName != User.Identity.Name))
                 return HttpNotFound();
-            List<ClientSettings> clientSettings = rhwrdContext.clientSettings.Where(cs => cs.clientId == user.clientId).ToList();
+            List<ClientSettings> clientSettings = context.clientSettings.Where(cs => cs.clientId == user.clientId).ToList();
             string priorityDefault = clientSettings.FirstOrDefault(cs => cs.setting.codeName == "DEFAULT_PRIORITY")?.settingValue;
             string impactDefault = clientSettings.FirstOrDefault(cs => cs.setting.codeName == "DEFAULT_IMPACT")?.settingValue;
             string urgencyDefault = clientSettings.FirstOrDefault(cs => cs.setting.codeName == "DEFAULT_URGENCY")?.settingValue;
@@ -254,8 +254,8 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
                 int userId = 0;
                 if (useAD)
                 {
-                    MinoZoDB rhwrdContext = HelpdeskDBContext.Context;
-                    userId = rhwrdContext.user.FirstOrDefault(u => u.userName == User.Identity.Name).userId;
+                    MinoZoDB context = HelpdeskDBContext.Context;
+                    userId = context.user.FirstOrDefault(u => u.userName == User.Identity.Name).userId;
                 }
                 else
                     userId = WebMatrix.WebData.WebSecurity.CurrentUserId;  
@@ -270,10 +270,10 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
         [HttpPost]
         public FileContentResult DownloadReport(string colNames, string filters, bool _search, string printType, string ticketType)
         {
-            MinoZoDB rhwrdContext;
-            rhwrdContext = HelpdeskDBContext.Context;
+            MinoZoDB context;
+            context = HelpdeskDBContext.Context;
 
-            IQueryable<Issue> issuesQuery = from i in rhwrdContext.issues
+            IQueryable<Issue> issuesQuery = from i in context.issues
                                             where i.ticketType.codeDesc.Contains(ticketType)
                                             select i;
 
@@ -286,7 +286,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
             bool useAD = bool.Parse(ConfigurationManager.AppSettings["UseActiveDirectory"] == "" || ConfigurationManager.AppSettings["UseActiveDirectory"] == null ? "false" : ConfigurationManager.AppSettings["UseActiveDirectory"]);
             int currentUserId = 0;
             if (useAD)
-                currentUserId = rhwrdContext.user.FirstOrDefault(u => u.userName == User.Identity.Name).userId;
+                currentUserId = context.user.FirstOrDefault(u => u.userName == User.Identity.Name).userId;
             else
                 currentUserId = WebMatrix.WebData.WebSecurity.CurrentUserId;  
 
@@ -322,10 +322,10 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
 
         public ActionResult GetAttachment(int id)
         {
-            MinoZoDB rhwrdContext;
-            rhwrdContext = HelpdeskDBContext.Context;
+            MinoZoDB context;
+            context = HelpdeskDBContext.Context;
 
-            Attachment attachment = rhwrdContext.attachments.Find(id);
+            Attachment attachment = context.attachments.Find(id);
             if (attachment == null || !new IssueService().MaySee(attachment.issue, User))
                 return HttpNotFound();
                         
@@ -334,9 +334,9 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
 
         public ActionResult PrintIssue(int id)
         {
-            MinoZoDB rhwrdContext;
-            rhwrdContext = HelpdeskDBContext.Context;
-            Issue issue = rhwrdContext.issues.Find(id);
+            MinoZoDB context;
+            context = HelpdeskDBContext.Context;
+            Issue issue = context.issues.Find(id);
             if (!new IssueService().MaySee(issue, User))
                 return HttpNotFound();
             MemoryStream ms;
@@ -362,8 +362,8 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
                 int userId = 0;
                 if (useAD)
                 {
-                    MinoZoDB rhwrdContext = HelpdeskDBContext.Context;
-                    userId = rhwrdContext.user.FirstOrDefault(u => u.userName == User.Identity.Name).userId;
+                    MinoZoDB context = HelpdeskDBContext.Context;
+                    userId = context.user.FirstOrDefault(u => u.userName == User.Identity.Name).userId;
                 }
                 else
                     userId = WebMatrix.WebData.WebSecurity.CurrentUserId; 
@@ -381,10 +381,10 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
         {
             try
             {
-                MinoZoDB rhwrdContext;
-                rhwrdContext = HelpdeskDBContext.Context;
+                MinoZoDB context;
+                context = HelpdeskDBContext.Context;
 
-                rhwrdContext.Database.ExecuteSqlCommand("CALL ConvertIncidentToSR(@issueId, @username)",
+                context.Database.ExecuteSqlCommand("CALL ConvertIncidentToSR(@issueId, @username)",
                     new MySqlParameter("issueId", id),
                     new MySqlParameter("username", User.Identity.Name));
                 return Json(new {result = true});
@@ -397,12 +397,12 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
         {
             try
             {
-                MinoZoDB rhwrdContext;
-                rhwrdContext = HelpdeskDBContext.Context;
+                MinoZoDB context;
+                context = HelpdeskDBContext.Context;
 
                 MySqlParameter issueId = new MySqlParameter("issueId", id);
                 MySqlParameter currUser = new MySqlParameter("currUser", User.Identity.Name);
-                rhwrdContext.Database.ExecuteSqlCommand("CALL EscalateIssueById(@issueId, @currUser)", issueId, currUser);
+                context.Database.ExecuteSqlCommand("CALL EscalateIssueById(@issueId, @currUser)", issueId, currUser);
                 return RedirectToAction("Index");
             }
             catch { throw; }
@@ -416,12 +416,12 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
                 Response.Cookies["TktRating" + id].Value = DateTime.Now.ToString();
                 Response.Cookies["TktRating" + id].Expires = DateTime.Now.AddYears(1);
 
-                MinoZoDB rhwrdContext;
-                rhwrdContext = HelpdeskDBContext.Context;
+                MinoZoDB context;
+                context = HelpdeskDBContext.Context;
                 // one statement, so that no rating given at the same time is lost (MariaDB assigns from left to right)
-                rhwrdContext.Database.ExecuteSqlCommand("UPDATE t_issues SET rating = rating + @score, total_raters = total_raters + 1, average_rating = rating / total_raters WHERE ID = @id",
+                context.Database.ExecuteSqlCommand("UPDATE t_issues SET rating = rating + @score, total_raters = total_raters + 1, average_rating = rating / total_raters WHERE ID = @id",
                     new MySqlParameter("score", score), new MySqlParameter("id", id));
-                Issue issue = rhwrdContext.issues.Find(id);
+                Issue issue = context.issues.Find(id);
 
                 return Json(new { averageRating = issue.averageRating, totalRaters = issue.totalRaters, newRating = true }); 
             }
