@@ -156,11 +156,11 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
 
         public void SendAutoAssignEmail(Issue issue, MinoZoDB db, string techEmail, string hostname, string subject, string detail)
         {
-            var message = replaceKeywords(issue, subject, hostname, "notification");
-            var messageSubject = replaceKeywords(issue, detail, hostname, "notification", null, true);
+            var messageSubject = replaceKeywords(issue, subject, hostname, "notification");
+            var message = replaceKeywords(issue, detail, hostname, "notification", null, true);
 
             var pEmail = new ProcessEmail();
-            pEmail.SendEmail(techEmail, message, messageSubject, string.Empty);
+            pEmail.SendEmail(techEmail, messageSubject, message, string.Empty);
         }
 
         /// <summary>
@@ -217,12 +217,12 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
 
                 var notification = db.notification.Find(notificationID);
 
-                var servey = replaceKeywords(issue, notification.detail, hostname, "survey", null, true);
+                var survey = replaceKeywords(issue, notification.detail, hostname, "survey", null, true);
 
                 var subject = replaceKeywords(issue, notification.summary, hostname, "survey");
 
                 var pEmail = new ProcessEmail();
-                pEmail.SendEmail(requestorEmail, subject, servey, string.Empty);
+                pEmail.SendEmail(requestorEmail, subject, survey, string.Empty);
             }
         }
 
