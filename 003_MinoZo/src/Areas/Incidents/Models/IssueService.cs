@@ -208,7 +208,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
                     ticketTypeId = db.ticketTypes.FirstOrDefault(tt => tt.codeDesc == "Incident").ID, //default ticket type, 
                     rating = 0,
                     totalRaters = 0,
-                    averageRating = (decimal)0.0,
+                    averageRating = 0m,
                     attachments = new List<Domain.Entities.Issues.Attachment>()
                 };
                 //use 'admin' as default for created
@@ -221,7 +221,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
                 {
                     sla = db.sla.FirstOrDefault(s => s.clientId == 1 && s.priorityId == issueTicket.priorityId);
                 }
-                issueTicket.targetResolutionDate = (sla.slaPeriodType == 1) ? date.AddHours(sla.period) : date.AddDays(sla.period);
+                issueTicket.targetResolutionDate = (sla.slaPeriodType == (int)SlaPeriodType.Hour) ? date.AddHours(sla.period) : date.AddDays(sla.period);
                 db.issues.Add(issueTicket);
                 log.Debug("In IssueService.CreateIssues. New issue added to the database");
             }
@@ -465,7 +465,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
             issue.ticketTypeId = issue.ticketType.ID;
             issue.rating = 0;
             issue.totalRaters = 0;
-            issue.averageRating = (decimal)0.0;
+            issue.averageRating = 0m;
             log.Debug("In IssueService.CreateIssue. Adding issue to the database");
             db.issues.Add(issue);
             db.SaveChanges();
@@ -498,7 +498,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
         //used for updating issues via web form post 
         public void UpdateIssue(Issue issue, Issue oldIssue, MinoZoDB db, FormCollection coll, string hostname, string tktType, HttpRequestBase request, string currentUserName, int currentUserId)
         {
-            bool futureActual = false;
+            bool closing = false;
             log.Debug("In IssueService.UpdateIssue. Starting...");
             try
             {
@@ -557,7 +557,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
                     {
                         addIssueToKB(db, issue);
                     }
-                    futureActual = true;
+                    closing = true;
                     log.Debug("In IssueService.UpdateIssue. Going to check and send Closed Issue notification");
                     notif.CheckAndSendClosedIssueNotif(issue, db, hostname);
                     log.Debug("In IssueService.UpdateIssue. Notifications sent off, if set");
@@ -584,7 +584,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
                 }
 
                 //check if to update number of assigned_to issues for old tech in case of ticket closure
-                if (futureActual && issue.assignedTo.HasValue)
+                if (closing && issue.assignedTo.HasValue)
                 {
                     db.Database.ExecuteSqlCommand("CALL UpdateTicketsAssigned(@currTechID, @numberToAdd, @oldTechId)", new MySqlParameter("currTechID", issue.assignedTo.Value),
                                                         new MySqlParameter("numberToAdd", -1), new MySqlParameter("oldTechId", -1));
@@ -817,7 +817,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
                 approved = true,
                 title = issue.issueSummary,
                 details = kbDetails.ToString(),
-                averageRating = (decimal)0.0,
+                averageRating = 0m,
                 totalRaters = 0,
                 rating = 0
             });
