@@ -121,7 +121,7 @@ namespace Helpdesk.WebUI.Areas.ServiceRequests.Controllers
         public ActionResult Edit(int id)
         {
             var context = HelpdeskDBContext.Context;
-            var issue = context.issues.Include("priority").Include("impact").Include("serviceType").Include("urgency").Include("status").Include("category").Include("subCategory").Include("client").Include("project").Where(i => i.ID == id && i.ticketType.codeDesc.Contains("Service Request"));
+            var issuesQuery = context.issues.Include("priority").Include("impact").Include("serviceType").Include("urgency").Include("status").Include("category").Include("subCategory").Include("client").Include("project").Where(i => i.ID == id && i.ticketType.codeDesc.Contains("Service Request"));
             bool useAD = bool.Parse(ConfigurationManager.AppSettings["UseActiveDirectory"] == "" || ConfigurationManager.AppSettings["UseActiveDirectory"] == null ? "false" : ConfigurationManager.AppSettings["UseActiveDirectory"]);
             int currentUserId = 0;
             if (useAD)
@@ -133,14 +133,13 @@ namespace Helpdesk.WebUI.Areas.ServiceRequests.Controllers
             }
             if (User.IsInRole("client"))
             {
-              issue = issue.Where(i => i.identifiedBy == currentUserId);
+              issuesQuery = issuesQuery.Where(i => i.identifiedBy == currentUserId);
             }
             else if (User.IsInRole("technician") && !User.IsInRole("manager") && !Helpers.CustomizationLoader.Customization.displayAllTicketsToTech)
             {
-                var currentTech = User.Identity.Name;
-                issue = issue.Where(i => i.identifiedBy == currentUserId || i.assignedTo == null || i.assignedTo == currentUserId);
+                issuesQuery = issuesQuery.Where(i => i.identifiedBy == currentUserId || i.assignedTo == null || i.assignedTo == currentUserId);
             }
-            var viewIssue = issue.FirstOrDefault();
+            var viewIssue = issuesQuery.FirstOrDefault();
             ViewBag.currentUser = currentUserId;
             if (viewIssue != null)
             {
@@ -156,49 +155,49 @@ namespace Helpdesk.WebUI.Areas.ServiceRequests.Controllers
         public ActionResult Edit(int id, FormCollection collection)
         {
             var context = HelpdeskDBContext.Context;
-            var issues = context.issues.Find(id);
-            if (!new IssueService().MaySee(issues, User))
+            var issue = context.issues.Find(id);
+            if (!new IssueService().MaySee(issue, User))
                 return View(new EditIssuesViewModel());
-            var preIssue = issues.DeepCopy();
+            var preIssue = issue.DeepCopy();
             try
             {
                 bool useAD = bool.Parse(ConfigurationManager.AppSettings["UseActiveDirectory"] == "" || ConfigurationManager.AppSettings["UseActiveDirectory"] == null ? "false" : ConfigurationManager.AppSettings["UseActiveDirectory"]);
                 if (useAD)
                 {
-                    issues.modifiedBy = context.user.FirstOrDefault(u => u.userName == User.Identity.Name).userId;
+                    issue.modifiedBy = context.user.FirstOrDefault(u => u.userName == User.Identity.Name).userId;
                 }
                 else {
-                    issues.modifiedBy = WebSecurity.CurrentUserId;
+                    issue.modifiedBy = WebSecurity.CurrentUserId;
                 }
-                issues.modifiedOn = DateTime.Now;
-                UpdateModel(issues, "issue", IssueService.FormFields(User));
+                issue.modifiedOn = DateTime.Now;
+                UpdateModel(issue, "issue", IssueService.FormFields(User));
                 string comments = collection["comments"];
                 if (!comments.IsEmpty() && comments.Length > 0)
                 {
                     IssueProgress progress = new IssueProgress()
                                                  {
-                                                     issueId = issues.ID,
-                                                     commentBy = issues.modifiedBy.Value,
+                                                     issueId = issue.ID,
+                                                     commentBy = issue.modifiedBy.Value,
                                                      commentByUsername = User.Identity.Name,
                                                      commentedOn = DateTime.Now,
                                                      progressComments = comments
                                                  };
-                    issues.progress.Add(progress);
+                    issue.progress.Add(progress);
                     // check if you are the assignedTo person
                     // or if you are a technician or manager
                     // if so, then update the firstResponseDate
-                    if (issues.modifiedBy == issues.assignedTo || User.IsInRole("technician") || User.IsInRole("manager"))
+                    if (issue.modifiedBy == issue.assignedTo || User.IsInRole("technician") || User.IsInRole("manager"))
                     {
-                        if (!issues.firstResponseDate.HasValue)
+                        if (!issue.firstResponseDate.HasValue)
                         {
-                            issues.firstResponseDate = DateTime.Now;
+                            issue.firstResponseDate = DateTime.Now;
                         }
                     }
                 }
                 var rootUrl = String.Format("{0}://{1}{2}", Request.Url.Scheme, Request.Url.Authority, Url.Content("~"));
                 var issueService = new IssueService();
-                issueService.UpdateIssue(issues, preIssue, context, collection,
-                                              rootUrl, "Service Request", Request, User.Identity.Name, issues.modifiedBy.Value);
+                issueService.UpdateIssue(issue, preIssue, context, collection,
+                                              rootUrl, "Service Request", Request, User.Identity.Name, issue.modifiedBy.Value);
                 context.SaveChanges();
                 return RedirectToAction("Edit", "Request", new { id = id });
             }
@@ -207,7 +206,7 @@ namespace Helpdesk.WebUI.Areas.ServiceRequests.Controllers
                 log.Error("Error encountered in RequestController.Edit method.", ex);
                 ModelState.AddModelError("Error", ex.ToString());
             }
-            return View(new EditIssuesViewModel(issues, context, "Service Request", collection));
+            return View(new EditIssuesViewModel(issue, context, "Service Request", collection));
         }
 
         protected override void Dispose(bool disposing)
