@@ -17,30 +17,30 @@ namespace Helpdesk.WebUI.Areas.KB.Models
 
         public KBListViewModel(int id, int subCatId, string title, bool isClient)
         {
-            var zu = Helpdesk.Domain.Entities.HelpdeskDBContext.Context;
-            categories = new System.Web.Mvc.SelectList(from c in zu.categories where c.parentID == null select c, "ID", "codeDesc");
-            subCategories = new System.Web.Mvc.SelectList(from c in zu.categories where c.parentID != null select c, "ID", "codeDesc");
+            var context = Helpdesk.Domain.Entities.HelpdeskDBContext.Context;
+            categories = new System.Web.Mvc.SelectList(from c in context.categories where c.parentID == null select c, "ID", "codeDesc");
+            subCategories = new System.Web.Mvc.SelectList(from c in context.categories where c.parentID != null select c, "ID", "codeDesc");
 
-            var d = from k in zu.knowledgeBase where (k.endUserKB == true && isClient) || (!isClient) select k;
+            var articles = from k in context.knowledgeBase where (k.endUserKB == true && isClient) || (!isClient) select k;
 
-            d = d.AsQueryable().Where(k => k.categoryId == id);
+            articles = articles.AsQueryable().Where(k => k.categoryId == id);
 
             if (subCatId > 0)
-                d = d.Where(k => k.subCategoryId == subCatId);
+                articles = articles.Where(k => k.subCategoryId == subCatId);
 
-            if (d.Count() <= 0)
-                pageTitle = zu.categories.FirstOrDefault(c => c.ID == (subCatId == 0 ? id : subCatId))?.codeDesc;
+            if (articles.Count() <= 0)
+                pageTitle = context.categories.FirstOrDefault(c => c.ID == (subCatId == 0 ? id : subCatId))?.codeDesc;
             else if (subCatId > 0)
-                pageTitle = d.FirstOrDefault().subCategory.codeDesc;
+                pageTitle = articles.FirstOrDefault().subCategory.codeDesc;
             else
-                pageTitle = d.FirstOrDefault().category.codeDesc;
+                pageTitle = articles.FirstOrDefault().category.codeDesc;
 
-            kb = d.OrderBy(k => k.subCategoryId).ToList();
+            kb = articles.OrderBy(k => k.subCategoryId).ToList();
 
             kBCategoryGroups = (
 
-                            from c in zu.categories
-                            join kc in zu.knowledgeBase
+                            from c in context.categories
+                            join kc in context.knowledgeBase
                             on c.parentID equals kc.categoryId into g
 
                             select new KBCategoryGroup()
@@ -48,7 +48,7 @@ namespace Helpdesk.WebUI.Areas.KB.Models
                                 id = c.ID,
                                 parentId = c.parentID,
                                 categoryName = c.codeDesc,
-                                count = zu.knowledgeBase.Where(k => k.categoryId == c.ID || k.subCategoryId == c.ID).Where(k => (k.endUserKB == true && isClient) || (!isClient)).Count()
+                                count = context.knowledgeBase.Where(k => k.categoryId == c.ID || k.subCategoryId == c.ID).Where(k => (k.endUserKB == true && isClient) || (!isClient)).Count()
                             })
                             .OrderBy(c => c.parentId.HasValue ? c.parentId : c.id)
                             .ThenBy(c => c.id)
@@ -75,29 +75,29 @@ namespace Helpdesk.WebUI.Areas.KB.Models
         public KBSearchViewModel(string str, bool isClient, int categoryId, int subCategoryId, int? page)
         {
             pageHelper = new Helpdesk.WebUI.Helpers.PagedListHelper<KnowledgeBase>();
-            var zu = Helpdesk.Domain.Entities.HelpdeskDBContext.Context;
+            var context = Helpdesk.Domain.Entities.HelpdeskDBContext.Context;
 
-            categories = new System.Web.Mvc.SelectList(from c in zu.categories where c.parentID == null select c, "ID", "codeDesc");
-            subCategories = new System.Web.Mvc.SelectList(from c in zu.categories where c.parentID != null select c, "ID", "codeDesc");
+            categories = new System.Web.Mvc.SelectList(from c in context.categories where c.parentID == null select c, "ID", "codeDesc");
+            subCategories = new System.Web.Mvc.SelectList(from c in context.categories where c.parentID != null select c, "ID", "codeDesc");
 
-            IQueryable<KnowledgeBase> d = zu.knowledgeBase.Where(kb => (kb.endUserKB == true && isClient) || (!isClient))
+            IQueryable<KnowledgeBase> articles = context.knowledgeBase.Where(kb => (kb.endUserKB == true && isClient) || (!isClient))
                 .OrderByDescending(kb => kb.createdOn);
 
             if (!String.IsNullOrEmpty(str))
-                d = d.Where(kb => kb.title.Contains(str));
+                articles = articles.Where(kb => kb.title.Contains(str));
 
             if (categoryId > 0)
-                d = d.Where(kb => kb.categoryId == categoryId);
+                articles = articles.Where(kb => kb.categoryId == categoryId);
 
             if (subCategoryId > 0)
-                d = d.Where(kb => kb.subCategoryId == subCategoryId);
+                articles = articles.Where(kb => kb.subCategoryId == subCategoryId);
 
-            searchResults = pageHelper.GetPagedEntityLists(d, page);
+            searchResults = pageHelper.GetPagedEntityLists(articles, page);
 
             if (categoryId > 0)
-                catText = zu.categories.Find(categoryId)?.codeDesc;
+                catText = context.categories.Find(categoryId)?.codeDesc;
             if (subCategoryId > 0)
-                subCatText = zu.categories.Find(subCategoryId)?.codeDesc;
+                subCatText = context.categories.Find(subCategoryId)?.codeDesc;
 
             searchStr = str;
             category = categoryId;
