@@ -29,7 +29,7 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
 
             var db = Domain.Entities.HelpdeskDBContext.Context;           
             int userid = db.user.FirstOrDefault(u => u.userName == User.Identity.Name).userId;            
-            MySqlParameter userparam = new MySqlParameter("userId", (int)userid);
+            MySqlParameter userparam = new MySqlParameter("userId", userid);
             MySqlParameter tickettypeparam = new MySqlParameter("ticketType", ticketType);
                         
             ViewBag.ticketType = ticketType;

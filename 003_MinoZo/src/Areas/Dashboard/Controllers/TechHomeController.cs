@@ -37,13 +37,13 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
             var username = User.IsInRole("manager") ? new MySqlParameter("username", DBNull.Value) : new MySqlParameter("username", User.Identity.Name);
             var incidentType=new MySqlParameter("ticketType", ticketType);
             
-            var Issues = db.Database.SqlQuery<DashboardGridViewModel>("CALL GetOverdueIssues(@ticketType, @username)", incidentType, username).ToList();
+            var issues = db.Database.SqlQuery<DashboardGridViewModel>("CALL GetOverdueIssues(@ticketType, @username)", incidentType, username).ToList();
 
             //Setting Data As Json Format
             var jsonData = new List<object>();
             string[] headers = new string[] { "ID", "Summary", "Assigned To", "Identified Date" };
             jsonData.Add(headers);
-            foreach (var inc in Issues)
+            foreach (var inc in issues)
             {
                 jsonData.Add(new object[] { inc.ID, 
 												(inc.issueSummary.Length>50 ? inc.issueSummary.Substring(0,50)+"...":inc.issueSummary), 
@@ -63,12 +63,12 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
             
             var incidentType = new MySqlParameter("ticketType", ticketType);
 
-            var Issues = db.Database.SqlQuery<DashboardGridViewModel>("CALL GetOpenIssues(@ticketType, @username)", incidentType, username).ToList();
+            var issues = db.Database.SqlQuery<DashboardGridViewModel>("CALL GetOpenIssues(@ticketType, @username)", incidentType, username).ToList();
             //Setting Data As Json Format
             var jsonData = new List<object>();
             string[] headers = new string[] { "ID", "Summary", "Assigned To", "Identified Date" };
             jsonData.Add(headers);
-            foreach (var inc in Issues)
+            foreach (var inc in issues)
             {
                 jsonData.Add(new object[] { inc.ID, 
 												(inc.issueSummary.Length>50 ? inc.issueSummary.Substring(0,50)+"...":inc.issueSummary), 
@@ -85,12 +85,12 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
         {
             MinoZoDB db = new MinoZoDB();
             var incidentType = new MySqlParameter("ticketType", ticketType);
-            var Issues = db.Database.SqlQuery<DashboardGridViewModel>("CALL GetUnassignedIssues(@ticketType)",incidentType).ToList();
+            var issues = db.Database.SqlQuery<DashboardGridViewModel>("CALL GetUnassignedIssues(@ticketType)",incidentType).ToList();
             //Setting Data As Json Format
             var jsonData = new List<object>();
             string[] headers = new string[] { "ID", "Summary", "Identified Date", "Status" };
             jsonData.Add(headers);
-            foreach (var inc in Issues)
+            foreach (var inc in issues)
             {
                 jsonData.Add(new object[] { inc.ID, 
 												(inc.issueSummary.Length>50 ? inc.issueSummary.Substring(0,50)+"...":inc.issueSummary), 
@@ -361,7 +361,7 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
             if (ModelState.IsValid)
             {
                 MinoZoDB db = HelpdeskDBContext.Context;
-                int username = db.user.FirstOrDefault(u => u.userName == User.Identity.Name).userId;
+                int userId = db.user.FirstOrDefault(u => u.userName == User.Identity.Name).userId;
                 for (int i = 0; i < dvm.dashboard.Count(); i++)
                 {
                     CustomizeDashboard currDashboard = dvm.dashboard[i];
@@ -371,14 +371,14 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
                         {
                             reportTypeId = currDashboard.reportTypeId,
                             reportId = currDashboard.reportId,
-                            UserId = username,
+                            UserId = userId,
                             displayed = currDashboard.displayed
                         };
                         db.userDashboardReports.Add(udr);
                     }
                     else
                     {
-                        UserDashboardReports udr = db.userDashboardReports.FirstOrDefault(d => d.ID == currDashboard.ID && d.UserId == username);
+                        UserDashboardReports udr = db.userDashboardReports.FirstOrDefault(d => d.ID == currDashboard.ID && d.UserId == userId);
                         if (udr != null)
                         {
                             udr.reportTypeId = currDashboard.reportTypeId;
