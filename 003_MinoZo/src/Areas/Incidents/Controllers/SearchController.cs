@@ -38,7 +38,6 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
         public JsonResult SearchIssues(string str, string tktType)
         {
             MinoZoDB context = HelpdeskDBContext.Context;
-            var searchTerm = System.Text.RegularExpressions.Regex.Replace(str ?? "", @"\s+", " ").Split(new string[] { " " }, StringSplitOptions.None);
             var maxResults = CustomizationLoader.Customization.maxSearchResults;
             if (maxResults <= 0) maxResults = 10;
 
