@@ -14,6 +14,7 @@ using Helpdesk.Domain.Entities.Admin;
 using Helpdesk.Domain.Entities.Dashboard;
 using Helpdesk.WebUI.Controllers;
 using System.Web.Security;
+using Helpdesk.WebUI.Models;
 
 namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
 {
@@ -31,7 +32,7 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
 
         #region Searching For Ticket
         [HttpPost]
-        public JsonResult OverdueIssues(string ticketType="Incident")
+        public JsonResult OverdueIssues(string ticketType=HelpdeskConstants.INCIDENT)
         {
             MinoZoDB db = new MinoZoDB();
             var username = User.IsInRole("manager") ? new MySqlParameter("username", DBNull.Value) : new MySqlParameter("username", User.Identity.Name);
@@ -56,7 +57,7 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
         }
 
         [HttpPost]
-        public JsonResult OpenIssues(string ticketType="Incident")
+        public JsonResult OpenIssues(string ticketType=HelpdeskConstants.INCIDENT)
         {
             MinoZoDB db = new MinoZoDB();
             var username = User.IsInRole("manager") ? new MySqlParameter("username", DBNull.Value) : new MySqlParameter("username", User.Identity.Name);
@@ -81,7 +82,7 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
         }
 
         [HttpPost]
-        public JsonResult UnassignedIssues(string ticketType="Incident")
+        public JsonResult UnassignedIssues(string ticketType=HelpdeskConstants.INCIDENT)
         {
             MinoZoDB db = new MinoZoDB();
             var incidentType = new MySqlParameter("ticketType", ticketType);
@@ -103,7 +104,7 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
         }
 
         [HttpPost]
-        public JsonResult StatusCount(string chartType = "Pie", string ticketType = "Incident")
+        public JsonResult StatusCount(string chartType = "Pie", string ticketType = HelpdeskConstants.INCIDENT)
         {
             MinoZoDB db = new MinoZoDB();
 
@@ -127,7 +128,7 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
         }
 
         [HttpPost]
-        public JsonResult PriorityCount(string chartType = "Pie", string ticketType = "Incident")
+        public JsonResult PriorityCount(string chartType = "Pie", string ticketType = HelpdeskConstants.INCIDENT)
         {
             MinoZoDB db = new MinoZoDB();
 
@@ -151,7 +152,7 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
         }
 
         [HttpPost]
-        public JsonResult OpenIssuesByCategory(string chartType = "Pie", string ticketType = "Incident")
+        public JsonResult OpenIssuesByCategory(string chartType = "Pie", string ticketType = HelpdeskConstants.INCIDENT)
         {
             MinoZoDB db = new MinoZoDB();
 
@@ -175,7 +176,7 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
         }
 
         [HttpPost]
-        public JsonResult OpenIssuesByUrgency(string chartType = "Pie", string ticketType = "Incident")
+        public JsonResult OpenIssuesByUrgency(string chartType = "Pie", string ticketType = HelpdeskConstants.INCIDENT)
         {
             MinoZoDB db = new MinoZoDB();
 
@@ -199,7 +200,7 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
         }
 
         [HttpPost]
-        public JsonResult SummaryReport(string chartType = "Pie", string ticketType = "Incident")
+        public JsonResult SummaryReport(string chartType = "Pie", string ticketType = HelpdeskConstants.INCIDENT)
         {
 
             MinoZoDB db = HelpdeskDBContext.Context;
@@ -232,7 +233,7 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
         }
 
         [HttpPost]
-        public JsonResult AssignedTasks(string ticketType="Incident")
+        public JsonResult AssignedTasks(string ticketType=HelpdeskConstants.INCIDENT)
         {
             MinoZoDB db = new MinoZoDB();
             var username = new MySqlParameter("username", User.Identity.Name);
@@ -259,7 +260,7 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
 
         #region ITSM Tasks
         [HttpPost]
-        public JsonResult AssignedTasksDueToday(string ticketType = "Incident")
+        public JsonResult AssignedTasksDueToday(string ticketType = HelpdeskConstants.INCIDENT)
         {
             MinoZoDB db = new MinoZoDB();
             var username = new MySqlParameter("username", User.Identity.Name);
@@ -284,7 +285,7 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
         }
 
         [HttpPost]
-        public JsonResult AssignedTasksOverdue(string ticketType = "Incident")
+        public JsonResult AssignedTasksOverdue(string ticketType = HelpdeskConstants.INCIDENT)
         {
             MinoZoDB db = new MinoZoDB();
             var username = new MySqlParameter("username", User.Identity.Name);
@@ -310,7 +311,7 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
         }
 
         [HttpPost]
-        public JsonResult UnassignedDueToday(string ticketType = "Incident")
+        public JsonResult UnassignedDueToday(string ticketType = HelpdeskConstants.INCIDENT)
         {
             MinoZoDB db = new MinoZoDB();
             var incidentType = new MySqlParameter("ticketType", ticketType);
@@ -332,7 +333,7 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
         }
 
         [HttpPost]
-        public JsonResult UnassignedDueOverdue(string ticketType = "Incident")
+        public JsonResult UnassignedDueOverdue(string ticketType = HelpdeskConstants.INCIDENT)
         {
             MinoZoDB db = new MinoZoDB();
             var incidentType = new MySqlParameter("ticketType", ticketType);

@@ -54,7 +54,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
                 userId = WebMatrix.WebData.WebSecurity.CurrentUserId;
 
             IssueService iservice = new IssueService();
-            return Json(iservice.GetData(sidx, sord, page, rows, _search, filters, "Incident", User.IsInRole("client"), User.IsInRole("technician"), User.IsInRole("manager"), userId));
+            return Json(iservice.GetData(sidx, sord, page, rows, _search, filters, HelpdeskConstants.INCIDENT, User.IsInRole("client"), User.IsInRole("technician"), User.IsInRole("manager"), userId));
         }
 
         public ActionResult Create()
@@ -72,8 +72,8 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
             else
                 ViewBag.currentUser = WebMatrix.WebData.WebSecurity.CurrentUserId;
 
-            ViewBag.templates = new SelectList(context.templates.Where(t => t.ticketType.codeDesc == "Incident").ToList(), "ID", "templateName");
-            return View(new EditIssuesViewModel(issue, context, "Incident"));
+            ViewBag.templates = new SelectList(context.templates.Where(t => t.ticketType.codeDesc == HelpdeskConstants.INCIDENT).ToList(), "ID", "templateName");
+            return View(new EditIssuesViewModel(issue, context, HelpdeskConstants.INCIDENT));
         }
 
         [HttpPost]
@@ -94,7 +94,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
                 try{
                     string url = string.Format("{0}://{1}{2}", Request.Url.Scheme, Request.Url.Authority, Url.Content("~"));
                     IssueService iservice = new IssueService();
-                    iservice.CreateIssue(issue, coll, url, "Incident", Request, userId);
+                    iservice.CreateIssue(issue, coll, url, HelpdeskConstants.INCIDENT, Request, userId);
                     return RedirectToAction("Index");    
                 }
                 catch (Exception e){
@@ -102,9 +102,9 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
                     ModelState.AddModelError("Error", e.ToString()); 
                 }           
             }
-            ViewBag.templates = new SelectList(context.templates.Where(t => t.ticketType.codeDesc == "Incident").ToList(), "ID", "templateName");
+            ViewBag.templates = new SelectList(context.templates.Where(t => t.ticketType.codeDesc == HelpdeskConstants.INCIDENT).ToList(), "ID", "templateName");
             ViewBag.currentUser = userId;
-            return View(new EditIssuesViewModel(issue, context, "Incident")); 
+            return View(new EditIssuesViewModel(issue, context, HelpdeskConstants.INCIDENT)); 
         }
 
         public ActionResult Edit(int id)
@@ -116,7 +116,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
                                             .Include("serviceType").Include("urgency").Include("status").Include("category")
                                             .Include("subCategory").Include("client").Include("project")
                                             where i.ID == id &&
-                                            i.ticketType.codeDesc.Contains("Incident")
+                                            i.ticketType.codeDesc.Contains(HelpdeskConstants.INCIDENT)
                                             select i;
 
             bool useAD = bool.Parse(ConfigurationManager.AppSettings["UseActiveDirectory"] == "" || ConfigurationManager.AppSettings["UseActiveDirectory"] == null ? "false" : ConfigurationManager.AppSettings["UseActiveDirectory"]);
@@ -138,7 +138,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
             ViewBag.currentUser = currentUserId;
             if (issue != null)
             {
-                return View(new EditIssuesViewModel(issue, context, "Incident"));
+                return View(new EditIssuesViewModel(issue, context, HelpdeskConstants.INCIDENT));
             }
 
             return View(new EditIssuesViewModel()); 
@@ -187,7 +187,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
 
                 string url = string.Format("{0}://{1}{2}", Request.Url.Scheme, Request.Url.Authority, Url.Content("~"));
                 IssueService iservice = new IssueService();
-                iservice.UpdateIssue(issue, oIssue, context, collection, url, "Incident", Request, User.Identity.Name, issue.modifiedBy.Value);
+                iservice.UpdateIssue(issue, oIssue, context, collection, url, HelpdeskConstants.INCIDENT, Request, User.Identity.Name, issue.modifiedBy.Value);
                 context.SaveChanges();
                 return RedirectToAction("Edit", "Ticket", new { id = id });
             }
@@ -197,7 +197,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Controllers
                 ModelState.AddModelError("Error", e.ToString()); 
             }
 
-            return View(new EditIssuesViewModel(issue, context, "Incident", collection));
+            return View(new EditIssuesViewModel(issue, context, HelpdeskConstants.INCIDENT, collection));
         }
         
         [HttpPost]

@@ -9,6 +9,7 @@ using MySql.Data.MySqlClient;
 using System.Linq;
 using System.Text;
 using System.Web;
+using Helpdesk.WebUI.Models;
 
 namespace Helpdesk.WebUI.Areas.Incidents.Models
 {
@@ -38,7 +39,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
 
             checkAndSendEmail(issue,db,"REQ_SEND_OPEN_ISSUE_MSG","CC_SEND_OPEN_ISSUE_MSG", "NOTIF_OPEN_ISSUE", hostname);
            
-            if (issue.ticketType.codeDesc == "Incident")
+            if (issue.ticketType.codeDesc == HelpdeskConstants.INCIDENT)
                 checkAndNotifyTech(issue, db, "NOTIFY_TECH", "NOTIFY_TECH_LIST", "NOTIF_OPEN_ISSUE", hostname);
             else
                 checkAndNotifyTech(issue, db, "NOTIFY_SR_TECH", "NOTIFY_SR_TECH_LIST", "NOTIF_OPEN_ISSUE", hostname);
@@ -286,7 +287,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
                 // notification vs survey logic
                 if (actionType == "notification")
                 {
-                    link = hostname + (issue.ticketType.codeDesc == "Incident" ? "Incidents/Ticket/Edit/" : "ServiceRequests/Request/Edit/") + issue.ID;
+                    link = hostname + (issue.ticketType.codeDesc == HelpdeskConstants.INCIDENT ? "Incidents/Ticket/Edit/" : "ServiceRequests/Request/Edit/") + issue.ID;
                 }
                 else
                 {

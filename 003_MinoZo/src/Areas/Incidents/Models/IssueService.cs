@@ -27,6 +27,7 @@ using Helpdesk.WebUI;
 using Helpdesk.WebUI.Helpers;
 using System.Data.SqlClient;
 using System.Security.Principal;
+using Helpdesk.WebUI.Models;
 
 namespace Helpdesk.WebUI.Areas.Incidents.Models
 {
@@ -205,7 +206,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
                     serviceTypeId = 1,
                     categoryId = 1,
                     subCategoryId = 2,
-                    ticketTypeId = db.ticketTypes.FirstOrDefault(tt => tt.codeDesc == "Incident").ID, //default ticket type, 
+                    ticketTypeId = db.ticketTypes.FirstOrDefault(tt => tt.codeDesc == HelpdeskConstants.INCIDENT).ID, //default ticket type, 
                     rating = 0,
                     totalRaters = 0,
                     averageRating = 0m,

@@ -58,7 +58,7 @@ namespace Helpdesk.WebUI.Areas.ServiceRequests.Controllers
             }
             var issueService = new IssueService();
             return
-                Json(issueService.GetData(sidx, sord, page, rows, _search, filters, "Service Request", User.IsInRole("client"), User.IsInRole("technician"), User.IsInRole("manager"), currentUserId));
+                Json(issueService.GetData(sidx, sord, page, rows, _search, filters, HelpdeskConstants.REQUEST, User.IsInRole("client"), User.IsInRole("technician"), User.IsInRole("manager"), currentUserId));
         }
 
         public ActionResult CancelAction()
@@ -81,8 +81,8 @@ namespace Helpdesk.WebUI.Areas.ServiceRequests.Controllers
               ViewBag.currentUser = WebSecurity.CurrentUserId;
             }
 
-            ViewBag.templates = new SelectList(context.templates.Where(t => t.ticketType.codeDesc == "Service Request").ToList(), "ID", "templateName");
-            return View(new EditIssuesViewModel(issue, context, "Service Request"));
+            ViewBag.templates = new SelectList(context.templates.Where(t => t.ticketType.codeDesc == HelpdeskConstants.REQUEST).ToList(), "ID", "templateName");
+            return View(new EditIssuesViewModel(issue, context, HelpdeskConstants.REQUEST));
         }
 
         [HttpPost]
@@ -104,7 +104,7 @@ namespace Helpdesk.WebUI.Areas.ServiceRequests.Controllers
                 {
                     var rootUrl = String.Format("{0}://{1}{2}", Request.Url.Scheme, Request.Url.Authority, Url.Content("~"));
                     var issueService = new IssueService();
-                    issueService.CreateIssue(issue, coll, rootUrl, "Service Request", Request, currentUserId);
+                    issueService.CreateIssue(issue, coll, rootUrl, HelpdeskConstants.REQUEST, Request, currentUserId);
                     return RedirectToAction("Index");
                 }
                 catch (Exception ex)
@@ -114,14 +114,14 @@ namespace Helpdesk.WebUI.Areas.ServiceRequests.Controllers
                 }
             }
             ViewBag.currentUser = currentUserId;
-            ViewBag.templates = new SelectList(context.templates.Where(t => t.ticketType.codeDesc == "Service Request").ToList(), "ID", "templateName");
-            return View(new EditIssuesViewModel(issue, context, "Service Request"));
+            ViewBag.templates = new SelectList(context.templates.Where(t => t.ticketType.codeDesc == HelpdeskConstants.REQUEST).ToList(), "ID", "templateName");
+            return View(new EditIssuesViewModel(issue, context, HelpdeskConstants.REQUEST));
         }
 
         public ActionResult Edit(int id)
         {
             var context = HelpdeskDBContext.Context;
-            var issuesQuery = context.issues.Include("priority").Include("impact").Include("serviceType").Include("urgency").Include("status").Include("category").Include("subCategory").Include("client").Include("project").Where(i => i.ID == id && i.ticketType.codeDesc.Contains("Service Request"));
+            var issuesQuery = context.issues.Include("priority").Include("impact").Include("serviceType").Include("urgency").Include("status").Include("category").Include("subCategory").Include("client").Include("project").Where(i => i.ID == id && i.ticketType.codeDesc.Contains(HelpdeskConstants.REQUEST));
             bool useAD = bool.Parse(ConfigurationManager.AppSettings["UseActiveDirectory"] == "" || ConfigurationManager.AppSettings["UseActiveDirectory"] == null ? "false" : ConfigurationManager.AppSettings["UseActiveDirectory"]);
             int currentUserId = 0;
             if (useAD)
@@ -143,7 +143,7 @@ namespace Helpdesk.WebUI.Areas.ServiceRequests.Controllers
             ViewBag.currentUser = currentUserId;
             if (viewIssue != null)
             {
-                return View(new EditIssuesViewModel(viewIssue, context, "Service Request"));
+                return View(new EditIssuesViewModel(viewIssue, context, HelpdeskConstants.REQUEST));
             }
             else
             {
@@ -197,7 +197,7 @@ namespace Helpdesk.WebUI.Areas.ServiceRequests.Controllers
                 var rootUrl = String.Format("{0}://{1}{2}", Request.Url.Scheme, Request.Url.Authority, Url.Content("~"));
                 var issueService = new IssueService();
                 issueService.UpdateIssue(issue, preIssue, context, collection,
-                                              rootUrl, "Service Request", Request, User.Identity.Name, issue.modifiedBy.Value);
+                                              rootUrl, HelpdeskConstants.REQUEST, Request, User.Identity.Name, issue.modifiedBy.Value);
                 context.SaveChanges();
                 return RedirectToAction("Edit", "Request", new { id = id });
             }
@@ -206,7 +206,7 @@ namespace Helpdesk.WebUI.Areas.ServiceRequests.Controllers
                 log.Error("Error encountered in RequestController.Edit method.", ex);
                 ModelState.AddModelError("Error", ex.ToString());
             }
-            return View(new EditIssuesViewModel(issue, context, "Service Request", collection));
+            return View(new EditIssuesViewModel(issue, context, HelpdeskConstants.REQUEST, collection));
         }
 
         protected override void Dispose(bool disposing)
