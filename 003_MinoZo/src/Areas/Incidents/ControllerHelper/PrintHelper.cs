@@ -11,6 +11,7 @@ using System.Text.RegularExpressions;
 using System.Web.UI.DataVisualization.Charting;
 using iTextSharp.text.html.simpleparser;
 using Helpdesk.WebUI.Areas.Reports.Models;
+using Helpdesk.WebUI.Models;
 using Helpdesk.Domain.Entities.Issues;
 using Helpdesk.Domain.Entities.KB;
 
@@ -225,7 +226,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
             return output;
         }
 
-        public MemoryStream printReports<T>(IEnumerable<T> data, string reportTitle,string[] colNames, string logo,string reportType, bool addHeader = true,bool addCharts = true, string chartGrouping = "Priority") {
+        public MemoryStream printReports<T>(IEnumerable<T> data, string reportTitle,string[] colNames, string logo,string reportType, bool addHeader = true,bool addCharts = true, string chartGrouping = HelpdeskConstants.PRIORITY) {
 
             if (reportType.Contains("PDF"))
             {
@@ -238,7 +239,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
         }
 
 
-        public MemoryStream printPDFReport<T>(IEnumerable<T> data, string reportTitle, string[] colNames, string logo,iTextSharp.text.Rectangle pagesize = null,bool addHeader = true,bool addCharts = true, string chartGrouping = "Priority") {
+        public MemoryStream printPDFReport<T>(IEnumerable<T> data, string reportTitle, string[] colNames, string logo,iTextSharp.text.Rectangle pagesize = null,bool addHeader = true,bool addCharts = true, string chartGrouping = HelpdeskConstants.PRIORITY) {
             Document document = new Document(pagesize == null ? PageSize.A4 : pagesize,1,1,1,5);
             MemoryStream output = new MemoryStream();
             PdfWriter writer = PdfWriter.GetInstance(document, output);
@@ -996,7 +997,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
             string xAxis;
             switch(chartGrouping)
             {
-                case "Priority":
+                case HelpdeskConstants.PRIORITY:
                     query = from q in dataList.AsQueryable()
                         group q by q.priority
                         into grp
@@ -1008,7 +1009,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
                     xAxis = "Priority";
                     break;
 
-                case "Client":
+                case HelpdeskConstants.CLIENT:
                     query = from q in dataList.AsQueryable()
                             group q by q.client_name
                                 into grp
@@ -1020,7 +1021,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
                     xAxis = "Client";
                     break;
 
-                case "Project":
+                case HelpdeskConstants.PROJECT:
                     query = from q in dataList.AsQueryable()
                             group q by q.project
                                 into grp
@@ -1032,7 +1033,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
                     xAxis = "Project";
                     break;
 
-                case "Assignee":
+                case HelpdeskConstants.ASSIGNEE:
                     query = from q in dataList.AsQueryable()
                             group q by q.assignedTo
                                 into grp
@@ -1065,7 +1066,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
             string xAxis;
             switch (chartGrouping)
             {
-                case "Priority":
+                case HelpdeskConstants.PRIORITY:
                     query = from q in dataList.AsQueryable()
                             group q by q.priority
                                 into grp
@@ -1077,7 +1078,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
                     xAxis = "Priority";
                     break;
 
-                case "Category":
+                case HelpdeskConstants.CATEGORY:
                     query = from q in dataList.AsQueryable()
                             group q by q.category
                                 into grp
@@ -1110,7 +1111,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
             string xAxis;
             switch(chartGrouping)
             {
-                case "Assignee":
+                case HelpdeskConstants.ASSIGNEE:
                     query = from q in dataList.AsQueryable()
                             select new ChartData
                             {
@@ -1119,7 +1120,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
                             };
                 xAxis = "Assignee";
                     break;
-                case "Requestor":
+                case HelpdeskConstants.REQUESTOR:
                     query = from q in dataList.AsQueryable()
                             select new ChartData
                             {
@@ -1128,7 +1129,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
                             };
                     xAxis = "Requestor";
                     break;
-                case "Category":
+                case HelpdeskConstants.CATEGORY:
                     query = from q in dataList.AsQueryable()
                             select new ChartData
                             {
@@ -1167,7 +1168,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
             string xAxis;
             switch (chartGrouping)
             {
-                case "Priority":
+                case HelpdeskConstants.PRIORITY:
                     query = from q in dataList.AsQueryable()
                             group q by q.priority
                                 into grp
@@ -1178,7 +1179,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
                                 };
                     xAxis = "Priority";
                     break;
-                case "Category":
+                case HelpdeskConstants.CATEGORY:
                     query = from q in dataList.AsQueryable()
                             group q by q.category
                                 into grp
@@ -1189,7 +1190,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
                                 };
                     xAxis = "Category";
                     break;
-                case "Assignee":
+                case HelpdeskConstants.ASSIGNEE:
                     query = from q in dataList.AsQueryable()
                             group q by q.user_name
                                 into grp

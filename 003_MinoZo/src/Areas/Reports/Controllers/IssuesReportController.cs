@@ -16,6 +16,7 @@ using Helpdesk.WebUI.Areas.Incidents.ControllerHelper;
 using Helpdesk.WebUI.Areas.Reports.Models;
 using Helpdesk.WebUI.ViewModels;
 using Helpdesk.WebUI.Controllers;
+using Helpdesk.WebUI.Models;
 
 
 namespace Helpdesk.WebUI.Areas.Reports.Controllers
@@ -92,7 +93,7 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
             string imgPath = getLogoFile();
             string filename = "Open Issues By Priority";
             MemoryStream output = new PrintHelper().printReports<IssueReportViewModel>(
-                rptModel, filename, rptHeaders, imgPath, reportType, true, true, "Priority"
+                rptModel, filename, rptHeaders, imgPath, reportType, true, true, HelpdeskConstants.PRIORITY
             );
 
             return GetReportFile(reportType, output, filename);
@@ -113,7 +114,7 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
             string imgPath = getLogoFile();
             string filename = "Open Issues By Project";
             MemoryStream output = new PrintHelper().printReports<IssueReportViewModel>(
-                rptModel, filename, rptHeaders, imgPath, reportType, true, true, "Project"
+                rptModel, filename, rptHeaders, imgPath, reportType, true, true, HelpdeskConstants.PROJECT
             );
 
             return GetReportFile(reportType, output, filename);
@@ -134,7 +135,7 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
             string imgPath = getLogoFile();
             string filename = "Open Issues By Client";
             MemoryStream output = new PrintHelper().printReports<IssueReportViewModel>(
-				rptModel, filename, rptHeaders, imgPath, reportType, true, true, "Client"
+				rptModel, filename, rptHeaders, imgPath, reportType, true, true, HelpdeskConstants.CLIENT
 			);
 
             return GetReportFile(reportType, output, filename);
@@ -155,7 +156,7 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
             string imgPath = getLogoFile();
             string filename = "Open Issues By Assignee";
             MemoryStream output = new PrintHelper().printReports<IssueReportViewModel>(
-                 rptModel, filename, rptHeaders, imgPath, reportType, true, true, "Assignee"
+                 rptModel, filename, rptHeaders, imgPath, reportType, true, true, HelpdeskConstants.ASSIGNEE
             );
 
             return GetReportFile(reportType, output, filename);
@@ -176,7 +177,7 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
             string imgPath = getLogoFile();
             string filename = "Overdue Issues By Priority";
             MemoryStream output = new PrintHelper().printReports<IssueReportViewModel>(
-				 rptModel, filename, rptHeaders, imgPath, reportType, true, true, "Priority"
+				 rptModel, filename, rptHeaders, imgPath, reportType, true, true, HelpdeskConstants.PRIORITY
 			);
 
             return GetReportFile(reportType, output, filename);
@@ -197,7 +198,7 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
             string imgPath = getLogoFile();
             string filename = "Overdue Issues By Project";
             MemoryStream output = new PrintHelper().printReports<IssueReportViewModel>(
-				 rptModel, filename, rptHeaders, imgPath, reportType, true, true, "Project"
+				 rptModel, filename, rptHeaders, imgPath, reportType, true, true, HelpdeskConstants.PROJECT
 			);
 
             return GetReportFile(reportType, output, filename);
@@ -218,7 +219,7 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
             string imgPath = getLogoFile();
             string filename = "Overdue Issues By Client";
             MemoryStream output = new PrintHelper().printReports<IssueReportViewModel>( 
-				rptModel, filename, rptHeaders, imgPath, reportType, true, true, "Client"
+				rptModel, filename, rptHeaders, imgPath, reportType, true, true, HelpdeskConstants.CLIENT
 			);
 
             return GetReportFile(reportType, output, filename);
@@ -239,7 +240,7 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
             string imgPath = getLogoFile();
             string filename = "Overdue Issues By Assignee";
             MemoryStream output = new PrintHelper().printReports<IssueReportViewModel>( 
-				rptModel, filename, rptHeaders, imgPath, reportType, true, true, "Assignee"
+				rptModel, filename, rptHeaders, imgPath, reportType, true, true, HelpdeskConstants.ASSIGNEE
 			);
 
             return GetReportFile(reportType, output, filename);
@@ -260,7 +261,7 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
             string imgPath = getLogoFile();
             string filename = ticketType + " Summary By Project";
             MemoryStream output = new PrintHelper().printReports<IssueSummaryRptViewModel>( 
-				rptModel, filename, rptHeaders, imgPath, reportType, true, false, "Priority"
+				rptModel, filename, rptHeaders, imgPath, reportType, true, false, HelpdeskConstants.PRIORITY
 			);
 
             return GetReportFile(reportType, output, filename);
@@ -281,7 +282,7 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
             string imgPath = getLogoFile();
             string filename = ticketType + " Summary By Client";
             MemoryStream output = new PrintHelper().printReports<IssueSummaryRptViewModel>( 
-				rptModel, filename, rptHeaders, imgPath, reportType, true, false, "Priority"
+				rptModel, filename, rptHeaders, imgPath, reportType, true, false, HelpdeskConstants.PRIORITY
 			);
  
             return GetReportFile(reportType, output, filename);
@@ -301,7 +302,7 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
             string imgPath = getLogoFile();
             string filename = "Average Days to Resolve - By Priority";
             MemoryStream output = new PrintHelper().printReports<AverageDaysReportViewModel>(
-                 rptModel, filename, rptHeaders, imgPath, reportType, true, false, "Priority"
+                 rptModel, filename, rptHeaders, imgPath, reportType, true, false, HelpdeskConstants.PRIORITY
                );
             return GetReportFile(reportType, output, filename);
         }
@@ -320,7 +321,7 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
             string imgPath = getLogoFile();
             string filename = "Average Days to Resolve - By Project";
             MemoryStream output = new PrintHelper().printReports<AverageDaysReportViewModel>(
-                rptModel, filename, rptHeaders, imgPath, reportType, true, false, "Priority");
+                rptModel, filename, rptHeaders, imgPath, reportType, true, false, HelpdeskConstants.PRIORITY);
 
             return GetReportFile(reportType, output, filename);
         }
@@ -339,7 +340,7 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
             string imgPath = getLogoFile();
             string filename = "Average Days to Resolve - By Client";
             MemoryStream output = new PrintHelper().printReports<AverageDaysReportViewModel>(
-                rptModel, filename, rptHeaders, imgPath, reportType, true, false, "Priority");
+                rptModel, filename, rptHeaders, imgPath, reportType, true, false, HelpdeskConstants.PRIORITY);
 
             return GetReportFile(reportType, output, filename);
         }
@@ -358,7 +359,7 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
             string imgPath = getLogoFile();
             string filename = "Average Days to Resolve - By Assignee";
             MemoryStream output = new PrintHelper().printReports<AverageDaysReportViewModel>(
-                rptModel, filename, rptHeaders, imgPath, reportType, true, false, "Priority");
+                rptModel, filename, rptHeaders, imgPath, reportType, true, false, HelpdeskConstants.PRIORITY);
 
             return GetReportFile(reportType, output, filename);
         }
@@ -378,7 +379,7 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
             DateTime weekStarting = DateTime.Today.AddDays(-1 * (int)DateTime.Today.DayOfWeek);
             string filename = "Tickets Created Week Starting " + weekStarting.ToShortDateString();
             MemoryStream output = new PrintHelper().printReports<GenericReportViewModel>(
-                 rptModel, filename, rptHeaders, imgPath, reportType, true, true, "Priority"
+                 rptModel, filename, rptHeaders, imgPath, reportType, true, true, HelpdeskConstants.PRIORITY
                );
             return GetReportFile(reportType, output, filename);
         }
@@ -398,7 +399,7 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
             DateTime weekStarting = DateTime.Today.AddDays(-1 * (int)DateTime.Today.DayOfWeek);
             string filename = "Tickets Resolved Week Starting " + weekStarting.ToShortDateString();
             MemoryStream output = new PrintHelper().printReports<GenericReportViewModel>(
-                rptModel, filename, rptHeaders, imgPath, reportType, true, true, "Priority"
+                rptModel, filename, rptHeaders, imgPath, reportType, true, true, HelpdeskConstants.PRIORITY
                 );
             return GetReportFile(reportType, output, filename);
         }
@@ -418,7 +419,7 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
             string imgPath = getLogoFile();
             string filename = "Get SLA Compliance by Category";
             MemoryStream output = new PrintHelper().printReports<SLAComplianceReportViewModel>(
-                rptModel, filename, rptHeaders, imgPath, reportType, true, true, "Category"
+                rptModel, filename, rptHeaders, imgPath, reportType, true, true, HelpdeskConstants.CATEGORY
             );
 
             return GetReportFile(reportType, output, filename);
@@ -439,7 +440,7 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
             string imgPath = getLogoFile();
             string filename = "Get SLA Compliance by Assignee";
             MemoryStream output = new PrintHelper().printReports<SLAComplianceReportViewModel>(
-                rptModel, filename, rptHeaders, imgPath, reportType, true, true, "Assignee"
+                rptModel, filename, rptHeaders, imgPath, reportType, true, true, HelpdeskConstants.ASSIGNEE
             );
 
             return GetReportFile(reportType, output, filename);
@@ -460,7 +461,7 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
             string imgPath = getLogoFile();
             string filename = "Get SLA Compliance by Priority";
             MemoryStream output = new PrintHelper().printReports<SLAComplianceReportViewModel>(
-                rptModel, filename, rptHeaders, imgPath, reportType, true, true, "Priority"
+                rptModel, filename, rptHeaders, imgPath, reportType, true, true, HelpdeskConstants.PRIORITY
             );
 
             return GetReportFile(reportType, output, filename);
@@ -497,7 +498,7 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
 			string[] rptHeaders = { "Assignee", "Average Rating" };
 			string filename = "Average Ratings by Assignee";
 			MemoryStream output = new PrintHelper().printReports<AverageRatingsViewModel>(
-				rptModel, filename, rptHeaders, imgPath, reportType, true, true, "Assignee");
+				rptModel, filename, rptHeaders, imgPath, reportType, true, true, HelpdeskConstants.ASSIGNEE);
 			return GetReportFile(reportType, output, filename);
 		}
 
@@ -515,7 +516,7 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
 			string[] rptHeaders = { "Requestor", "Average Rating" };
 			string filename = "Average Ratings by Requestor";
 			MemoryStream output = new PrintHelper().printReports<AverageRatingsViewModel>(
-				rptModel, filename, rptHeaders, imgPath, reportType, true, true, "Requestor");
+				rptModel, filename, rptHeaders, imgPath, reportType, true, true, HelpdeskConstants.REQUESTOR);
 			return GetReportFile(reportType, output, filename);
 		}
 
@@ -532,7 +533,7 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
 			string[] rptHeaders = { "Category", "Average Rating" };
 			string filename = "Average KB Ratings by Category";
 			MemoryStream output = new PrintHelper().printReports<AverageRatingsViewModel>(
-				rptModel, filename, rptHeaders, imgPath, reportType, true, true, "Category");
+				rptModel, filename, rptHeaders, imgPath, reportType, true, true, HelpdeskConstants.CATEGORY);
 			return GetReportFile(reportType, output, filename);
 		}
 
@@ -550,7 +551,7 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
 			string[] rptHeaders = { "ID", "Summary", "Status", "Priority", "Identified By", "Assigned To", "Rating" };
 			string filename = "Lower Ticket Ratings";
 			MemoryStream output = new PrintHelper().printReports<GenericReportViewModel>(
-				rptModel, filename, rptHeaders, imgPath, reportType, true, false, "Priority");
+				rptModel, filename, rptHeaders, imgPath, reportType, true, false, HelpdeskConstants.PRIORITY);
 			return GetReportFile(reportType, output, filename);
 		}
 
@@ -568,7 +569,7 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
 			string[] rptHeaders = { "Assignee", "Average Response Time" };
 			string filename = "Average Response Time by Assignee";
 			MemoryStream output = new PrintHelper().printReports<AverageResponseTimeViewModel>(
-				rptModel, filename, rptHeaders, imgPath, reportType, true, true, "Priority");
+				rptModel, filename, rptHeaders, imgPath, reportType, true, true, HelpdeskConstants.PRIORITY);
 			return GetReportFile(reportType, output, filename);
 		}
 
@@ -586,7 +587,7 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
 			string[] rptHeaders = { "Requestor", "Average Response Time" };
 			string filename = "Average Response Time by Requestor";
 			MemoryStream output = new PrintHelper().printReports<AverageResponseTimeViewModel>(
-				rptModel, filename, rptHeaders, imgPath, reportType, true, true, "Priority");
+				rptModel, filename, rptHeaders, imgPath, reportType, true, true, HelpdeskConstants.PRIORITY);
 			return GetReportFile(reportType, output, filename);
 		}
 
@@ -604,7 +605,7 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
 			string imgPath = getLogoFile();
 			string filename = "Tickets Escalated this month by Category";
 			MemoryStream output = new PrintHelper().printReports<GenericReportViewModel>(
-				rptModel, filename, rptHeaders, imgPath, reportType, true, true, "Category"
+				rptModel, filename, rptHeaders, imgPath, reportType, true, true, HelpdeskConstants.CATEGORY
 			);
 
 			return GetReportFile(reportType, output, filename);
@@ -624,7 +625,7 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
 			string imgPath = getLogoFile();
 			string filename = "Tickets Escalated this month by Priority";
 			MemoryStream output = new PrintHelper().printReports<GenericReportViewModel>(
-				rptModel, filename, rptHeaders, imgPath, reportType, true, true, "Priority"
+				rptModel, filename, rptHeaders, imgPath, reportType, true, true, HelpdeskConstants.PRIORITY
 			);
 
 			return GetReportFile(reportType, output, filename);
@@ -644,7 +645,7 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
 			string imgPath = getLogoFile();
 			string filename = "Tickets Due Today";
 			MemoryStream output = new PrintHelper().printReports<GenericReportViewModel>(
-				rptModel, filename, rptHeaders, imgPath, reportType, true, true, "Priority"
+				rptModel, filename, rptHeaders, imgPath, reportType, true, true, HelpdeskConstants.PRIORITY
 			);
 
 			return GetReportFile(reportType, output, filename);
@@ -664,7 +665,7 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
 			string imgPath = getLogoFile();
 			string filename = "Tickets Resolved Within SLAs";
 			MemoryStream output = new PrintHelper().printReports<GenericReportViewModel>(
-				rptModel, filename, rptHeaders, imgPath, reportType, true, true, "Priority"
+				rptModel, filename, rptHeaders, imgPath, reportType, true, true, HelpdeskConstants.PRIORITY
 			);
 
 			return GetReportFile(reportType, output, filename);
