@@ -971,7 +971,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.ControllerHelper
                 chart.Series.Add("");
                 chart.Series[0].ChartType = chartType;
                 foreach (ChartData row in dataList)
-                    chart.Series[0].Points.AddXY(row.x_val,Convert.ToDouble(row.y_val));
+                    chart.Series[0].Points.AddXY(row.x_val, row.y_val);
                 using (MemoryStream chartImage = new MemoryStream())
                 {
                     chart.SaveImage(chartImage, System.Web.UI.DataVisualization.Charting.ChartImageFormat.Png);

@@ -57,7 +57,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
                 q = q.Where(i => i.identifiedBy == currentUserId || i.assignedTo == null || i.assignedTo == currentUserId);
             }
 
-            var pageIndex = Convert.ToInt32(page) - 1;
+            var pageIndex = page - 1;
 
             var totalRecords = (q.Count());
             var totalPages = (int)Math.Ceiling((float)totalRecords / (float)rows);
