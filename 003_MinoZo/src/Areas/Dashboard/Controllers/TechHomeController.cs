@@ -36,9 +36,9 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
         {
             MinoZoDB db = new MinoZoDB();
             var username = User.IsInRole("manager") ? new MySqlParameter("username", DBNull.Value) : new MySqlParameter("username", User.Identity.Name);
-            var incidentType=new MySqlParameter("ticketType", ticketType);
+            var ticketTypeParam=new MySqlParameter("ticketType", ticketType);
             
-            var issues = db.Database.SqlQuery<DashboardGridViewModel>("CALL GetOverdueIssues(@ticketType, @username)", incidentType, username).ToList();
+            var issues = db.Database.SqlQuery<DashboardGridViewModel>("CALL GetOverdueIssues(@ticketType, @username)", ticketTypeParam, username).ToList();
 
             //Setting Data As Json Format
             var jsonData = new List<object>();
@@ -62,9 +62,9 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
             MinoZoDB db = new MinoZoDB();
             var username = User.IsInRole("manager") ? new MySqlParameter("username", DBNull.Value) : new MySqlParameter("username", User.Identity.Name);
             
-            var incidentType = new MySqlParameter("ticketType", ticketType);
+            var ticketTypeParam = new MySqlParameter("ticketType", ticketType);
 
-            var issues = db.Database.SqlQuery<DashboardGridViewModel>("CALL GetOpenIssues(@ticketType, @username)", incidentType, username).ToList();
+            var issues = db.Database.SqlQuery<DashboardGridViewModel>("CALL GetOpenIssues(@ticketType, @username)", ticketTypeParam, username).ToList();
             //Setting Data As Json Format
             var jsonData = new List<object>();
             string[] headers = new string[] { "ID", "Summary", "Assigned To", "Identified Date" };
@@ -85,8 +85,8 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
         public JsonResult UnassignedIssues(string ticketType=HelpdeskConstants.INCIDENT)
         {
             MinoZoDB db = new MinoZoDB();
-            var incidentType = new MySqlParameter("ticketType", ticketType);
-            var issues = db.Database.SqlQuery<DashboardGridViewModel>("CALL GetUnassignedIssues(@ticketType)",incidentType).ToList();
+            var ticketTypeParam = new MySqlParameter("ticketType", ticketType);
+            var issues = db.Database.SqlQuery<DashboardGridViewModel>("CALL GetUnassignedIssues(@ticketType)",ticketTypeParam).ToList();
             //Setting Data As Json Format
             var jsonData = new List<object>();
             string[] headers = new string[] { "ID", "Summary", "Identified Date", "Status" };
@@ -108,11 +108,11 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
         {
             MinoZoDB db = new MinoZoDB();
 
-            var incidentType = new MySqlParameter("ticketType", ticketType);
+            var ticketTypeParam = new MySqlParameter("ticketType", ticketType);
             
 	        ChartViewModel chartvm = new ChartViewModel
 	        {
-                data = db.Database.SqlQuery<ChartData>("CALL GetStatuswiseCount(@ticketType)", incidentType).ToList(), 
+                data = db.Database.SqlQuery<ChartData>("CALL GetStatuswiseCount(@ticketType)", ticketTypeParam).ToList(), 
 		        legendName = "Status Chart"
 	        };
 	        var jsonData = new List<object>();
@@ -132,11 +132,11 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
         {
             MinoZoDB db = new MinoZoDB();
 
-            var incidentType = new MySqlParameter("ticketType", ticketType);
+            var ticketTypeParam = new MySqlParameter("ticketType", ticketType);
             
 	        ChartViewModel chartvm = new ChartViewModel
 	        {
-                data = db.Database.SqlQuery<ChartData>("CALL GetPrioritywiseCount(@ticketType)", incidentType).ToList(), 
+                data = db.Database.SqlQuery<ChartData>("CALL GetPrioritywiseCount(@ticketType)", ticketTypeParam).ToList(), 
 		        legendName = "Priority Chart"
 	        };
 	        var jsonData = new List<object>();
@@ -156,11 +156,11 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
         {
             MinoZoDB db = new MinoZoDB();
 
-            var incidentType = new MySqlParameter("ticketType", ticketType);
+            var ticketTypeParam = new MySqlParameter("ticketType", ticketType);
             
 	        ChartViewModel chartvm = new ChartViewModel
 	        {
-                data = db.Database.SqlQuery<ChartData>("CALL GetOpenIssueCountsByCategory(@ticketType)",incidentType).ToList(), 
+                data = db.Database.SqlQuery<ChartData>("CALL GetOpenIssueCountsByCategory(@ticketType)",ticketTypeParam).ToList(), 
 		        legendName = "Open "+ticketType+"s By Category"
 	        };
 	        var jsonData = new List<object>();
@@ -180,11 +180,11 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
         {
             MinoZoDB db = new MinoZoDB();
 
-            var incidentType = new MySqlParameter("ticketType", ticketType);
+            var ticketTypeParam = new MySqlParameter("ticketType", ticketType);
             
 	        ChartViewModel chartvm = new ChartViewModel
 	        {
-                data = db.Database.SqlQuery<ChartData>("CALL GetOpenIssueCountsByUrgency(@ticketType)",incidentType).ToList(), 
+                data = db.Database.SqlQuery<ChartData>("CALL GetOpenIssueCountsByUrgency(@ticketType)",ticketTypeParam).ToList(), 
 		        legendName = "Open "+ticketType+"s By Urgency"
 	        };
 	        var jsonData = new List<object>();
@@ -204,8 +204,8 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
         {
 
             MinoZoDB db = HelpdeskDBContext.Context;
-            var incidentType = new MySqlParameter("ticketType", ticketType);
-            IssueSummaryRptViewModel rpt = db.Database.SqlQuery<IssueSummaryRptViewModel>("CALL GetIssueSummary(@ticketType)", incidentType).FirstOrDefault();
+            var ticketTypeParam = new MySqlParameter("ticketType", ticketType);
+            IssueSummaryRptViewModel rpt = db.Database.SqlQuery<IssueSummaryRptViewModel>("CALL GetIssueSummary(@ticketType)", ticketTypeParam).FirstOrDefault();
 
             var jsonData = new List<object>();
             string[] headers = new string[] { ticketType+" Overview", "Count" };
@@ -237,9 +237,9 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
         {
             MinoZoDB db = new MinoZoDB();
             var username = new MySqlParameter("username", User.Identity.Name);
-            var incidentType = new MySqlParameter("ticketType", ticketType);
+            var ticketTypeParam = new MySqlParameter("ticketType", ticketType);
 
-            var tasks = db.Database.SqlQuery<DashboardGridViewModel>("CALL GetListOfAssignedTasks(@username, @ticketType)", username, incidentType).ToList();
+            var tasks = db.Database.SqlQuery<DashboardGridViewModel>("CALL GetListOfAssignedTasks(@username, @ticketType)", username, ticketTypeParam).ToList();
 
             //Setting Data As Json Format
             var jsonData = new List<object>();
@@ -264,9 +264,9 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
         {
             MinoZoDB db = new MinoZoDB();
             var username = new MySqlParameter("username", User.Identity.Name);
-            var incidentType = new MySqlParameter("ticketType", ticketType);
+            var ticketTypeParam = new MySqlParameter("ticketType", ticketType);
 
-            var tasks = db.Database.SqlQuery<DashboardGridViewModel>("CALL GetListOfAssignedTasksDueToday(@username, @ticketType)", username, incidentType).ToList();
+            var tasks = db.Database.SqlQuery<DashboardGridViewModel>("CALL GetListOfAssignedTasksDueToday(@username, @ticketType)", username, ticketTypeParam).ToList();
 
             //Setting Data As Json Format
             var jsonData = new List<object>();
@@ -289,9 +289,9 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
         {
             MinoZoDB db = new MinoZoDB();
             var username = new MySqlParameter("username", User.Identity.Name);
-            var incidentType = new MySqlParameter("ticketType", ticketType);
+            var ticketTypeParam = new MySqlParameter("ticketType", ticketType);
 
-            var tasks = db.Database.SqlQuery<DashboardGridViewModel>("CALL GetListOfAssignedTasksOverdue(@username, @ticketType)", username, incidentType).ToList();
+            var tasks = db.Database.SqlQuery<DashboardGridViewModel>("CALL GetListOfAssignedTasksOverdue(@username, @ticketType)", username, ticketTypeParam).ToList();
 
             //Setting Data As Json Format
             var jsonData = new List<object>();
@@ -314,8 +314,8 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
         public JsonResult UnassignedDueToday(string ticketType = HelpdeskConstants.INCIDENT)
         {
             MinoZoDB db = new MinoZoDB();
-            var incidentType = new MySqlParameter("ticketType", ticketType);
-            var tasks = db.Database.SqlQuery<DashboardGridViewModel>("CALL GetUnAssignedTasksDueToday(@ticketType)", incidentType).ToList();
+            var ticketTypeParam = new MySqlParameter("ticketType", ticketType);
+            var tasks = db.Database.SqlQuery<DashboardGridViewModel>("CALL GetUnAssignedTasksDueToday(@ticketType)", ticketTypeParam).ToList();
             //Setting Data As Json Format
             var jsonData = new List<object>();
             string[] headers = new string[] { "ID", "Summary", "Assigned To", "Identified Date" };
@@ -336,8 +336,8 @@ namespace Helpdesk.WebUI.Areas.Dashboard.Controllers
         public JsonResult UnassignedDueOverdue(string ticketType = HelpdeskConstants.INCIDENT)
         {
             MinoZoDB db = new MinoZoDB();
-            var incidentType = new MySqlParameter("ticketType", ticketType);
-            var tasks = db.Database.SqlQuery<DashboardGridViewModel>("CALL GetUnAssignedTasksOverdue(@ticketType)", incidentType).ToList();
+            var ticketTypeParam = new MySqlParameter("ticketType", ticketType);
+            var tasks = db.Database.SqlQuery<DashboardGridViewModel>("CALL GetUnAssignedTasksOverdue(@ticketType)", ticketTypeParam).ToList();
             //Setting Data As Json Format
             var jsonData = new List<object>();
             string[] headers = new string[] { "ID", "Summary", "Target Date", "Assigned To", "Identified Date" };
