@@ -12,8 +12,8 @@ namespace Helpdesk.WebUI.ViewModels
 
         public ArchivePrefViewModel()
         {
-            var rdb = HelpdeskDBContext.Context;
-            archPref = rdb.archivePref.ToList();
+            var db = HelpdeskDBContext.Context;
+            archPref = db.archivePref.ToList();
         }
     }
 }

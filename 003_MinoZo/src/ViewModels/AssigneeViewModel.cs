@@ -16,8 +16,8 @@ namespace Helpdesk.WebUI.ViewModels
 
         public AssigneeViewModel()
         {
-            var rdb = HelpdeskDBContext.Context;
-            List<IdNamePair<int, string>> techNames = rdb.Database.SqlQuery<UserViewModel>("CALL GetAllTechnicians()").Select(u => new IdNamePair<int, string>(u.userId, u.userName)).ToList();
+            var db = HelpdeskDBContext.Context;
+            List<IdNamePair<int, string>> techNames = db.Database.SqlQuery<UserViewModel>("CALL GetAllTechnicians()").Select(u => new IdNamePair<int, string>(u.userId, u.userName)).ToList();
             assignees = new SelectList(techNames, "userId", "userName");
         }
 

@@ -72,17 +72,17 @@ namespace Helpdesk.WebUI.ViewModels {
 			relatedProjects = new SelectList(db.projects.Where(p => p.clientID == editIssue.clientId), "ID", "projectName", editIssue.relatedProject);
 			resolutionCodes = new SelectList(db.resolutionCodes, "ID", "codeDesc", editIssue.resolutionCodeId);
 
-			IEnumerable<CalvivelUser> issueClientUsers = db.user;
-			identifiedByUsers = new SelectList(issueClientUsers, "userId", "userName", editIssue.identifiedBy);
-			assignedToUsers = new SelectList(issueClientUsers, "userId", "userName", editIssue.assignedTo);
-			approvers = new SelectList(issueClientUsers.Where(u => u.isRequestApprover == true), "userId", "userName", editIssue.approvedBy);
+			IEnumerable<CalvivelUser> users = db.user;
+			identifiedByUsers = new SelectList(users, "userId", "userName", editIssue.identifiedBy);
+			assignedToUsers = new SelectList(users, "userId", "userName", editIssue.assignedTo);
+			approvers = new SelectList(users.Where(u => u.isRequestApprover == true), "userId", "userName", editIssue.approvedBy);
 
-			CalvivelUser tempPerson;
+			CalvivelUser requestor;
 			if (editIssue.ID != 0)
 			{
-				tempPerson = issueClientUsers.FirstOrDefault(u => u.userId == editIssue.identifiedBy);
-				phoneNumber = tempPerson?.phoneNumber;
-				email = tempPerson?.email;
+				requestor = users.FirstOrDefault(u => u.userId == editIssue.identifiedBy);
+				phoneNumber = requestor?.phoneNumber;
+				email = requestor?.email;
 
 				attachments = db.attachments.Where(a => a.issueId == editIssue.ID).ToList();
 				relatedIssues = db.relatedIssues.Where(relIss => relIss.parentIssueId == editIssue.ID || relIss.relatedIssueId == editIssue.ID);
