@@ -31,12 +31,12 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
 
             CalvivelUser user = _db.user.FirstOrDefault(u => u.userName == User.Identity.Name);
 
-            var ReportGroups = _db.reportGroups
+            var reportGroups = _db.reportGroups
                 .Include(g => g.reports)
                 .OrderBy(r => r.orderBy)
                 .ToList();
 
-            ReportGroups = ReportGroups.Where(rg =>
+            reportGroups = reportGroups.Where(rg =>
                 rg.reports.Any(rep => 
                     (rep.userId == user.userId && rep.userId != null)
                     || (rep.isPublicReport == true))).ToList();
@@ -44,7 +44,7 @@ namespace Helpdesk.WebUI.Areas.Reports.Controllers
             ViewBag.userId = user.userId;
             ViewBag.FreeEdition = false;
 
-            return View(ReportGroups);
+            return View(reportGroups);
         }
 
         /*////////////////////////////////////////////////////
