@@ -68,9 +68,9 @@ namespace Helpdesk.WebUI.Areas.KB.Controllers
             ViewBag.category = categories ?? 0;
             ViewBag.subCategory = subCategories ?? 0;
 
-            var t = kb.title.Length > 70 ? kb.title.Substring(0, 70) : kb.title;
+            var shortTitle = kb.title.Length > 70 ? kb.title.Substring(0, 70) : kb.title;
             
-            var titleString = t.ToSeoUrl();
+            var titleString = shortTitle.ToSeoUrl();
             ViewBag.pageTitle = titleString;
             
             //Unfortunately SEO Attributes and extensions work only with values known at compile time. It wouldn't work here so rather using it this way
