@@ -63,7 +63,7 @@ namespace Helpdesk.WebUI.Areas.Incidents.Models
         }
 
         /// <summary>
-        /// used whenser bulk update is used
+        /// used whenever bulk update is used
         /// </summary>
         /// <param name="issues"></param>
         /// <param name="db"></param>
