@@ -44,7 +44,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
             aaQuery = aaQuery.SetWhereAndOrder(filters, _search, sidx, sord);
 
             //If filters does not match any record, do no destroy the query
-            int pageIndex = Convert.ToInt32(page) - 1;
+            int pageIndex = page - 1;
             var count = aaQuery.Count();
             var totalPages = (int)Math.Ceiling(((float)count / (float)rows));
             aaQuery = aaQuery.Skip(pageIndex * rows).Take(rows);

@@ -40,7 +40,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
             catQuery = catQuery.SetWhereAndOrder(filters, _search, sidx, sord);
 
             //If filters does not match any record, do no destroy the query
-            int pageIndex = Convert.ToInt32(page) - 1;
+            int pageIndex = page - 1;
             var count = catQuery.Count();
             var totalPages = (int)Math.Ceiling(((float)count / (float)rows));
             catQuery = catQuery.Skip(pageIndex * rows).Take(rows);

@@ -40,7 +40,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
             cQuery = cQuery.SetWhereAndOrder(filters, _search, sidx, sord);
 
             //If filters does not match any record, do no destroy the query
-            int pageIndex = Convert.ToInt32(page) - 1;
+            int pageIndex = page - 1;
             var count = cQuery.Count();
             var totalPages = (int)Math.Ceiling(((float)count / (float)rows));
             cQuery = cQuery.Skip(pageIndex * rows).Take(rows);

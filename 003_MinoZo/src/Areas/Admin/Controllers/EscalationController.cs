@@ -32,7 +32,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
             IQueryable<Escalation> request = escalation;
             request = request.SetWhereAndOrder(filters, _search, sidx, sord);
 
-            int pageIndex = Convert.ToInt32(page) - 1;
+            int pageIndex = page - 1;
             int totalCount = request.Count();
             int totalPages = (int)Math.Ceiling((float)totalCount / (float)rows);
             request = request.Skip(pageIndex * rows).Take(rows);

@@ -34,7 +34,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
 
             Holidays = Holidays.SetWhereAndOrder(filters, _search, sidx, sord);
 
-            int pageIndex = Convert.ToInt32(page) - 1;
+            int pageIndex = page - 1;
             int totalRecords = Holidays.Count();
             int totalpages = (int)Math.Ceiling((float)totalRecords / (float)rows);
             Holidays = Holidays.Skip(pageIndex * rows).Take(rows);

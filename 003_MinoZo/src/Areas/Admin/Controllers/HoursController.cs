@@ -34,7 +34,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
             IQueryable<WorkingHours> hours = db.workingHours.AsQueryable();
             hours = hours.SetWhereAndOrder(filters, _search, sidx, sord);
 
-            int pageIndex = Convert.ToInt32(page) - 1;
+            int pageIndex = page - 1;
             int totalRecords = hours.Count();
             int totalpages = (int)Math.Ceiling((float)totalRecords / (float)rows);
             hours = hours.Skip(pageIndex * rows).Take(rows);

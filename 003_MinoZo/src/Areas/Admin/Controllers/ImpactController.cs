@@ -33,7 +33,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
 
             impacts = impacts.SetWhereAndOrder(filters, _search, sidx, sord);
 
-            int pageIndex = Convert.ToInt32(page) - 1;
+            int pageIndex = page - 1;
             int totalRecords = impacts.Count();
             int totalpages = (int)Math.Ceiling((float)totalRecords / (float)rows);
             impacts = impacts.Skip(pageIndex * rows).Take(rows);

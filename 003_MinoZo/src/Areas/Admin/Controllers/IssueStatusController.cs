@@ -32,7 +32,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
 
             statuses = statuses.SetWhereAndOrder(filters, _search, sidx, sord);
 
-            int pageIndex = Convert.ToInt32(page) - 1;
+            int pageIndex = page - 1;
             int totalRecords = statuses.Count();
             int totalpages = (int)Math.Ceiling((float)totalRecords / (float)rows);
             statuses = statuses.Skip(pageIndex * rows).Take(rows);

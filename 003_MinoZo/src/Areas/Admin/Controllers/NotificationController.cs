@@ -24,7 +24,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
            MinoZoDB context = HelpdeskDBContext.Context;
            IQueryable<Notification> notifications = context.notification.AsQueryable<Notification>();
            notifications = LinqExtensions.SetWhereAndOrder(notifications, filters, _search, sidx, sord);
-           int pageIndex = Convert.ToInt32(page) - 1;
+           int pageIndex = page - 1;
            int totalRecord = notifications.Count();
            var total = (int)Math.Ceiling((float)totalRecord / (float)rows);
 

@@ -23,7 +23,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
             MinoZoDB context = HelpdeskDBContext.Context;
             IQueryable<PersonnelGroup> personnelGroups = context.personnelGroup.AsQueryable<PersonnelGroup>();
             personnelGroups = LinqExtensions.SetWhereAndOrder(personnelGroups, filters, _search, sidx, sord);
-            int pageIndex = Convert.ToInt32(page) - 1;
+            int pageIndex = page - 1;
             int totalRecord = personnelGroups.Count();
             var total = (int)Math.Ceiling((float)totalRecord / (float)rows);
 

@@ -24,7 +24,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
             MinoZoDB context = HelpdeskDBContext.Context;
             IQueryable<Priority> priorities = context.priorities.AsQueryable<Priority>();
             priorities = LinqExtensions.SetWhereAndOrder(priorities, filters, _search, sidx, sord);
-            int pageIndex = Convert.ToInt32(page) - 1;
+            int pageIndex = page - 1;
             int totalRecord = priorities.Count();
             var total = (int)Math.Ceiling((float)totalRecord / (float)rows);
 

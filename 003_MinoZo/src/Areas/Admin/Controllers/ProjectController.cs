@@ -25,7 +25,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
             MinoZoDB context = HelpdeskDBContext.Context;
             IQueryable<Project> projects = context.projects.AsQueryable<Project>();
             projects = LinqExtensions.SetWhereAndOrder(projects, filters, _search, sidx, sord);
-            int pageIndex = Convert.ToInt32(page) - 1;
+            int pageIndex = page - 1;
             int totalRecord = projects.Count();
             var total = (int)Math.Ceiling((float)totalRecord / (float)rows);
 

@@ -23,7 +23,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
             MinoZoDB context = HelpdeskDBContext.Context;
             IQueryable<ServiceType> serviceTypes = context.serviceTypes.AsQueryable<ServiceType>();
             serviceTypes = LinqExtensions.SetWhereAndOrder(serviceTypes, filters, _search, sidx, sord);
-            int pageIndex = Convert.ToInt32(page) - 1;
+            int pageIndex = page - 1;
             int totalRecord = serviceTypes.Count();
             var total = (int)Math.Ceiling((float)totalRecord / (float)rows);
 

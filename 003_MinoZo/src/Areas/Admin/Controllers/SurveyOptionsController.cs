@@ -28,7 +28,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
               
             query = query.SetWhereAndOrder (filters, _search, sidx, sord);
                
-            int pageIndex = Convert.ToInt32 (page) - 1;
+            int pageIndex = page - 1;
             int count = query.Count ();
             int total = (int)Math.Ceiling ((float)count / (float)rows);
 

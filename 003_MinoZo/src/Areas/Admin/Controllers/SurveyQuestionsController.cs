@@ -44,7 +44,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
             surveyQuestions = surveyQuestions.SetWhereAndOrder(filters, _search, sidx, sord);
 
             // Apply pagination
-            int pageIndex = Convert.ToInt32(page) - 1;
+            int pageIndex = page - 1;
             var dataCount = surveyQuestions.Count();
             var total = (int)Math.Ceiling((float)dataCount / (float)rows);
             surveyQuestions = surveyQuestions.Skip(pageIndex * rows).Take(rows);

@@ -45,7 +45,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
                 urgencies = urgencies.SetWhereAndOrder(filters, _search, sidx, sord);
 
                 // Apply pagination
-                int pageIndex = Convert.ToInt32(page) - 1;
+                int pageIndex = page - 1;
                 var dataCount = urgencies.Count();
                 var total = (int)Math.Ceiling((float)dataCount / (float)rows);
                 urgencies = urgencies.Skip(pageIndex * rows).Take(rows);

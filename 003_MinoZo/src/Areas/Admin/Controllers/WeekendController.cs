@@ -38,7 +38,7 @@ namespace Helpdesk.WebUI.Areas.Admin.Controllers
 
 
             // Apply pagination
-            int pageIndex = Convert.ToInt32(page) - 1;
+            int pageIndex = page - 1;
             var dataCount = weekends.Count();
             var total = (int)Math.Ceiling((float)dataCount / (float)rows);
             weekends = weekends.Skip(pageIndex * rows).Take(rows);

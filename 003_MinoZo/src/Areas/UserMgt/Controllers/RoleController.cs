@@ -26,7 +26,7 @@ namespace Helpdesk.WebUI.Areas.UserMgt.Controllers
 
             result = result.SetWhereAndOrder(filters, _search, sidx, sord);
 
-            int pageIndex = Convert.ToInt32(page) - 1;
+            int pageIndex = page - 1;
             int totalRecords = result.Count();
             int total = (int)Math.Ceiling((float)totalRecords / (float)rows);
             result = result.Skip(pageIndex * rows).Take(rows);

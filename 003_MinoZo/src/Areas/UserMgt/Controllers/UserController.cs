@@ -43,7 +43,7 @@ namespace Helpdesk.WebUI.Areas.UserMgt.Controllers
 
             //rows is how many rows to return 
             //page is the pagenumber 
-            int pageIndex = Convert.ToInt32(page) - 1;
+            int pageIndex = page - 1;
 
             var userCount = users.Count();
             var totalPages = (int)Math.Ceiling((float)userCount / (float)rows);
